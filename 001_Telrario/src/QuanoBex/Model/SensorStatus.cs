@@ -1,0 +1,13 @@
+namespace QuanoBex.Model
+{
+    /// <summary>
+    /// Adds the transition states Starting and Stopping.
+    /// </summary>
+    public enum SensorStatus
+    {
+	  Stopped,
+	  Running,
+	  Starting,
+	  Stopping
+    }
+}

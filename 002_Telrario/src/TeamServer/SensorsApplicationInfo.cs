@@ -1,0 +1,133 @@
+using System;
+using Telrario.Common.SensorsMessages;
+using System.Text;
+
+namespace Telrario.TeamServer
+{
+    public record SensorsApplicationInfo
+    {
+        public string AppName { get; init; }
+        public string VirtualPath { get; init; }
+        public string PhysicalPath { get; init; }
+        public string Group { get; init; }
+        public string AppCode { get; init; }
+        public string AppTags { get; init; }
+        public string LibraryTags { get; init; }
+        public string FindingTags { get; init; }
+        public string VersionTag { get; init; }
+        public string Metadata { get; init; }
+        /// <summary>
+        /// The activity timestamps, Status and the session fields have setters so they can change
+        /// after construction; the descriptive fields above are init-only.
+        /// </summary>
+        public DateTime AppActivityLastUpdate { get; set; }
+        public DateTime AppActivityLastSent { get; set; }
+        public ApplicationStatus Status { get; set; }
+        /// <summary>
+        /// Derived from Status on every read, so setting Status changes it at once; it has no value
+        /// of its own to keep in step.
+        /// </summary>
+        public bool ShouldBeAnalyzed => Status == ApplicationStatus.ShouldBeAnalyzed;
+        public string SessionId { get; set; }
+        public string SessionMetadata { get; set; }
+        public string EndorsedSessionId { get; set; }
+
+        /// <summary>
+        /// EndorsedSessionId, the activity timestamps and Status are not set here and start as
+        /// null, DateTime.MinValue and the enum's default value.
+        /// </summary>
+        public SensorsApplicationInfo(
+            string appName,
+            string virtualPath,
+            string physicalPath,
+            string group,
+            string appCode,
+            string appTags,
+            string libraryTags,
+            string findingTags,
+            string versionTag,
+            string metadata,
+            string sessionId,
+            string sessionMetadata)
+        {
+            AppName = appName;
+            VirtualPath = virtualPath;
+            PhysicalPath = physicalPath;
+            Group = group;
+            AppCode = appCode;
+            AppTags = appTags;
+            LibraryTags = libraryTags;
+            FindingTags = findingTags;
+            VersionTag = versionTag;
+            Metadata = metadata;
+            SessionId = sessionId;
+            SessionMetadata = sessionMetadata;
+        }
+
+        /// <summary>
+        /// Only used for logging purposes.
+        /// </summary>
+        public override string ToString()
+        {
+            var sb = new StringBuilder();
+            sb.Append("SensorsApplicationInfo");
+            sb.Append(" { ");
+            // PrintMembers always returns true here, so a space always goes before the closing
+            // brace, giving "SensorsApplicationInfo { AppName = x, ... }".
+            if (PrintMembers(sb))
+                sb.Append(' ');
+            sb.Append('}');
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// Only used for logging purposes.
+        /// </summary>
+        protected virtual bool PrintMembers(StringBuilder builder)
+        {
+            // Throws InsufficientExecutionStackException instead of overflowing the stack if
+            // formatting recurses too deeply.
+            System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
+            builder.Append("AppName = ");
+            builder.Append(AppName);
+            builder.Append(", VirtualPath = ");
+            builder.Append(VirtualPath);
+            builder.Append(", PhysicalPath = ");
+            builder.Append(PhysicalPath);
+            builder.Append(", Group = ");
+            builder.Append(Group);
+            builder.Append(", AppCode = ");
+            builder.Append(AppCode);
+            builder.Append(", AppTags = ");
+            builder.Append(AppTags);
+            builder.Append(", LibraryTags = ");
+            builder.Append(LibraryTags);
+            builder.Append(", FindingTags = ");
+            builder.Append(FindingTags);
+            builder.Append(", VersionTag = ");
+            builder.Append(VersionTag);
+            builder.Append(", Metadata = ");
+            builder.Append(Metadata);
+            builder.Append(", AppActivityLastUpdate = ");
+            // DateTime.ToString() uses the current culture, so this log text can differ between
+            // machines.
+            builder.Append(AppActivityLastUpdate.ToString());
+            builder.Append(", AppActivityLastSent = ");
+            builder.Append(AppActivityLastSent.ToString());
+            builder.Append(", Status = ");
+            builder.Append(Status.ToString());
+            builder.Append(", ShouldBeAnalyzed = ");
+            builder.Append(ShouldBeAnalyzed.ToString());
+            // The session values are written out in full, just as the validator's error message
+            // does.
+            builder.Append(", SessionId = ");
+            builder.Append(SessionId);
+            builder.Append(", SessionMetadata = ");
+            builder.Append(SessionMetadata);
+            builder.Append(", EndorsedSessionId = ");
+            builder.Append(EndorsedSessionId);
+
+            return true;
+        }
+    }
+}
