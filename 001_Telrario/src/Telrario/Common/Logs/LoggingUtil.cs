@@ -66,7 +66,7 @@ namespace Telrario.Common.Logs
             }
             catch (ArgumentException e)
             {
-                _eventLogger.LogEvent(TelrarioLogLevel.Warn, "Error getting Asp.NET Log Name - " + e?.ToString());
+                _eventLogger.LogEvent(TelrarioLogLevel.Warning, "Error getting Asp.NET Log Name - " + e?.ToString());
             }
 
             return GetCleanName(result);

@@ -1,5 +1,3 @@
-using Telrario.Common.Status;
-
 namespace Telrario.Common.SensorsMessages
 {
     /// <summary>

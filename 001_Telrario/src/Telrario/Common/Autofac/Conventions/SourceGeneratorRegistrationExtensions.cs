@@ -52,7 +52,7 @@ namespace Telrario.Common.Autofac.Conventions
                 throw new ArgumentException("Interface '" + type.FullName + "' was not found.");
             }
 
-            return RegistrationExtensions.RegisterTypes(builder, types.ToArray());
+            return global::Autofac.RegistrationExtensions.RegisterTypes(builder, types.ToArray());
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace Telrario.Common.Autofac.Conventions
             // gives an empty registration, not an error.
             var resolvedTypes = types.Where(x => predicate == null || predicate(x)).ToArray();
 
-            return RegistrationExtensions.RegisterTypes(builder, resolvedTypes);
+            return global::Autofac.RegistrationExtensions.RegisterTypes(builder, resolvedTypes);
         }
 
         /// <summary>

@@ -36,9 +36,9 @@ namespace Telrario.RemoteServices.DataContracts.Messages
         {
             switch (ErrorType)
             {
-                case CoreErrorType.InvalidPassword:
-                case CoreErrorType.InvalidURL:
-                case CoreErrorType.InvalidUser:
+                case CoreErrorType.HTTP_Unauthorized:
+                case CoreErrorType.HTTP_Other:
+                case CoreErrorType.HTTP_Heartbeat:
                     return true;
             }
             return false;

@@ -14,9 +14,9 @@ namespace Telrario.Common.Configurations.Internals.Models
         /// </summary>
         public KeyDialect? Dialect { get; set; }
 
-        public ConfigurationResponse(bool handled, string value, Type handler, string sourceTranslation, KeyDialect? dialect)
+        public ConfigurationResponse(bool isHandled, string value, Type handler, string sourceTranslation = null, KeyDialect? dialect = null)
         {
-            Handled = handled;
+            Handled = isHandled;
             Value = value;
             Handler = handler;
             SourceTranslation = sourceTranslation;

@@ -4,11 +4,11 @@ namespace System.Diagnostics.CodeAnalysis
 {
     /// <summary>Specifies that when a method returns <see cref="ReturnValue"/>, the parameter will not be null.</summary>
     [AttributeUsage(AttributeTargets.Parameter)]
-    public sealed class NotNullWhenAttribute1 : Attribute
+    public sealed class NotNullWhenAttribute : Attribute
     {
         /// <summary>Initializes the attribute with the specified return value condition.</summary>
         /// <param name="returnValue">The return value condition. If the method returns this value, the associated parameter will not be null.</param>
-        public NotNullWhenAttribute1(bool returnValue) => ReturnValue = returnValue;
+        public NotNullWhenAttribute(bool returnValue) => ReturnValue = returnValue;
 
         /// <summary>Gets the return value condition.</summary>
         public bool ReturnValue { get; }

@@ -1,0 +1,15 @@
+namespace Telrario.Common.Autofac
+{
+    /// <summary>
+    /// Creates a child lifetime scope of the container.
+    /// </summary>
+    public interface IScopeFactory
+    {
+        IScope Create(object key = null);
+    }
+
+    public interface IScope
+    {
+        T Resolve<T>();
+    }
+}

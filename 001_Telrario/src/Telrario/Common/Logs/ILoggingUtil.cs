@@ -1,0 +1,7 @@
+namespace Telrario.Common.Logs
+{
+    public interface ILoggingUtil
+    {
+        string GetAspNetName();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telrario.Common.Platform
+{
+    public interface IAzureAppServerNameProvider
+    {
+        string GetServerName();
+    }
+}

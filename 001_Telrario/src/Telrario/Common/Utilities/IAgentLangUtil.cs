@@ -1,0 +1,7 @@
+namespace Telrario.Common.Utilities
+{
+    public interface IAgentLangUtil
+    {
+        string GetAgentLanguage();
+    }
+}

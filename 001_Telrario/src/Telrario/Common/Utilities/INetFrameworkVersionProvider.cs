@@ -1,0 +1,9 @@
+using System;
+
+namespace Telrario.Common.Utilities
+{
+    public interface INetFrameworkVersionProvider
+    {
+        Version GetInstalledVersion();
+    }
+}
