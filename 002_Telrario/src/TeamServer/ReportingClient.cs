@@ -1,10 +1,8 @@
 using Telrario.Common;
-using Telrario.Common.Services.LibraryLookup;
 using Telrario.Common.SensorsMessages;
 using Telrario.Common.Utilities;
 using Telrario.TeamServer.Http;
 using Telrario.TeamServer.Logs;
-using Telrario.TeamServer.Messages;
 using Telrario.TeamServer.Requests;
 using Telrario.TeamServer.ResponseProcessor;
 using Telrario.TeamServer.Utilities;

@@ -1,6 +1,5 @@
 using Telrario.Common;
 using Telrario.Common.Configurations;
-using Telrario.Common.Exceptions;
 using Telrario.Common.Logs;
 using Telrario.Common.Serialization;
 using Telrario.Common.TeamServerMessages;

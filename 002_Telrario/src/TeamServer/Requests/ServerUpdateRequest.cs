@@ -1,6 +1,5 @@
 using Telrario.Common.Logs;
 using Telrario.Common.TeamServerMessages.ServerSupplementalData;
-using Telrario.TeamServer.Exceptions;
 using Telrario.TeamServer.Interfaces;
 using Telrario.TeamServer.Utilities;
 using System.Net;

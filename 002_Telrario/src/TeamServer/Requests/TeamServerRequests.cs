@@ -1,4 +1,4 @@
-using Telrario.Common.Exceptions;
+using Telrario.Common.Utilities;
 using Telrario.Common.TeamServerMessages.Details;
 using Telrario.TeamServer.Interfaces;
 using Telrario.TeamServer.Utilities;
@@ -86,6 +86,25 @@ namespace Telrario.TeamServer.Requests
 		}
 
 		public abstract string ServicePath { get; }
+
+		/// <summary>
+		/// Identifies the request's data (path and body) for preflight; 0 when it has no body.
+		/// </summary>
+		public virtual long GetDataHash()
+		{
+			using (var body = GetRequestBody())
+			{
+				if (body == null)
+				{
+					return 0;
+				}
+
+				using (var reader = new StreamReader(body))
+				{
+					return HashUtil.CalculateSHA1Hash(ServicePath + reader.ReadToEnd());
+				}
+			}
+		}
 
 		public abstract TeamServerResponse ProcessHttpResponse(TelrarioHttpResponseMessage response);
 

@@ -2,7 +2,7 @@ using System;
 
 namespace Telrario.Common.Utilities
 {
-    public interface IPeriodicTimerEventScheduler
+    public interface IPeriodicTimerEventScheduler : IDisposable
     {
         event EventHandler ScheduledEvent;
 

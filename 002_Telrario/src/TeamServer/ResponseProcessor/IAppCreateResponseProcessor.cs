@@ -1,0 +1,9 @@
+using Telrario.Common.TeamServerMessages.AppCreate;
+
+namespace Telrario.TeamServer.ResponseProcessor
+{
+    public interface IAppCreateResponseProcessor
+    {
+        AppCreationSettings Process(SensorsApplicationInfo app, TeamServerResponse tsResponse);
+    }
+}
