@@ -1,0 +1,9 @@
+namespace Telrario.Common.Processing
+{
+    public interface IProcessingServerManager
+    {
+        void StartProcessing();
+
+        void Shutdown();
+    }
+}
