@@ -1,0 +1,6 @@
+namespace Telrario.Common.Utilities
+{
+    public class DisableAgentPublisher : IDisableAgentPublisher
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Telrario.Common.Wrappers
+{
+    public interface IConsoleWrap
+    {
+        void WriteLine(string value);
+    }
+}
