@@ -50,7 +50,7 @@ namespace Telrario.Common.Logs
             LayoutRenderer.Register<CurrentCultureLayoutRender>("telrario-current-culture");
             LayoutRenderer.Register<UnMaskingMessageRenderer>("unmasked-message");
             LayoutRenderer.Register<CorrelationIdLayoutRenderer>("telrario-correlation-id");
-            LayoutRenderer.Register<ThreadIdLayoutRenderer>("telrario-thread-id");
+            LayoutRenderer.Register<Internal.Renderers.ThreadIdLayoutRenderer>("telrario-thread-id");
             LayoutRenderer.Register<PaddedLoggerNameLayoutRenderer>("telrario-padded-logger");
 
             MemoryBufferTarget = new MemoryBufferTarget();

@@ -1,0 +1,9 @@
+using System;
+
+namespace Telrario.Common.Logs
+{
+    public interface ILoggingConfigurationBridge : IDisposable
+    {
+        void TakeControlOfLogging(LoggingType logType, string logSource = null);
+    }
+}
