@@ -250,13 +250,13 @@ namespace QuanoBex.FormControls
                     );
                     ChangeTab(0);
                     break;
-                // While the service runs, the button appears only if the IIS app is not stopped;
+                // While the service runs, the button appears only if an IIS app is analyzed;
                 // otherwise the panel shows no action.
                 case ServiceStatus.Running:
                     UpdateActionTabContent(_controlTextColor,
                         QuanoBexResources.ActionGoodHeader,
                         QuanoBexResources.ActionGoodDesc, 
-                        _controller.AgentState.IISFullAppStatus == AppStatus.Stopped
+                        _controller.AgentState.IISFullAppStatus == TelrarioApplicationStatus.NotLoaded
                             ? ActionButtonTarget.None 
                             : ActionButtonTarget.ViewResults
                     );
@@ -289,11 +289,11 @@ namespace QuanoBex.FormControls
             var    errorType = _controller.AgentState.Error.ErrorType;
             if (errorType == CoreErrorType.None) return false;
 
-            // An HTTP error while the server connection is not configured is not shown as an
+            // An HTTP error while the server connection state is unknown is not shown as an
             // error, so the normal service status is displayed instead.
             if (_controller.AgentState.Error.IsHttpError())
             {
-                if (_controller.AgentState.Connection.TeamServerStatus == TeamServerStatus.NotConfigured)
+                if (_controller.AgentState.Connection.TeamServerStatus == TeamServerStatus.Unknown)
                 {
                     return false;
                 }

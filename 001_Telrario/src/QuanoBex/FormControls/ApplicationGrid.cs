@@ -255,7 +255,7 @@ namespace QuanoBex.FormControls
 
 		/// <summary>
 		/// Pool messages carry application names rather than paths, so matching here is by
-		/// ApplicationName. A stopped pool's apps turn dark red, whatever their own status.
+		/// ApplicationName. An errored pool's apps turn dark red, whatever their own status.
 		/// </summary>
 		private void MarkErroredApplications(List<TrayAppPool> appPools)
 		{
@@ -268,7 +268,7 @@ namespace QuanoBex.FormControls
 			var appsInAppPools = new List<string>();
 			foreach (var appPool in appPools)
 			{
-				if (appPool.PoolStatus != AppPoolStatus.Stopped)
+				if (appPool.PoolStatus != AppPoolStatus.Error)
 				{
 					continue;
 				}

@@ -87,7 +87,7 @@ namespace QuanoBex.FormControls
                 this.UpdateIISExpressSensorsLabel(QuanoBexResources.IISExpressStatus_NotInstalled, QuanoBexResources.status_gray);
                 return;
             }
-            if (this._controller.AgentState.ServiceSensorStatus == SensorStatus.NotRunning)
+            if (this._controller.AgentState.ServiceSensorStatus == SensorStatus.Stopped)
             {
                 this.UpdateIISExpressSensorsLabel(QuanoBexResources.IISExpressStatus_NotRunning, QuanoBexResources.status_gray);
                 return;
@@ -98,7 +98,7 @@ namespace QuanoBex.FormControls
                 return;
             }
             else if (this._controller.AgentState.ServiceSensorStatus == SensorStatus.Running &&
-                this._controller.AgentState.IISExpressAppStatus == TelrarioApplicationStatus.ProfilerNotEnabled)
+                this._controller.AgentState.IISExpressAppStatus == TelrarioApplicationStatus.NotLoaded)
             {
                 // Inform that the profiler is active but no application was detected
                 this.UpdateIISExpressSensorsLabel(QuanoBexResources.IISExpressStatus_NoApplicationsDetected_Profiler, QuanoBexResources.status_yellow);
@@ -117,7 +117,7 @@ namespace QuanoBex.FormControls
         {
             switch (_controller.AgentState.ServiceSensorStatus)
             {
-                case SensorStatus.NotRunning:
+                case SensorStatus.Stopped:
                 case SensorStatus.Running:
                     this.ToggleLoadingBar(false);
                     break;
@@ -127,14 +127,14 @@ namespace QuanoBex.FormControls
                     break;
             }
 
-            if (this._controller.AgentState.ServiceSensorStatus == SensorStatus.NotRunning)
+            if (this._controller.AgentState.ServiceSensorStatus == SensorStatus.Stopped)
             {
                 this.UpdateIISFullSensorsLabel(QuanoBexResources.IISFullStatus_NotRunning, QuanoBexResources.status_gray);
                 return;
             }
 
             if (this._controller.AgentState.ServiceSensorStatus == SensorStatus.Running &&
-                this._controller.AgentState.IISFullAppStatus == TelrarioApplicationStatus.ProfilerNotEnabled)
+                this._controller.AgentState.IISFullAppStatus == TelrarioApplicationStatus.NotLoaded)
             {
                 this.UpdateIISFullSensorsLabel(QuanoBexResources.IISFullStatus_NoApplicationsDetected, QuanoBexResources.status_yellow);
                 return;
@@ -293,7 +293,7 @@ namespace QuanoBex.FormControls
                     lblTeamServer.ToolTipText = (lblTeamServer.ToolTipText + " - " + errorMessage);
                 }
             }
-            else if (teamServerStatus == TeamServerStatus.NotInstalled)
+            else if (teamServerStatus == TeamServerStatus.Unknown)
             {
                 lblTeamServer.Image = QuanoBexResources.status_gray;
             }

@@ -89,7 +89,7 @@ namespace QuanoBex.Model
         {
             // Set "unknown" connection status
             _connection = new ConnectionStatus(
-                teamServerStatus: TeamServerStatus.Unknown);
+                status: TeamServerStatus.Unknown);
 
             // All good
             _error = new CoreError(String.Empty, CoreErrorType.None);
@@ -190,7 +190,7 @@ namespace QuanoBex.Model
                 // once.
                 _iisExpressAppsBeingAnalyzed = value;
                 IISExpressAppStatus = _iisExpressAppsBeingAnalyzed
-                    ? TelrarioApplicationStatus.AttachedAndAnalyzing
+                    ? TelrarioApplicationStatus.Analyzing
                     : TelrarioApplicationStatus.NotLoaded;
             }
         }
@@ -207,7 +207,7 @@ namespace QuanoBex.Model
                 // NotLoaded by ServiceSensorStatus while this flag still reads true.
                 _iisFullAppsBeingAnalyzed = value;
                 IISFullAppStatus = _iisFullAppsBeingAnalyzed
-                    ? TelrarioApplicationStatus.AttachedAndAnalyzing
+                    ? TelrarioApplicationStatus.Analyzing
                     : TelrarioApplicationStatus.NotLoaded;
             }
         }
@@ -227,9 +227,9 @@ namespace QuanoBex.Model
                     // Notify service status change
                     OnServiceSensorStatusChanged?.Invoke(null, new ServiceSensorStatusChangedEventArgs(value));
 
-                    // An uninstalled sensor forces the full IIS app to NotLoaded after the sensor
+                    // A stopped sensor forces the full IIS app to NotLoaded after the sensor
                     // event, which can in turn raise the app status event and refresh health.
-                    if (_serviceSensorStatus == SensorStatus.NotInstalled)
+                    if (_serviceSensorStatus == SensorStatus.Stopped)
                         IISFullAppStatus = TelrarioApplicationStatus.NotLoaded;
                 }
             }
@@ -289,7 +289,7 @@ namespace QuanoBex.Model
         {
             // Health starts as Error and is raised only for a running service that is connected.
             // For example, Running but Disconnected stays Error, NotInstalled stays Error, and
-            // Starting, Stopping or Stopped give Other.
+            // Starting, Stopping or Stopped give NotRunning.
             TelrarioHealth newHealth = TelrarioHealth.Error;
 
             if (_service != ServiceStatus.NotInstalled)
@@ -307,7 +307,7 @@ namespace QuanoBex.Model
                     }
                 }
                 else
-                    newHealth = TelrarioHealth.Other;
+                    newHealth = TelrarioHealth.NotRunning;
             }
 
             // Finally, update
@@ -350,6 +350,6 @@ namespace QuanoBex.Model
         private TelrarioHealth _health = TelrarioHealth.Unknown;
         private CoreError _error = null;
         private TelrarioApplicationStatus _iisExpressAppStatus = TelrarioApplicationStatus.NotLoaded;
-        private SensorStatus _serviceSensorStatus = SensorStatus.NotInstalled;
+        private SensorStatus _serviceSensorStatus = SensorStatus.Stopped;
     }
 }

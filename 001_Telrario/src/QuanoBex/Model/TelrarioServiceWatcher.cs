@@ -36,6 +36,15 @@ namespace QuanoBex.Model
         /// </summary>
         public event EventHandler<ServiceStartFailureEventArgs> OnServiceStartFailure;
 
+        internal TelrarioServiceWatcher(AgentState agentState, ITelrarioDirectoryProvider directoryProvider, int intervalMs)
+        {
+            _agentState = agentState;
+            _directoryProvider = directoryProvider;
+            _intervalMs = intervalMs;
+            _telrarioServiceController = new ServiceController(TelrarioServiceName);
+            _serviceStatusJob = new PeriodicActionRunner(GetUpdatedServiceStatusAndFireEvents, intervalMs);
+        }
+
         /// <summary>
         /// Gets updated service status and fire events based on status.
         /// </summary>

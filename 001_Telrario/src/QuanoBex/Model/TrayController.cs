@@ -1,4 +1,5 @@
 using System;
+using Telrario.Common.Utilities;
 using Telrario.RemoteServices.DataContracts;
 using QuanoBex.Logs;
 using QuanoBex.Model.ServiceCommClient;
@@ -19,6 +20,18 @@ namespace QuanoBex.Model
         internal HostInfo HostState { get; }
         internal MessageController MsgController { get; private set; }
         internal TelrarioServiceWatcher ServiceWatcher { get; private set; }
+
+        /// <summary>
+        /// Starts polling at once: the message controller every two seconds, the service watcher
+        /// every second.
+        /// </summary>
+        internal TrayController(ITelrarioDirectoryProvider directoryProvider)
+        {
+            AgentState = new AgentState();
+            HostState = new HostInfo();
+            MsgController = new MessageController(AgentState, directoryProvider);
+            ServiceWatcher = new TelrarioServiceWatcher(AgentState, directoryProvider, 1000);
+        }
 
         public void Dispose()
         {

@@ -1,8 +1,8 @@
 namespace QuanoBex.Model.ServiceCommClient
 {
-    using RemoteServices;
-    using RemoteServices.DataContracts;
-    using RemoteServices.DataContracts.Messages;
+    using Telrario.RemoteServices;
+    using Telrario.RemoteServices.DataContracts;
+    using Telrario.RemoteServices.DataContracts.Messages;
     using System;
     using System.Collections.Generic;
 

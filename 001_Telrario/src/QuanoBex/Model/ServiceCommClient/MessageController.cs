@@ -1,4 +1,5 @@
 using Telrario.Common.Utilities;
+using Telrario.RemoteServices;
 using Telrario.RemoteServices.DataContracts;
 using Telrario.RemoteServices.DataContracts.Messages;
 using QuanoBex.Model.ServiceCommClient.RemoteEventArgs;
@@ -109,9 +110,9 @@ namespace QuanoBex.Model.ServiceCommClient
         {
             var sensorStatus = _serviceCommClient.GetServiceSensorStatus();
 
-            // Any status other than NotRunning or Running leaves the stored sensor status
+            // Any status other than Stopped or Running leaves the stored sensor status
             // unchanged.
-            if (sensorStatus == ServiceSensorStatus.NotRunning)
+            if (sensorStatus == ServiceSensorStatus.Stopped)
             {
                 if (_agentState.ServiceSensorStatus != SensorStatus.Stopped)
                 {

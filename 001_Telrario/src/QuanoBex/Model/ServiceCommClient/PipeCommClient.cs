@@ -111,9 +111,9 @@ namespace QuanoBex.Model.ServiceCommClient
             {
                 using (var client = GetTrayService())
                 {
-                    // Only Kestrel uses GetApplications. Every other server type goes to the IIS
+                    // Only full IIS uses GetApplications. Every other server type goes to the IIS
                     // Express list.
-                    if (serverType == ServerType.Kestrel)
+                    if (serverType == ServerType.IIS_Full)
                     {
                         return client.Channel.GetApplications();
                     }
