@@ -45,6 +45,7 @@ namespace TeamServerStandIn
     {
         private readonly HttpListener _listener = new HttpListener();
         private readonly List<RecordedRequest> _requests = new List<RecordedRequest>();
+        private volatile bool _stopping;
 
         /// <summary>
         /// When set, every request is answered with this status and no body.
@@ -78,39 +79,52 @@ namespace TeamServerStandIn
                 {
                     context = _listener.GetContext();
                 }
-                catch (Exception) when (!_listener.IsListening)
+                catch (Exception) when (_stopping)
                 {
                     return;
                 }
 
-                var request = context.Request;
-                var recorded = new RecordedRequest
+                try
                 {
-                    Method = request.HttpMethod,
-                    Path = request.Url.AbsolutePath,
-                    Headers = request.Headers,
-                    Body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd()
-                };
-
-                var status = AnswerStatus ?? (recorded.Path.StartsWith("/Telrario/s/") ? HttpStatusCode.NoContent : HttpStatusCode.OK);
-                recorded.AnsweredStatus = (int)status;
-                lock (_requests) _requests.Add(recorded);
-                RequestReceived?.Invoke(recorded);
-
-                context.Response.StatusCode = (int)status;
-                if (status == HttpStatusCode.OK && AnswerStatus == null)
-                {
-                    var body = Encoding.UTF8.GetBytes("{}");
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    Answer(context);
                 }
-
-                context.Response.Close();
+                catch (Exception e)
+                {
+                    Console.Error.WriteLine($"Could not answer {context.Request.HttpMethod} {context.Request.Url}: {e.Message}");
+                }
             }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            var request = context.Request;
+            var recorded = new RecordedRequest
+            {
+                Method = request.HttpMethod,
+                Path = request.Url.AbsolutePath,
+                Headers = request.Headers,
+                Body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd()
+            };
+
+            var status = AnswerStatus ?? (recorded.Path.StartsWith("/Telrario/s/") ? HttpStatusCode.NoContent : HttpStatusCode.OK);
+            recorded.AnsweredStatus = (int)status;
+            lock (_requests) _requests.Add(recorded);
+            RequestReceived?.Invoke(recorded);
+
+            context.Response.StatusCode = (int)status;
+            if (status == HttpStatusCode.OK && AnswerStatus == null)
+            {
+                var body = Encoding.UTF8.GetBytes("{}");
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(body, 0, body.Length);
+            }
+
+            context.Response.Close();
         }
 
         public void Dispose()
         {
+            _stopping = true;
             _listener.Close();
         }
     }
