@@ -1,7 +1,4 @@
 using System;
-using Telrario.Common.Agent.AppFeatures;
-using Telrario.Common.Agent.Software.CoreApp;
-using Telrario.Common.Agent.Software.DotNetFramework;
 
 namespace Telrario.Common.Configurations
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Telrario.Common.Logs;
 using Telrario.Common.TeamServerMessages.Protect.Syslog;
 using Telrario.Common.Configurations.Enums;
-using Telrario.Common.Agent;
 using Telrario.Common.Configurations.Internals;
 using Telrario.Common.Configurations.Internals.Models;
 using Telrario.Common.Configurations.Internals.ValueOverriders;

@@ -1,4 +1,3 @@
-using Telrario.Common.Agent.Software.ExternalLibrary;
 using Telrario.Common.Configurations.Enums;
 using Telrario.Common.Logs;
 using Telrario.Common.TeamServerMessages.AppCreate;

@@ -7,7 +7,7 @@ namespace Telrario.Common.Configurations.Internals.ValueSources
     {
         event EventHandler<SourceChangedEventArgs> SourceChanged;
 
-        bool IsInitialized { get; }
+        bool IsInitialized { get; set; }
 
         void Initialize();
     }

@@ -1,5 +1,6 @@
 using Telrario.Common.Logs;
 using Telrario.Common.Wrappers;
+using NLog;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;

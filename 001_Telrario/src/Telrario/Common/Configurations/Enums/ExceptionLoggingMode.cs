@@ -1,0 +1,11 @@
+namespace Telrario.Common.Configurations.Enums
+{
+    /// <summary>
+    /// Which exceptions are logged.
+    /// </summary>
+    public enum ExceptionLoggingMode
+    {
+        OFF,
+        ALL
+    }
+}
