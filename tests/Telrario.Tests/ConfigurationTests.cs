@@ -67,7 +67,8 @@ namespace Telrario.Tests
 
         [Theory]
         [InlineData("agent.polling.app_update_ms", "often", 300000)] // next source: the internal value
-        [InlineData("agent.logger.roll_size", "big", 0)] // no other source: the type's default
+        [InlineData("agent.logger.roll_size", "big", 100)] // no internal value: the default
+        [InlineData("agent.security_logger.syslog.port", "udp", 0)] // no other source: the type's default
         public void AValueThatDoesNotConvertFallsBackToTheNextSource(string key, string text, int expected)
         {
             SetEnvironment("TELRARIO__" + key.Replace(".", "__").ToUpper(), text);

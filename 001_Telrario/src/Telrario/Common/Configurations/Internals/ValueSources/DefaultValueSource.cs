@@ -12,7 +12,11 @@ namespace Telrario.Common.Configurations.Internals.ValueSources
         {
             // "Only set this property if you want to turn off Telrario."
             [telrario.enable] = true.ToString(),
+            // The logger needs a level, and a roll size and backup count above 0 (0 MB would roll the
+            // file on every write).
             [telrario.agent.logger.level] = "INFO",
+            [telrario.agent.logger.roll_size] = "100",
+            [telrario.agent.logger.backups] = "10",
             [telrario.agent.dotnet.enable_file_based_app_watching] = true.ToString(),
             [telrario.agent.dotnet.enable_reading_request_body] = true.ToString(),
             [telrario.agent.dotnet.enable_protect_path_resolution] = true.ToString(),
