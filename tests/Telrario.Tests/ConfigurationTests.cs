@@ -77,6 +77,14 @@ namespace Telrario.Tests
         }
 
         [Fact]
+        public void AYamlFileThatDoesNotParseIsIgnored()
+        {
+            SetEnvironment(ConfigFileFinder.EnvConfigLocation, WriteFile("telrario_security.yaml", "enable: false\nserver: [unclosed\n"));
+
+            Assert.True(BuildConfiguration().GetBoolValue(telrario.enable));
+        }
+
+        [Fact]
         public void TheYamlFileIsFoundInTheDataDirectory()
         {
             WriteFile("telrario_security.yaml", "server:\n  name: data-directory-server\n");
