@@ -20,7 +20,7 @@ namespace QuanoBex
             // session exits without showing anything.
             using (Mutex mutex = new Mutex(true, mutexName, out bool isNewInstance))
             {
-                if (isNewInstance)
+                if (isNewInstance && SingleInstanceLock.Acquire(mutexName))
                 {
 
                     Application.EnableVisualStyles();
