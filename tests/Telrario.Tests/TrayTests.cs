@@ -1,0 +1,145 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using QuanoBex;
+using QuanoBex.FormControls;
+using QuanoBex.Model;
+using QuanoBex.Util;
+using Telrario.Common.Utilities;
+using Telrario.Common.Wrappers;
+using Telrario.RemoteServices.DataContracts;
+using Telrario.RemoteServices.DataContracts.Messages;
+using Xunit;
+
+namespace Telrario.Tests
+{
+    /// <summary>
+    /// The tray's jobs through its real classes. The service's status comes from the record the
+    /// ServiceController stand-in reads (TELRARIO_SCM_DIR), the data directory from
+    /// TELRARIO_DATA_DIRECTORY; both point into a fresh temporary directory.
+    /// </summary>
+    public class TrayTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "tray-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly TelrarioDirectoryProvider _directoryProvider;
+
+        public TrayTests()
+        {
+            Directory.CreateDirectory(_dir);
+            Environment.SetEnvironmentVariable("TELRARIO_SCM_DIR", _dir);
+            Environment.SetEnvironmentVariable("TELRARIO_DATA_DIRECTORY", _dir);
+            var environmentWrap = new EnvironmentWrap();
+            _directoryProvider = new TelrarioDirectoryProvider(environmentWrap, new RuntimeUtil(new ProcessWrap(), environmentWrap), null, new DirectoryWrap());
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("TELRARIO_SCM_DIR", null);
+            Environment.SetEnvironmentVariable("TELRARIO_DATA_DIRECTORY", null);
+            Directory.Delete(_dir, true);
+        }
+
+        private void RecordServiceStatus(string status) => File.WriteAllText(Path.Combine(_dir, "DotnetAgentSvc.status"), status + Environment.NewLine);
+
+        private static void WaitFor(Func<bool> condition) => Assert.True(SpinWait.SpinUntil(condition, 5000), "timed out");
+
+        [Fact]
+        public void WatcherMapsTheRecordedServiceStatusOntoAgentState()
+        {
+            var state = new AgentState();
+            string failure = null;
+            using (var watcher = new TelrarioServiceWatcher(state, _directoryProvider, 50))
+            {
+                watcher.OnServiceStartFailure += (sender, e) => failure = e.FailureMessage;
+
+                RecordServiceStatus("Running");
+                WaitFor(() => state.Service == ServiceStatus.Running);
+                RecordServiceStatus("StartPending");
+                WaitFor(() => state.Service == ServiceStatus.Starting);
+                RecordServiceStatus("StopPending");
+                WaitFor(() => state.Service == ServiceStatus.Stopping);
+                File.Delete(Path.Combine(_dir, "DotnetAgentSvc.status"));
+                WaitFor(() => state.Service == ServiceStatus.NotInstalled);
+
+                // A start failure written within the last minute is reported once the service
+                // reads as stopped, without its stack trace.
+                File.WriteAllText(Path.Combine(_dir, "LastStartFailure.log"), "Agent could not start." + Environment.NewLine + "   at Agent.Start()");
+                RecordServiceStatus("Stopped");
+                WaitFor(() => failure != null);
+            }
+
+            Assert.Equal(ServiceStatus.Stopped, state.Service);
+            Assert.Equal("Agent could not start.", failure);
+            Assert.Equal(CoreErrorType.StartServiceFailure, state.Error.ErrorType);
+            Assert.False(File.Exists(Path.Combine(_dir, "LastStartFailure.log")));
+        }
+
+        [Fact]
+        public void AgentStateTurnsServiceConnectionAndApplicationsIntoHealth()
+        {
+            var state = new AgentState();
+            var raised = TelrarioHealth.Unknown;
+            state.OnTelrarioHealthChanged += (sender, e) => raised = e.Health;
+
+            state.Service = ServiceStatus.Stopped;
+            Assert.Equal(TelrarioHealth.NotRunning, state.Health);
+            state.Service = ServiceStatus.Running;
+            Assert.Equal(TelrarioHealth.Error, state.Health);
+            state.Connection = new ConnectionStatus(TeamServerStatus.Connected);
+            Assert.Equal(TelrarioHealth.NoApplicationsAnalyzed, state.Health);
+            state.IISFullAppsBeingAnalyzed = true;
+            Assert.Equal(TelrarioHealth.Healthy, state.Health);
+            Assert.Equal(TelrarioApplicationStatus.Analyzing, state.IISFullAppStatus);
+            state.ServiceSensorStatus = SensorStatus.Running;
+            state.ServiceSensorStatus = SensorStatus.Stopped;
+            Assert.Equal(TelrarioHealth.NoApplicationsAnalyzed, state.Health);
+            state.Service = ServiceStatus.NotInstalled;
+            Assert.Equal(TelrarioHealth.Error, state.Health);
+            Assert.Equal(TelrarioHealth.Error, raised);
+        }
+
+        [Fact]
+        public void GridSortsItsBindingListByTheChosenColumn()
+        {
+            var pools = new SortableBindingList<TrayAppPool>
+            {
+                new TrayAppPool { Name = "b", Applications = new[] { "x" } },
+                new TrayAppPool { Name = "c", Applications = new[] { "x", "y", "z" } },
+                new TrayAppPool { Name = "a", Applications = new[] { "x", "y" } },
+            };
+            using (var form = new Form())
+            {
+                var grid = new DataGridView { AutoGenerateColumns = false };
+                grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = nameof(TrayAppPool.Name) });
+                grid.Columns.Add(new DataGridViewTextBoxColumn { DataPropertyName = nameof(TrayAppPool.AppCount) });
+                form.Controls.Add(grid);
+                grid.DataSource = pools;
+                form.CreateControl();
+
+                grid.Sort(grid.Columns[1], ListSortDirection.Descending);
+                Assert.Equal(new[] { "c", "a", "b" }, pools.Select(p => p.Name));
+                Assert.Equal("c", grid.Rows[0].Cells[0].Value);
+
+                grid.Sort(grid.Columns[0], ListSortDirection.Ascending);
+                Assert.Equal(new[] { "a", "b", "c" }, pools.Select(p => p.Name));
+                Assert.Equal(SortOrder.Ascending, grid.SortOrder);
+            }
+        }
+
+        [Fact]
+        public void StatusWindowShowsTheServiceIsNotInstalled()
+        {
+            using (var controller = new TrayController(_directoryProvider))
+            using (var form = new TelrarioStatusForm(controller, _directoryProvider, new OpenLinkHandler()))
+            {
+                var header = form.Controls.Find("labelStatusHeader", true).Single();
+                Assert.Equal(QuanoBexResources.ActionNotInstalledHeader, header.Text);
+                Assert.NotNull(form.Controls.Find("ApplicationGrid", true).SingleOrDefault());
+                Assert.NotNull(form.Controls.Find("AppPoolPanel", true).SingleOrDefault());
+            }
+        }
+    }
+}
