@@ -71,6 +71,29 @@ namespace QuanoBex.Model.ServiceCommClient
         }
     }
 
+    /// <summary>
+    /// The tray's channel factory. Mono's TCP channel connects while the channel is created; with no
+    /// service listening that fails as the named pipe does, with EndpointNotFoundException.
+    /// </summary>
+    public class ChannelFactory<TChannel> : System.ServiceModel.ChannelFactory<TChannel>
+    {
+        public ChannelFactory(System.ServiceModel.Channels.Binding binding) : base(binding)
+        {
+        }
+
+        public new TChannel CreateChannel(System.ServiceModel.EndpointAddress address)
+        {
+            try
+            {
+                return base.CreateChannel(address);
+            }
+            catch (System.Net.Sockets.SocketException exception)
+            {
+                throw new EndpointNotFoundException($"There was no endpoint listening at {address.Uri}.", exception);
+            }
+        }
+    }
+
     /// <summary>The tray's pipe address, pointed at the loopback TCP port.</summary>
     public class EndpointAddress : System.ServiceModel.EndpointAddress
     {

@@ -38,17 +38,8 @@ namespace QuanoBex.Model.ServiceCommClient
         /// </summary>
         public RemoteClient<IRemoteTrayService> GetTrayService()
         {
-            try
-            {
-                var client = new RemoteClient<IRemoteTrayService>(_remoteChannelFactory.CreateChannel(_serviceEndpoint));
-                return client;
-            }
-            catch (InvalidOperationException exception)
-            {
-                // A runtime without the named-pipe transport (Mono) cannot make the channel: that
-                // is a failure to communicate, reported like the others instead of ending the poll.
-                throw new CommunicationException(exception.Message, exception);
-            }
+            var client = new RemoteClient<IRemoteTrayService>(_remoteChannelFactory.CreateChannel(_serviceEndpoint));
+            return client;
         }
 
         public AgentConfigSettings GetConfigSettings()
