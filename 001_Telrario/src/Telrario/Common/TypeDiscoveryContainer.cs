@@ -5,13 +5,17 @@ namespace Telrario.Common
     using Telrario.Common.Configurations;
     using Telrario.Common.Configurations.Internals;
     using Telrario.Common.Configurations.Internals.Helpers;
+#if CONFIGURATION
     using Telrario.Common.Configurations.Internals.Translators;
     using Telrario.Common.Configurations.Internals.ValueConverters;
     using Telrario.Common.Configurations.Internals.ValueConverters.Enums;
     using Telrario.Common.Configurations.Internals.ValueOverriders;
+#endif
     using Telrario.Common.Configurations.Internals.ValueProviders;
     using Telrario.Common.Configurations.Internals.ValueSources;
+#if CONFIGURATION
     using Telrario.Common.Configurations.Utilities;
+#endif
     using Telrario.Common.Jobs;
     using Telrario.Common.Logs;
     using Telrario.Common.Logs.Internal.Rules;
@@ -21,6 +25,7 @@ namespace Telrario.Common
     using Telrario.Common.Registries;
     using Telrario.Common.Serialization;
     using Telrario.Common.SensorsMessages;
+#if TELEMETRY
     using Telrario.Common.Telemetry;
     using Telrario.Common.Telemetry.Clients;
     using Telrario.Common.Telemetry.Data.Counters;
@@ -30,6 +35,7 @@ namespace Telrario.Common
     using Telrario.Common.Telemetry.Services.Metrics;
     using Telrario.Common.Telemetry.StatusReports;
     using Telrario.Common.Telemetry.StatusReports.TagGenerators;
+#endif
     using Telrario.Common.Utilities;
     using Telrario.Common.Utilities.Caching;
     using Telrario.Common.Wrappers;
@@ -53,6 +59,7 @@ namespace Telrario.Common
             new Dictionary<Type, Type>()
             {
                 { typeof(IScopeFactory), typeof(ScopeFactory) },
+#if CONFIGURATION
                 { typeof(IConfiguration), typeof(Configuration) },
                 { typeof(IValueConvertersContainer), typeof(ValueConvertersContainer) },
                 { typeof(IFrameworkQuirksVersionHelper), typeof(FrameworkQuirksVersionHelper) },
@@ -67,6 +74,7 @@ namespace Telrario.Common
                 { typeof(IYamlParser), typeof(YamlParser) },
                 { typeof(IDebounceFactory), typeof(DebounceFactory) },
                 { typeof(IDebounceAction), typeof(DebounceAction) },
+#endif
                 { typeof(IDisableAgentPublisher), typeof(DisableAgentPublisher) },
                 { typeof(ILogFileNameFormatter), typeof(LogFileNameFormatter) },
                 { typeof(ILogFileUniqueId), typeof(LogFileUniqueId) },
@@ -76,6 +84,7 @@ namespace Telrario.Common
                 { typeof(IAzureAppServerNameProvider), typeof(AzureAppServerNameProvider) },
                 { typeof(IProcessingServerManager), typeof(ProcessingServerManager) },
                 { typeof(IProcessingServerWorker), typeof(ProcessingServerWorker) },
+#if TELEMETRY
                 { typeof(ITelemetryClientFactory), typeof(TelemetryClientFactory) },
                 { typeof(IAgentStartupMetricTracker), typeof(AgentStartupMetricTracker) },
                 { typeof(IMetricCounterCollection), typeof(MetricCounterCollection) },
@@ -87,21 +96,18 @@ namespace Telrario.Common
                 { typeof(ITelemetryDefaultTagContainer), typeof(TelemetryDefaultTagContainer) },
                 { typeof(ITelemetryOptOut), typeof(TelemetryOptOut) },
                 { typeof(ITelemetryService), typeof(TelemetryService) },
+#endif
                 { typeof(IAgentLangUtil), typeof(AgentLangUtil) },
                 { typeof(IAsyncAutoResetEvent), typeof(AsyncAutoResetEvent) },
-                { typeof(IAzureFunctionsDetector), typeof(AzureFunctionsDetector) },
                 { typeof(ITelrarioDirectoryProvider), typeof(TelrarioDirectoryProvider) },
                 { typeof(INameFilteringUtil), typeof(NameFilteringUtil) },
                 { typeof(IPeriodicTimerEventScheduler), typeof(PeriodicTimerEventScheduler) },
                 { typeof(IProfilerVersionProvider), typeof(ProfilerVersionProvider) },
                 { typeof(IRuntimeUtil), typeof(RuntimeUtil) },
-                { typeof(IClockWrap), typeof(ClockWrap) },
                 { typeof(IConsoleWrap), typeof(ConsoleWrap) },
                 { typeof(IDirectoryInfoWrap), typeof(DirectoryInfoWrap) },
                 { typeof(IDirectoryWrap), typeof(DirectoryWrap) },
-                { typeof(IDnsWrap), typeof(DnsWrap) },
                 { typeof(IEnvironmentWrap), typeof(EnvironmentWrap) },
-                { typeof(IFileRepository), typeof(FileRepository) },
                 { typeof(IFileStreamWrap), typeof(FileStreamWrap) },
                 { typeof(IFileVersionInfoWrap), typeof(FileVersionInfoWrap) },
                 { typeof(IFileWatcherWrap), typeof(FileWatcherWrap) },
@@ -139,6 +145,7 @@ namespace Telrario.Common
                     typeof(ScopeFactory),
                 }
             },
+#if CONFIGURATION
             {
                 typeof(IConfiguration),
                 new HashSet<Type>()
@@ -146,15 +153,21 @@ namespace Telrario.Common
                     typeof(Configuration),
                 }
             },
+#endif
             {
                 typeof(IModule),
                 new HashSet<Type>()
                 {
+#if CONFIGURATION
                     typeof(ConfigurationRegistry),
+#endif
                     typeof(CommonRegistry),
+#if TELEMETRY
                     typeof(TelemetryRegistry),
+#endif
                 }
             },
+#if CONFIGURATION
             {
                 typeof(IValueConvertersContainer),
                 new HashSet<Type>()
@@ -321,6 +334,7 @@ namespace Telrario.Common
                     typeof(DebounceAction),
                 }
             },
+#endif
             {
                 typeof(IDisableAgentPublisher),
                 new HashSet<Type>()
@@ -333,10 +347,12 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(UptimeJob),
+#if TELEMETRY
                     typeof(CounterRefreshJob),
                     typeof(ReportCountersJob),
                     typeof(StatusReportJob),
                     typeof(TelemetryDisclaimerJob),
+#endif
                 }
             },
             {
@@ -399,9 +415,11 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(BackgroundJobProcessingServer),
+#if TELEMETRY
                     typeof(ExceptionsFromNLogProcessingServer),
                     typeof(ExceptionsProcessingServer),
                     typeof(MetricsProcessingServer),
+#endif
                 }
             },
             {
@@ -432,6 +450,7 @@ namespace Telrario.Common
                     typeof(TelrarioJsonContractResolver),
                 }
             },
+#if TELEMETRY
             {
                 typeof(ITelemetryClientFactory),
                 new HashSet<Type>()
@@ -551,6 +570,7 @@ namespace Telrario.Common
                     typeof(TelemetryService),
                 }
             },
+#endif
             {
                 typeof(IAgentLangUtil),
                 new HashSet<Type>()
@@ -563,13 +583,6 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(AsyncAutoResetEvent),
-                }
-            },
-            {
-                typeof(IAzureFunctionsDetector),
-                new HashSet<Type>()
-                {
-                    typeof(AzureFunctionsDetector),
                 }
             },
             {
@@ -622,13 +635,6 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IClockWrap),
-                new HashSet<Type>()
-                {
-                    typeof(ClockWrap),
-                }
-            },
-            {
                 typeof(IConsoleWrap),
                 new HashSet<Type>()
                 {
@@ -650,24 +656,10 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IDnsWrap),
-                new HashSet<Type>()
-                {
-                    typeof(DnsWrap),
-                }
-            },
-            {
                 typeof(IEnvironmentWrap),
                 new HashSet<Type>()
                 {
                     typeof(EnvironmentWrap),
-                }
-            },
-            {
-                typeof(IFileRepository),
-                new HashSet<Type>()
-                {
-                    typeof(FileRepository),
                 }
             },
             {
