@@ -6,8 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using Telrario.Common.Autofac;
-using Telrario.Common.Configurations;
-using Telrario.Common.Configurations.Internals.Models;
 using Telrario.Common.Logs;
 using Telrario.Common.Logs.Internal.Util;
 using Telrario.Common.Processing;
@@ -60,8 +58,7 @@ namespace Telrario.Tests
         [InlineData(typeof(ILogFileUniqueId))]
         public void CommonRegistryResolvesWhatItRegistersAsSingleInstances(Type service)
         {
-            var builder = new ContainerBuilder().WithTelrarioConventions().AddRegistry<CommonRegistry>();
-            builder.RegisterType<StubConfiguration>().As<IConfiguration>();
+            var builder = new ContainerBuilder().WithTelrarioConventions().AddRegistry<CommonRegistry>().AddRegistry<ConfigurationRegistry>();
             builder.RegisterType<StubEventLogger>().As<IEventLogger>();
 
             using (var container = builder.Build())
@@ -217,19 +214,6 @@ namespace Telrario.Tests
             public void LogEvent(TelrarioLogLevel logLevel, string eventMessage)
             {
             }
-        }
-
-        private class StubConfiguration : IConfiguration
-        {
-            public event EventHandler<ConfigValuesChangedEventArgs> ConfigChanged { add { } remove { } }
-
-            public IEnumerable<string> GetKeys() => Enumerable.Empty<string>();
-
-            public T GetValue<T>(string key) => default;
-
-            public ConfigurationResult RequestValue(ConfigurationRequest request, bool logResolvesInTrace = true) => null;
-
-            public bool IsCached(string key, Type format) => false;
         }
     }
 }

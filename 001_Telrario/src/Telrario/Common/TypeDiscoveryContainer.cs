@@ -5,17 +5,11 @@ namespace Telrario.Common
     using Telrario.Common.Configurations;
     using Telrario.Common.Configurations.Internals;
     using Telrario.Common.Configurations.Internals.Helpers;
-#if CONFIGURATION
     using Telrario.Common.Configurations.Internals.Translators;
-    using Telrario.Common.Configurations.Internals.ValueConverters;
-    using Telrario.Common.Configurations.Internals.ValueConverters.Enums;
     using Telrario.Common.Configurations.Internals.ValueOverriders;
-#endif
     using Telrario.Common.Configurations.Internals.ValueProviders;
     using Telrario.Common.Configurations.Internals.ValueSources;
-#if CONFIGURATION
     using Telrario.Common.Configurations.Utilities;
-#endif
     using Telrario.Common.Jobs;
     using Telrario.Common.Logs;
     using Telrario.Common.Logs.Internal.Rules;
@@ -25,6 +19,7 @@ namespace Telrario.Common
     using Telrario.Common.Registries;
     using Telrario.Common.Serialization;
     using Telrario.Common.SensorsMessages;
+    // TELEMETRY is not defined until the telemetry types exist; the guarded lines stay as they were.
 #if TELEMETRY
     using Telrario.Common.Telemetry;
     using Telrario.Common.Telemetry.Clients;
@@ -59,7 +54,6 @@ namespace Telrario.Common
             new Dictionary<Type, Type>()
             {
                 { typeof(IScopeFactory), typeof(ScopeFactory) },
-#if CONFIGURATION
                 { typeof(IConfiguration), typeof(Configuration) },
                 { typeof(IValueConvertersContainer), typeof(ValueConvertersContainer) },
                 { typeof(IFrameworkQuirksVersionHelper), typeof(FrameworkQuirksVersionHelper) },
@@ -69,12 +63,14 @@ namespace Telrario.Common
                 { typeof(IValueProvidersContainer), typeof(ValueProvidersContainer) },
                 { typeof(IFileConfigValueSource), typeof(FileConfigValueSource) },
                 { typeof(IOverrideFileValueSource), typeof(OverrideFileValueSource) },
+                // SERVER_SETTINGS_SOURCES is not defined until the team server and server-features value sources exist.
+#if SERVER_SETTINGS_SOURCES
                 { typeof(IServerFeaturesValueSource), typeof(ServerFeaturesValueSource) },
                 { typeof(ITeamServerValueSource), typeof(TeamServerValueSource) },
+#endif
                 { typeof(IYamlParser), typeof(YamlParser) },
                 { typeof(IDebounceFactory), typeof(DebounceFactory) },
                 { typeof(IDebounceAction), typeof(DebounceAction) },
-#endif
                 { typeof(IDisableAgentPublisher), typeof(DisableAgentPublisher) },
                 { typeof(ILogFileNameFormatter), typeof(LogFileNameFormatter) },
                 { typeof(ILogFileUniqueId), typeof(LogFileUniqueId) },
@@ -145,7 +141,6 @@ namespace Telrario.Common
                     typeof(ScopeFactory),
                 }
             },
-#if CONFIGURATION
             {
                 typeof(IConfiguration),
                 new HashSet<Type>()
@@ -153,21 +148,17 @@ namespace Telrario.Common
                     typeof(Configuration),
                 }
             },
-#endif
             {
                 typeof(IModule),
                 new HashSet<Type>()
                 {
-#if CONFIGURATION
                     typeof(ConfigurationRegistry),
-#endif
                     typeof(CommonRegistry),
 #if TELEMETRY
                     typeof(TelemetryRegistry),
 #endif
                 }
             },
-#if CONFIGURATION
             {
                 typeof(IValueConvertersContainer),
                 new HashSet<Type>()
@@ -207,42 +198,10 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IValueConverter),
-                new HashSet<Type>()
-                {
-                    typeof(ArrayValueConverter),
-                    typeof(BoolValueConverter),
-                    typeof(AssessEventDetailValueConverter),
-                    typeof(AutoUpdateBehaviorValueConverter),
-                    typeof(CertificateLocationValueConverter),
-                    typeof(TelrarioLogLevelValueConverter),
-                    typeof(ExceptionLoggingModeValueConverter),
-                    typeof(FindTypeValueConverter),
-                    typeof(LogLevelValueConverter),
-                    typeof(ProtectionModeValueConverter),
-                    typeof(SecurityProtocolTypeValueConverter),
-                    typeof(ServerEnvironmentValueConverter),
-                    typeof(StackTraceConfigurationValueConverter),
-                    typeof(StoreLocationValueConverter),
-                    typeof(StoreNameValueConverter),
-                    typeof(SyslogConnectionTypeValueConverter),
-                    typeof(SyslogSeverityValueConverter),
-                    typeof(IntValueConverter),
-                    typeof(StringValueConverter),
-                }
-            },
-            {
                 typeof(IValueOverridersContainer),
                 new HashSet<Type>()
                 {
                     typeof(ValueOverridersContainer),
-                }
-            },
-            {
-                typeof(IValueOverrider),
-                new HashSet<Type>()
-                {
-                    typeof(StandardValueOverrider),
                 }
             },
             {
@@ -261,8 +220,10 @@ namespace Telrario.Common
                     typeof(FileConfigValueProvider),
                     typeof(InternalValueProvider),
                     typeof(OverrideFileValueProvider),
+#if SERVER_SETTINGS_SOURCES
                     typeof(ServerFeaturesValueProvider),
                     typeof(TeamServerValueProvider),
+#endif
                 }
             },
             {
@@ -273,8 +234,10 @@ namespace Telrario.Common
                     typeof(FileConfigValueSource),
                     typeof(InternalConfigValueSource),
                     typeof(OverrideFileValueSource),
+#if SERVER_SETTINGS_SOURCES
                     typeof(ServerFeaturesValueSource),
                     typeof(TeamServerValueSource),
+#endif
                 }
             },
             {
@@ -291,6 +254,7 @@ namespace Telrario.Common
                     typeof(OverrideFileValueSource),
                 }
             },
+#if SERVER_SETTINGS_SOURCES
             {
                 typeof(IServerFeaturesValueSource),
                 new HashSet<Type>()
@@ -305,14 +269,7 @@ namespace Telrario.Common
                     typeof(TeamServerValueSource),
                 }
             },
-            {
-                typeof(IRetryStrategy),
-                new HashSet<Type>()
-                {
-                    typeof(ExponentialBackoffRetryStrategy),
-                    typeof(LinearRetryStrategy),
-                }
-            },
+#endif
             {
                 typeof(IYamlParser),
                 new HashSet<Type>()
@@ -334,7 +291,6 @@ namespace Telrario.Common
                     typeof(DebounceAction),
                 }
             },
-#endif
             {
                 typeof(IDisableAgentPublisher),
                 new HashSet<Type>()
