@@ -1,0 +1,7 @@
+namespace Telrario.Common.Telemetry
+{
+    public interface ITelemetryOptOut
+    {
+        bool IsOptOutActive();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Telrario.Common.Telemetry.Models
+{
+    public enum TelemetrySubmissionResult
+    {
+        Success,
+        TransientError,
+        PermanentError
+    }
+}
