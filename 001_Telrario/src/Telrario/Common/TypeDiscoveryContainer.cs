@@ -19,8 +19,6 @@ namespace Telrario.Common
     using Telrario.Common.Registries;
     using Telrario.Common.Serialization;
     using Telrario.Common.SensorsMessages;
-    // TELEMETRY is not defined until the telemetry types exist; the guarded lines stay as they were.
-#if TELEMETRY
     using Telrario.Common.Telemetry;
     using Telrario.Common.Telemetry.Clients;
     using Telrario.Common.Telemetry.Data.Counters;
@@ -28,9 +26,6 @@ namespace Telrario.Common
     using Telrario.Common.Telemetry.Data.Getters;
     using Telrario.Common.Telemetry.Services.Exceptions;
     using Telrario.Common.Telemetry.Services.Metrics;
-    using Telrario.Common.Telemetry.StatusReports;
-    using Telrario.Common.Telemetry.StatusReports.TagGenerators;
-#endif
     using Telrario.Common.Utilities;
     using Telrario.Common.Utilities.Caching;
     using Telrario.Common.Wrappers;
@@ -80,19 +75,14 @@ namespace Telrario.Common
                 { typeof(IAzureAppServerNameProvider), typeof(AzureAppServerNameProvider) },
                 { typeof(IProcessingServerManager), typeof(ProcessingServerManager) },
                 { typeof(IProcessingServerWorker), typeof(ProcessingServerWorker) },
-#if TELEMETRY
                 { typeof(ITelemetryClientFactory), typeof(TelemetryClientFactory) },
                 { typeof(IAgentStartupMetricTracker), typeof(AgentStartupMetricTracker) },
                 { typeof(IMetricCounterCollection), typeof(MetricCounterCollection) },
                 { typeof(IUniqueIdGetterFactory), typeof(UniqueIdGetterFactory) },
-                { typeof(IExceptionsCollector), typeof(ExceptionsCollector) },
-                { typeof(IExceptionsFromNLogBuffer), typeof(ExceptionsFromNLogBuffer) },
                 { typeof(IMetricsCollector), typeof(MetricsCollector) },
-                { typeof(IStatusReportDynamicTags), typeof(StatusReportDynamicTags) },
                 { typeof(ITelemetryDefaultTagContainer), typeof(TelemetryDefaultTagContainer) },
                 { typeof(ITelemetryOptOut), typeof(TelemetryOptOut) },
                 { typeof(ITelemetryService), typeof(TelemetryService) },
-#endif
                 { typeof(IAgentLangUtil), typeof(AgentLangUtil) },
                 { typeof(IAsyncAutoResetEvent), typeof(AsyncAutoResetEvent) },
                 { typeof(ITelrarioDirectoryProvider), typeof(TelrarioDirectoryProvider) },
@@ -154,9 +144,7 @@ namespace Telrario.Common
                 {
                     typeof(ConfigurationRegistry),
                     typeof(CommonRegistry),
-#if TELEMETRY
                     typeof(TelemetryRegistry),
-#endif
                 }
             },
             {
@@ -303,12 +291,9 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(UptimeJob),
-#if TELEMETRY
                     typeof(CounterRefreshJob),
                     typeof(ReportCountersJob),
-                    typeof(StatusReportJob),
                     typeof(TelemetryDisclaimerJob),
-#endif
                 }
             },
             {
@@ -371,11 +356,7 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(BackgroundJobProcessingServer),
-#if TELEMETRY
-                    typeof(ExceptionsFromNLogProcessingServer),
-                    typeof(ExceptionsProcessingServer),
                     typeof(MetricsProcessingServer),
-#endif
                 }
             },
             {
@@ -406,7 +387,6 @@ namespace Telrario.Common
                     typeof(TelrarioJsonContractResolver),
                 }
             },
-#if TELEMETRY
             {
                 typeof(ITelemetryClientFactory),
                 new HashSet<Type>()
@@ -425,6 +405,9 @@ namespace Telrario.Common
                     typeof(ExceptionReportCounters.Dropped),
                     typeof(ExceptionReportCounters.DuplicateException),
                     typeof(ProcessUptimeCounter),
+                    typeof(ProcessMemoryPagedCounter),
+                    typeof(ProcessMemoryPhysicalCounter),
+                    typeof(ProcessProcessorCounter),
                     typeof(SemanticSqlInjectionCache.Hits),
                     typeof(SemanticSqlInjectionCache.Misses),
                 }
@@ -434,17 +417,6 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(AgentStartupMetricTracker),
-                }
-            },
-            {
-                typeof(IValueMetricCounter<int>),
-                new HashSet<Type>()
-                {
-                    typeof(ExceptionReportCounters.Sent),
-                    typeof(ExceptionReportCounters.Dropped),
-                    typeof(ExceptionReportCounters.DuplicateException),
-                    typeof(SemanticSqlInjectionCache.Hits),
-                    typeof(SemanticSqlInjectionCache.Misses),
                 }
             },
             {
@@ -470,39 +442,10 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IExceptionsCollector),
-                new HashSet<Type>()
-                {
-                    typeof(ExceptionsCollector),
-                }
-            },
-            {
-                typeof(IExceptionsFromNLogBuffer),
-                new HashSet<Type>()
-                {
-                    typeof(ExceptionsFromNLogBuffer),
-                }
-            },
-            {
                 typeof(IMetricsCollector),
                 new HashSet<Type>()
                 {
                     typeof(MetricsCollector),
-                }
-            },
-            {
-                typeof(IStatusReportDynamicTags),
-                new HashSet<Type>()
-                {
-                    typeof(StatusReportDynamicTags),
-                }
-            },
-            {
-                typeof(IStatusReportTagGenerator),
-                new HashSet<Type>()
-                {
-                    typeof(DynamicTagsStatusReportTagGenerator),
-                    typeof(NonDefaultsReportTagGenerator),
                 }
             },
             {
@@ -526,7 +469,6 @@ namespace Telrario.Common
                     typeof(TelemetryService),
                 }
             },
-#endif
             {
                 typeof(IAgentLangUtil),
                 new HashSet<Type>()
