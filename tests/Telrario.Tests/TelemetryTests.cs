@@ -77,12 +77,17 @@ namespace Telrario.Tests
         }
 
         [Theory]
-        [InlineData("TELRARIO_AGENT_TELEMETRY_OPTOUT", "true")]
-        [InlineData("TELRARIO_DOTNET_TELEMETRY_OPTOUT", " 1 ")]
-        public void TheOptOutStopsTheSending(string variable, string value)
+        [InlineData("TELRARIO_AGENT_TELEMETRY_OPTOUT", "true", 200, 0)]
+        [InlineData("TELRARIO_DOTNET_TELEMETRY_OPTOUT", " 1 ", 200, 0)]
+        [InlineData(null, null, 400, 1)] // a permanent error: sent once, then no more
+        public void TheOptOutOrAPermanentErrorStopsTheSending(string variable, string value, int status, int sent)
         {
-            var endpoint = StartEndpoint(HttpStatusCode.OK);
-            SetEnvironment(variable, value);
+            var endpoint = StartEndpoint((HttpStatusCode)status);
+            if (variable != null)
+            {
+                SetEnvironment(variable, value);
+            }
+
             var container = BuildContainer();
             var collector = container.Resolve<IMetricsCollector>();
             collector.Add(Measurement());
@@ -92,7 +97,7 @@ namespace Telrario.Tests
                 .Process(CancellationToken.None, context).Wait(Wait);
 
             Assert.True(context.ProcessingServerShutdownRequested);
-            Assert.Equal(0, endpoint.Received.Count);
+            Assert.Equal(sent, endpoint.Received.Count);
             collector.Add(Measurement());
             Assert.Throws<OperationCanceledException>(() => collector.BlockingTake(new CancellationTokenSource(100).Token));
         }
@@ -132,22 +137,6 @@ namespace Telrario.Tests
             var result = BuildContainer().Resolve<ITelemetryService>().SubmitMeasurement(Measurement()).Result;
 
             Assert.Equal(expected, result);
-        }
-
-        [Fact]
-        public void APermanentErrorStopsTheMetricsServer()
-        {
-            var endpoint = StartEndpoint(HttpStatusCode.BadRequest);
-            var container = BuildContainer();
-            var collector = container.Resolve<IMetricsCollector>();
-            collector.Add(Measurement());
-            var context = new ProcessingServerContext("metrics");
-
-            container.Resolve<IEnumerable<IProcessingServer>>().OfType<MetricsProcessingServer>().Single()
-                .Process(CancellationToken.None, context).Wait(Wait);
-
-            Assert.Equal(1, endpoint.Received.Count);
-            Assert.True(context.ProcessingServerShutdownRequested);
         }
 
         [Fact]
