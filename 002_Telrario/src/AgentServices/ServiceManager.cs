@@ -5,7 +5,6 @@ using Telrario.AgentServices.Pipes;
 using Telrario.AgentServices.Remote;
 using Telrario.Common.Configurations;
 using Telrario.Common.Logs;
-using Telrario.Common.Logs.Internal.Extensions;
 using Telrario.Common.Processing;
 using NLog;
 using System;

@@ -4,7 +4,7 @@ using Telrario.AgentServices.Logs;
 using Telrario.AgentServices.Registries;
 using Telrario.Common.Autofac;
 using Telrario.Common.Logs;
-using Telrario.Common.Logs.Logging;
+using static Telrario.Common.Logs.Logging;
 
 namespace Telrario.AgentServices
 {

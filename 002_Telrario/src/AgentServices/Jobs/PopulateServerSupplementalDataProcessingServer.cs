@@ -1,13 +1,9 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Telrario.AgentServices.Metrics;
 using Telrario.AgentServices.Model;
 using Telrario.Common;
 using Telrario.Common.Configurations;
-using Telrario.Common.Errors;
-using Telrario.Common.IISService.Information;
-using Telrario.Common.Interfaces;
 using Telrario.Common.Processing;
 using Telrario.Common.Telemetry.Data;
 using Telrario.Common.Utilities;

@@ -3,16 +3,9 @@ using System.Collections.Generic;
 using Telrario.AgentServices.Model.ApplicationUpdate;
 using Telrario.Common.Configurations;
 using Telrario.Common.Logs;
-using Telrario.Common.Remote;
 using Telrario.Common.SensorsMessages;
-using Telrario.Common.TeamServer.Application;
-using Telrario.Common.TeamServer.Application.ApiCalls;
-using Telrario.Common.TeamServer.Application.SecObs;
-using Telrario.Common.TeamServer.Server;
-using Telrario.Common.TeamServerMessages.Applications;
 using Telrario.RemoteServices.DataContracts;
 using Newtonsoft.Json;
-using Telrario.Common.TeamServer.Application.SecretDiscovery;
 
 namespace Telrario.AgentServices.Model
 {

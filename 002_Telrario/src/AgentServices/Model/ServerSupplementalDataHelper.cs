@@ -12,7 +12,6 @@ using Telrario.Common;
 using System.Threading;
 using System.Threading.Tasks;
 using Telrario.Common.Wrappers;
-using Telrario.RemoteServices.Configuration;
 using Telrario.RemoteServices;
 using Telrario.AgentServices.AppManager;
 

@@ -26,9 +26,9 @@ namespace Telrario.AgentServices.Remote
 
         public async Task Process(CancellationToken cancellationToken, ProcessingServerContext processingServerContext)
         {
-            var host = new ServiceHost(_service, new Uri(EndPointStrings.RemoteTrayUri));
+            var host = new ServiceHost(_service, new Uri(RemoteConstants.RemoteServerChannel));
             host.Open();
-            Logger.Info(() => $"Remote Tray communication is now active on '{EndPointStrings.RemoteTrayUri}'.");
+            Logger.Info(() => $"Remote Tray communication is now active on '{RemoteConstants.RemoteServerChannel}'.");
 
             // Polls every 250 ms because ServiceHost gives no awaitable close; the loop also ends
             // by itself if the host faults or closes elsewhere.
