@@ -140,6 +140,30 @@ namespace Telrario.Tests
         }
 
         [Fact]
+        public void TheTelemetryNoticeIsWrittenOncePerDataDirectory()
+        {
+            var job = BuildContainer().Resolve<IEnumerable<IBackgroundJob>>().OfType<TelemetryDisclaimerJob>().Single();
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            string first;
+            try
+            {
+                job.Process(CancellationToken.None, new BackgroundJobContext()).Wait();
+                first = output.ToString();
+                job.Process(CancellationToken.None, new BackgroundJobContext()).Wait();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.True(File.Exists(Path.Combine(_directory, ".first-startup")));
+            Assert.Equal(Environment.UserInteractive, first.Contains("TELRARIO_DOTNET_TELEMETRY_OPTOUT"));
+            Assert.Equal(first, output.ToString());
+        }
+
+        [Fact]
         public void TheCollectionLeavesOutCountersWithoutAValueOrThatFail()
         {
             var set = new TestValue("set");
