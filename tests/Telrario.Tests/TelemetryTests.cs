@@ -79,8 +79,9 @@ namespace Telrario.Tests
         [Theory]
         [InlineData("TELRARIO_AGENT_TELEMETRY_OPTOUT", "true", 200, 0)]
         [InlineData("TELRARIO_DOTNET_TELEMETRY_OPTOUT", " 1 ", 200, 0)]
+        [InlineData("TELRARIO__API__CERTIFICATE__IGNORE_CERT_ERRORS", "true", 200, 0)] // never sent then
         [InlineData(null, null, 400, 1)] // a permanent error: sent once, then no more
-        public void TheOptOutOrAPermanentErrorStopsTheSending(string variable, string value, int status, int sent)
+        public void TheOptOutIgnoredCertificateErrorsOrAPermanentErrorStopTheSending(string variable, string value, int status, int sent)
         {
             var endpoint = StartEndpoint((HttpStatusCode)status);
             if (variable != null)
