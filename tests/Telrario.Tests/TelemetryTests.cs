@@ -52,14 +52,16 @@ namespace Telrario.Tests
             var endpoint = StartEndpoint(HttpStatusCode.OK);
             var container = BuildContainer();
 
+            container.Resolve<IAgentStartupMetricTracker>().UpdateMetrics(new AgentStartupTimings { ValidFirstRequestTime = true, FirstRequestTime = 42 });
+
             var counters = container.Resolve<IMetricCounterCollection>().GetCounters().Result;
+            Assert.Equal(42, counters["firstRequestMsecs.Current"]);
+            Assert.False(counters.ContainsKey("profilerInitializationMsecs.Current"));
             var uptime = (DateTime.Now - Process.GetCurrentProcess().StartTime).TotalSeconds;
             Assert.InRange((double)counters["Process.Uptime.Seconds.Current"], uptime - 60, uptime + 60);
             Assert.True(counters["Process.Memory.Physical.Bytes.Current"] > 0);
             Assert.True(counters["Process.Memory.Physical.Bytes.Maximum"] >= counters["Process.Memory.Physical.Bytes.Current"]);
             Assert.True(counters["Process.Processor.TotalTime.Milliseconds.Current"] > 0);
-            Assert.Same(container.Resolve<ProcessUptimeCounter>(), container.Resolve<IEnumerable<IMetricCounter>>().OfType<ProcessUptimeCounter>().Single());
-            Assert.NotNull(container.Resolve<IAgentStartupMetricTracker>());
 
             var manager = container.Resolve<IProcessingServerManager>();
             manager.StartProcessing();
