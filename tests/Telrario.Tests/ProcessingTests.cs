@@ -25,7 +25,7 @@ namespace Telrario.Tests
         {
             var job = new RecordingJob(TimeSpan.FromMilliseconds(20));
             var server = new WaitingServer();
-            var builder = new ContainerBuilder().WithTelrarioConventions().AddRegistry<CommonRegistry>();
+            var builder = CreateBuilder();
             builder.RegisterInstance(job).As<IBackgroundJob>();
             builder.RegisterInstance(server).As<IProcessingServer>();
 
@@ -58,8 +58,7 @@ namespace Telrario.Tests
         [InlineData(typeof(ILogFileUniqueId))]
         public void CommonRegistryResolvesWhatItRegistersAsSingleInstances(Type service)
         {
-            var builder = new ContainerBuilder().WithTelrarioConventions().AddRegistry<CommonRegistry>().AddRegistry<ConfigurationRegistry>();
-            builder.RegisterType<StubEventLogger>().As<IEventLogger>();
+            var builder = CreateBuilder();
 
             using (var container = builder.Build())
             {
@@ -207,6 +206,19 @@ namespace Telrario.Tests
                 Delays.Add(timeSpan);
                 return Task.CompletedTask;
             }
+        }
+
+        /// <summary>
+        /// The common registries as the service adds them, with what the service itself registers.
+        /// </summary>
+        private static ContainerBuilder CreateBuilder()
+        {
+            Environment.SetEnvironmentVariable("TELRARIO_AGENT_TELEMETRY_OPTOUT", "true");
+            var builder = new ContainerBuilder().WithTelrarioConventions()
+                .AddRegistry<CommonRegistry>().AddRegistry<ConfigurationRegistry>().AddRegistry<TelemetryRegistry>();
+            builder.RegisterType<StubEventLogger>().As<IEventLogger>();
+            builder.RegisterType<NetFrameworkInProcessVersionProvider>().As<INetFrameworkVersionProvider>();
+            return builder;
         }
 
         private class StubEventLogger : IEventLogger
