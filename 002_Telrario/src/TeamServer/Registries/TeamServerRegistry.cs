@@ -1,5 +1,4 @@
 using Autofac;
-using Telrario.Common.Utilities;
 using Telrario.TeamServer.Http;
 using Telrario.TeamServer.Logs;
 using Telrario.TeamServer.ResponseProcessor;
@@ -9,7 +8,8 @@ namespace Telrario.TeamServer.Registries
 {
     /// <summary>
     /// The team server client: TeamServerCommunication -> ReportingClient -> HttpClientWrap.
-    /// ITeamServerConnectionStatus is registered by the host.
+    /// ITeamServerConnectionStatus is registered by the host; IPeriodicTimerEventScheduler comes from
+    /// the CommonRegistry's defaults.
     /// </summary>
     public class TeamServerRegistry : Module
     {
@@ -19,9 +19,8 @@ namespace Telrario.TeamServer.Registries
             builder.RegisterType<ReportingClient>().As<IReportingClient>().SingleInstance();
             // One notifier shared by every pausable client.
             builder.RegisterType<PausableTeamServerClientNotifier>().As<IPausableTeamServerClientNotifier>().SingleInstance();
-            // Owned and disposed by the ReportingClient that gets them.
+            // Owned and disposed by the ReportingClient that gets it.
             builder.RegisterType<HttpClientWrap>().As<IHttpClientWrap>().ExternallyOwned();
-            builder.RegisterType<PeriodicTimerEventScheduler>().As<IPeriodicTimerEventScheduler>().ExternallyOwned();
             builder.RegisterType<TlsConfigHelper>().As<ITlsConfigHelper>().SingleInstance();
             builder.RegisterType<ClientLogger>().As<IClientLogger>().SingleInstance();
             builder.RegisterType<AppCreateResponseProcessor>().As<IAppCreateResponseProcessor>().SingleInstance();
