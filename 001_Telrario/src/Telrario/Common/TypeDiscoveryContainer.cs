@@ -58,11 +58,6 @@ namespace Telrario.Common
                 { typeof(IValueProvidersContainer), typeof(ValueProvidersContainer) },
                 { typeof(IFileConfigValueSource), typeof(FileConfigValueSource) },
                 { typeof(IOverrideFileValueSource), typeof(OverrideFileValueSource) },
-                // SERVER_SETTINGS_SOURCES is not defined until the team server and server-features value sources exist.
-#if SERVER_SETTINGS_SOURCES
-                { typeof(IServerFeaturesValueSource), typeof(ServerFeaturesValueSource) },
-                { typeof(ITeamServerValueSource), typeof(TeamServerValueSource) },
-#endif
                 { typeof(IYamlParser), typeof(YamlParser) },
                 { typeof(IDebounceFactory), typeof(DebounceFactory) },
                 { typeof(IDebounceAction), typeof(DebounceAction) },
@@ -208,10 +203,6 @@ namespace Telrario.Common
                     typeof(FileConfigValueProvider),
                     typeof(InternalValueProvider),
                     typeof(OverrideFileValueProvider),
-#if SERVER_SETTINGS_SOURCES
-                    typeof(ServerFeaturesValueProvider),
-                    typeof(TeamServerValueProvider),
-#endif
                 }
             },
             {
@@ -222,10 +213,6 @@ namespace Telrario.Common
                     typeof(FileConfigValueSource),
                     typeof(InternalConfigValueSource),
                     typeof(OverrideFileValueSource),
-#if SERVER_SETTINGS_SOURCES
-                    typeof(ServerFeaturesValueSource),
-                    typeof(TeamServerValueSource),
-#endif
                 }
             },
             {
@@ -242,22 +229,6 @@ namespace Telrario.Common
                     typeof(OverrideFileValueSource),
                 }
             },
-#if SERVER_SETTINGS_SOURCES
-            {
-                typeof(IServerFeaturesValueSource),
-                new HashSet<Type>()
-                {
-                    typeof(ServerFeaturesValueSource),
-                }
-            },
-            {
-                typeof(ITeamServerValueSource),
-                new HashSet<Type>()
-                {
-                    typeof(TeamServerValueSource),
-                }
-            },
-#endif
             {
                 typeof(IYamlParser),
                 new HashSet<Type>()
