@@ -1,3 +1,4 @@
+using System;
 using Telrario.Common.Logs;
 using Telrario.Common.Logs.Internal;
 using Telrario.Common.Logs.Internal.Rules;
@@ -51,7 +52,9 @@ namespace Telrario.AgentServices
 
                 var target = new ColoredConsoleTarget()
                 {
-                    DetectConsoleAvailable = true,
+                    // Mono reports Environment.UserInteractive as false, which the detection reads as
+                    // no console, so it is left to Windows.
+                    DetectConsoleAvailable = Environment.OSVersion.Platform != PlatformID.Unix,
                     Layout = new SimpleLayout(template),
                     Footer = new SimpleLayout(footer)
                 };

@@ -15,6 +15,8 @@ namespace Telrario.AgentServices.Registries
     using Telrario.Common.Configurations;
     using Common.Processing;
     using Common.Autofac.Conventions;
+    // Telrario.RemoteServices, imported above, has a TypeDiscoveryContainer of its own.
+    using TypeDiscoveryContainer = Telrario.AgentServices.TypeDiscoveryContainer;
 
     /// <summary>
     /// Autofac module that assembles the agent service container, pulling in the shared registries
