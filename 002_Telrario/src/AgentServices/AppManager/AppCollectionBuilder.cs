@@ -89,7 +89,7 @@ namespace Telrario.AgentServices.AppManager
             }
 
             var filterResult = _applicationFilter.CheckName(telrarioApplication.AppName);
-            if (filterResult != NameFilteringResult.None)
+            if (filterResult != NameFilteringResult.Passed)
             {
                 Logger.Info("IIS Application Discovered [{0}] and will not be analyzed because of application name allowlisting/denylisting - appName:'{1}' filter result:{2}.", app.Path, telrarioApplication.AppName, filterResult);
                 return;
@@ -110,9 +110,10 @@ namespace Telrario.AgentServices.AppManager
                 Logger.Warn("Application was reported by IIS configuration but did not have a virtual directory associated with it - Physical Path:'null', AppPath: {0}", app.Path);
                 return false;
             }
-            // Applications are deduplicated by physical path, so a second site pointing at the
-            // same folder is not added again.
-            if (apps.ContainsApplication(physicalPath))
+            // Applications are deduplicated by physical path, keyed with the trailing backslash
+            // that ApplicationDefinitionFactory adds, so a second site pointing at the same folder
+            // is not added again.
+            if (apps.ContainsApplication(physicalPath.EndsWith(@"\") ? physicalPath : physicalPath + @"\"))
             {
                 Logger.Trace(() => "Application with physical path already in application collection. Path:" + app.Path + ", PhysicalPath:" + physicalPath);
                 return false;
@@ -131,7 +132,7 @@ namespace Telrario.AgentServices.AppManager
                 return false;
             }
             NameFilteringResult appPoolAllowListResult = _appPoolFilter.CheckName(app.ApplicationPoolName);
-            if (appPoolAllowListResult != NameFilteringResult.None)
+            if (appPoolAllowListResult != NameFilteringResult.Passed)
             {
                 Logger.Info($"IIS Application Discovered [{app.Path}] and will not be analyzed because it did not pass app pool allowlist/denylist configuration. Result:[{appPoolAllowListResult}] - AppPool [{app.ApplicationPoolName}] CLR:{appPool.CLRVersion}.");
                 return false;

@@ -19,14 +19,19 @@ namespace Telrario.AgentServices.AppManager
 
         private bool _disposed;
 
+        /// <summary>
+        /// IIS's configuration file, which ServerManagerFactory reads. The config directory is
+        /// derived from the Windows folder named by %windir%, for example C:\Windows gives
+        /// C:\Windows\System32\inetsrv\config\ (elsewhere, such as under Mono, set windir).
+        /// </summary>
+        internal static string IisConfigFile =>
+            Path.Combine(Environment.GetEnvironmentVariable("windir") ?? string.Empty, "System32", "inetsrv", "config", FileName);
+
         /// <inheritdoc />
         public void Start()
         {
-            // The config directory is derived from the Windows folder, for example C:\Windows
-            // gives C:\Windows\System32\inetsrv\config\.
-            var systemDir = Environment.GetFolderPath(Environment.SpecialFolder.Windows);
-            var iisConfigDir = Path.Combine(systemDir, @"System32\inetsrv\config\");
-            var iisConfigFile = Path.Combine(iisConfigDir, FileName);
+            var iisConfigFile = IisConfigFile;
+            var iisConfigDir = Path.GetDirectoryName(iisConfigFile);
             // If the file is missing, only an error is logged and no change events ever fire.
             if (File.Exists(iisConfigFile))
             {

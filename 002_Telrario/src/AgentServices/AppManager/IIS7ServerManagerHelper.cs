@@ -1,7 +1,10 @@
 using System.Linq;
 using Telrario.AgentServices.AppManager.ServerApiWrapper;
 using Telrario.AgentServices.Model;
+using Telrario.Common.Configurations;
 using Telrario.Common.Logs;
+using Telrario.Common.Utilities;
+using Telrario.Common.Wrappers;
 using NLog;
 
 namespace Telrario.AgentServices.AppManager
@@ -14,6 +17,21 @@ namespace Telrario.AgentServices.AppManager
         private readonly AppCollectionBuilder _appCollectionBuilder;
         private readonly AppPoolCollectionBuilder _appPoolCollectionBuilder;
         private readonly AppDirectoryFinder _appDirectoryFinder;
+
+        /// <summary>
+        /// Both builders share the app pool name filter; the application name filter applies to
+        /// the names the application factory gives.
+        /// </summary>
+        public IIS7ServerManagerHelper(IServerManagerFactory serverManagerFactory, IConfiguration config, IFileWrap fileWrap, IApplicationDefinitionFactory applicationFactory)
+        {
+            var appPoolFilter = new NameFilteringUtil(config, "agent.dotnet.app_pool_denylist", "agent.dotnet.app_pool_allowlist");
+            var applicationFilter = new NameFilteringUtil(config, "agent.dotnet.application_denylist", "agent.dotnet.application_allowlist");
+
+            _serverManagerFactory = serverManagerFactory;
+            _appCollectionBuilder = new AppCollectionBuilder(appPoolFilter, applicationFilter, fileWrap, applicationFactory);
+            _appPoolCollectionBuilder = new AppPoolCollectionBuilder(appPoolFilter, applicationFactory);
+            _appDirectoryFinder = new AppDirectoryFinder(fileWrap);
+        }
 
         /// <summary>
         /// Fills the given collection in place; any failure is logged and whatever was already

@@ -1,0 +1,13 @@
+using Telrario.AgentServices.Model;
+
+namespace Telrario.AgentServices.AppManager
+{
+    public interface IIIS7ServerManagerHelper
+    {
+        void DetectApplicationsOnIIS(ApplicationCollection apps);
+
+        AppPoolInfo[] GetAppPoolsForTray(ApplicationCollection apps);
+
+        AppPoolInfo[] GetAppPoolsForReporting(ApplicationCollection apps);
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Telrario.AgentServices.AppManager
+{
+    public interface IIISFullAppListWatcher : IDisposable
+    {
+        void Start();
+    }
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+using Telrario.AgentServices.Remote;
+using Telrario.Common.Logs;
+using NLog;
+
+namespace Telrario.AgentServices.AppManager
+{
+    /// <summary>
+    /// Keeps the full IIS server's applications and the service's app pools in step with IIS's
+    /// configuration: fills the app pools at start, then reads applications and pools again
+    /// whenever applicationHost.config changes and hands what is new to the tray.
+    /// </summary>
+    public class IISFullAppListWatcher : IIISFullAppListWatcher
+    {
+        private static readonly ILogger Logger = NLogManager.CreateLogger("IISFullAppListWatcher");
+
+        private readonly IServiceData _serviceData;
+        private readonly IRemoteTrayController _remoteTrayController;
+        private readonly IIIS7ServerManagerHelper _serverManagerHelper;
+        private readonly FileBasedAppListWatcher _fileWatcher = new FileBasedAppListWatcher();
+        private readonly object _updateLock = new object();
+
+        public IISFullAppListWatcher(IServiceData serviceData, IRemoteTrayController remoteTrayController, IIIS7ServerManagerHelper serverManagerHelper)
+        {
+            _serviceData = serviceData;
+            _remoteTrayController = remoteTrayController;
+            _serverManagerHelper = serverManagerHelper;
+        }
+
+        /// <summary>
+        /// The caller sends the filled app pools to the tray.
+        /// </summary>
+        public void Start()
+        {
+            UpdateAppPools();
+            _fileWatcher.PotentialAppListChange += OnPotentialAppListChange;
+            _fileWatcher.Start();
+        }
+
+        /// <summary>
+        /// Applications are only added: one that left the configuration stays known until restart.
+        /// A single write can raise several events; the lock runs them one after another.
+        /// </summary>
+        private void OnPotentialAppListChange(object sender, EventArgs e)
+        {
+            lock (_updateLock)
+            {
+                var apps = _serviceData.IISFullServer.Applications;
+                var knownPaths = apps.Keys;
+                _serverManagerHelper.DetectApplicationsOnIIS(apps);
+                foreach (var app in apps.Where(a => !knownPaths.Contains(a.PhysicalPath)))
+                {
+                    Logger.Info($"New IIS application detected - AppName:'{app.AppName}', PhysicalPath:'{app.PhysicalPath}'");
+                    if (apps.ShouldSendRemoteNotifications)
+                        _remoteTrayController.AddApplication(app);
+                }
+
+                UpdateAppPools();
+                _remoteTrayController.SetAppPoolInfo(_serviceData.AppPools.Values.ToList());
+            }
+        }
+
+        /// <summary>
+        /// Pools are keyed by name. A known pool keeps its object and takes the new settings,
+        /// status and application names; pools no longer configured are dropped.
+        /// </summary>
+        private void UpdateAppPools()
+        {
+            var appPools = _serverManagerHelper.GetAppPoolsForTray(_serviceData.IISFullServer.Applications);
+            foreach (var appPool in appPools)
+            {
+                _serviceData.AppPools.AddOrUpdate(appPool.Name, appPool, (name, known) =>
+                {
+                    known.UpdateAppPoolWithChanges(appPool);
+                    known.ApplicationNames.Clear();
+                    known.ApplicationNames.AddRange(appPool.ApplicationNames);
+                    return known;
+                });
+            }
+
+            foreach (var name in _serviceData.AppPools.Keys.Except(appPools.Select(p => p.Name)))
+            {
+                _serviceData.AppPools.TryRemove(name, out _);
+            }
+        }
+
+        public void Dispose()
+        {
+            _fileWatcher.PotentialAppListChange -= OnPotentialAppListChange;
+            _fileWatcher.Dispose();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Telrario.AgentServices.AppManager.ServerApiWrapper
+{
+    public interface ISite
+    {
+        string Name { get; }
+
+        IEnumerable<IApplication> Applications { get; }
+    }
+}
