@@ -29,11 +29,20 @@ namespace Telrario.AgentServices.AppManager
         }
 
         /// <summary>
-        /// The caller sends the filled app pools to the tray.
+        /// The caller sends the filled app pools to the tray. A configuration that cannot be read
+        /// leaves them empty until it changes, as it leaves the applications.
         /// </summary>
         public void Start()
         {
-            UpdateAppPools();
+            try
+            {
+                UpdateAppPools();
+            }
+            catch (Exception e)
+            {
+                Logger.Warn(e, "An error occured while reading IIS application pools.");
+            }
+
             _fileWatcher.PotentialAppListChange += OnPotentialAppListChange;
             _fileWatcher.Start();
         }
