@@ -24,8 +24,8 @@ namespace Telrario.AgentServices.AppManager
         /// </summary>
         public IIS7ServerManagerHelper(IServerManagerFactory serverManagerFactory, IConfiguration config, IFileWrap fileWrap, IApplicationDefinitionFactory applicationFactory)
         {
-            var appPoolFilter = new NameFilteringUtil(config, "agent.dotnet.app_pool_denylist", "agent.dotnet.app_pool_allowlist");
-            var applicationFilter = new NameFilteringUtil(config, "agent.dotnet.application_denylist", "agent.dotnet.application_allowlist");
+            var appPoolFilter = new NameFilteringUtil(config, telrario.agent.dotnet.app_pool_denylist, telrario.agent.dotnet.app_pool_allowlist);
+            var applicationFilter = new NameFilteringUtil(config, telrario.agent.dotnet.application_denylist, telrario.agent.dotnet.application_allowlist);
 
             _serverManagerFactory = serverManagerFactory;
             _appCollectionBuilder = new AppCollectionBuilder(appPoolFilter, applicationFilter, fileWrap, applicationFactory);

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Telrario.AgentServices.Remote;
+using Telrario.Common.Configurations;
 using Telrario.Common.Logs;
 using NLog;
 
@@ -18,19 +19,22 @@ namespace Telrario.AgentServices.AppManager
         private readonly IServiceData _serviceData;
         private readonly IRemoteTrayController _remoteTrayController;
         private readonly IIIS7ServerManagerHelper _serverManagerHelper;
+        private readonly IConfiguration _config;
         private readonly FileBasedAppListWatcher _fileWatcher = new FileBasedAppListWatcher();
         private readonly object _updateLock = new object();
 
-        public IISFullAppListWatcher(IServiceData serviceData, IRemoteTrayController remoteTrayController, IIIS7ServerManagerHelper serverManagerHelper)
+        public IISFullAppListWatcher(IServiceData serviceData, IRemoteTrayController remoteTrayController, IIIS7ServerManagerHelper serverManagerHelper, IConfiguration config)
         {
             _serviceData = serviceData;
             _remoteTrayController = remoteTrayController;
             _serverManagerHelper = serverManagerHelper;
+            _config = config;
         }
 
         /// <summary>
         /// The caller sends the filled app pools to the tray. A configuration that cannot be read
-        /// leaves them empty until it changes, as it leaves the applications.
+        /// leaves them empty until it changes, as it leaves the applications. With file based
+        /// watching turned off, applications and pools are read at start only.
         /// </summary>
         public void Start()
         {
@@ -41,6 +45,12 @@ namespace Telrario.AgentServices.AppManager
             catch (Exception e)
             {
                 Logger.Warn(e, "An error occured while reading IIS application pools.");
+            }
+
+            if (!_config.GetBoolValue(telrario.agent.dotnet.enable_file_based_app_watching))
+            {
+                Logger.Info("IIS configuration changes are not watched because file based app watching is disabled.");
+                return;
             }
 
             _fileWatcher.PotentialAppListChange += OnPotentialAppListChange;
