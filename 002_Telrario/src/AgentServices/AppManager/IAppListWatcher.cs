@@ -3,12 +3,18 @@ using System;
 namespace Telrario.AgentServices.AppManager
 {
     /// <summary>
-    /// Tells when the server's list of applications may have changed, so that it can be read again.
+    /// Watches a source of the server's application list and tells when the list may have changed.
     /// </summary>
     public interface IAppListWatcher
     {
+        /// <summary>
+        /// Raised when the list may have changed; the handler re-reads it.
+        /// </summary>
         event EventHandler PotentialAppListChange;
 
+        /// <summary>
+        /// Begins watching.
+        /// </summary>
         void Start();
     }
 }

@@ -5,9 +5,7 @@ namespace Telrario.AgentServices.AppManager
     public interface IIIS7ServerManagerHelper
     {
         void DetectApplicationsOnIIS(ApplicationCollection apps);
-
         AppPoolInfo[] GetAppPoolsForTray(ApplicationCollection apps);
-
         AppPoolInfo[] GetAppPoolsForReporting(ApplicationCollection apps);
     }
 }
