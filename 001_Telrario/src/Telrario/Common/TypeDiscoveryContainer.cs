@@ -6,8 +6,6 @@ namespace Telrario.Common
     using Telrario.Common.Configurations.Internals;
     using Telrario.Common.Configurations.Internals.Helpers;
     using Telrario.Common.Configurations.Internals.Translators;
-    using Telrario.Common.Configurations.Internals.ValueConverters;
-    using Telrario.Common.Configurations.Internals.ValueConverters.Enums;
     using Telrario.Common.Configurations.Internals.ValueOverriders;
     using Telrario.Common.Configurations.Internals.ValueProviders;
     using Telrario.Common.Configurations.Internals.ValueSources;
@@ -28,8 +26,6 @@ namespace Telrario.Common
     using Telrario.Common.Telemetry.Data.Getters;
     using Telrario.Common.Telemetry.Services.Exceptions;
     using Telrario.Common.Telemetry.Services.Metrics;
-    using Telrario.Common.Telemetry.StatusReports;
-    using Telrario.Common.Telemetry.StatusReports.TagGenerators;
     using Telrario.Common.Utilities;
     using Telrario.Common.Utilities.Caching;
     using Telrario.Common.Wrappers;
@@ -62,8 +58,6 @@ namespace Telrario.Common
                 { typeof(IValueProvidersContainer), typeof(ValueProvidersContainer) },
                 { typeof(IFileConfigValueSource), typeof(FileConfigValueSource) },
                 { typeof(IOverrideFileValueSource), typeof(OverrideFileValueSource) },
-                { typeof(IServerFeaturesValueSource), typeof(ServerFeaturesValueSource) },
-                { typeof(ITeamServerValueSource), typeof(TeamServerValueSource) },
                 { typeof(IYamlParser), typeof(YamlParser) },
                 { typeof(IDebounceFactory), typeof(DebounceFactory) },
                 { typeof(IDebounceAction), typeof(DebounceAction) },
@@ -80,28 +74,21 @@ namespace Telrario.Common
                 { typeof(IAgentStartupMetricTracker), typeof(AgentStartupMetricTracker) },
                 { typeof(IMetricCounterCollection), typeof(MetricCounterCollection) },
                 { typeof(IUniqueIdGetterFactory), typeof(UniqueIdGetterFactory) },
-                { typeof(IExceptionsCollector), typeof(ExceptionsCollector) },
-                { typeof(IExceptionsFromNLogBuffer), typeof(ExceptionsFromNLogBuffer) },
                 { typeof(IMetricsCollector), typeof(MetricsCollector) },
-                { typeof(IStatusReportDynamicTags), typeof(StatusReportDynamicTags) },
                 { typeof(ITelemetryDefaultTagContainer), typeof(TelemetryDefaultTagContainer) },
                 { typeof(ITelemetryOptOut), typeof(TelemetryOptOut) },
                 { typeof(ITelemetryService), typeof(TelemetryService) },
                 { typeof(IAgentLangUtil), typeof(AgentLangUtil) },
                 { typeof(IAsyncAutoResetEvent), typeof(AsyncAutoResetEvent) },
-                { typeof(IAzureFunctionsDetector), typeof(AzureFunctionsDetector) },
                 { typeof(ITelrarioDirectoryProvider), typeof(TelrarioDirectoryProvider) },
                 { typeof(INameFilteringUtil), typeof(NameFilteringUtil) },
                 { typeof(IPeriodicTimerEventScheduler), typeof(PeriodicTimerEventScheduler) },
                 { typeof(IProfilerVersionProvider), typeof(ProfilerVersionProvider) },
                 { typeof(IRuntimeUtil), typeof(RuntimeUtil) },
-                { typeof(IClockWrap), typeof(ClockWrap) },
                 { typeof(IConsoleWrap), typeof(ConsoleWrap) },
                 { typeof(IDirectoryInfoWrap), typeof(DirectoryInfoWrap) },
                 { typeof(IDirectoryWrap), typeof(DirectoryWrap) },
-                { typeof(IDnsWrap), typeof(DnsWrap) },
                 { typeof(IEnvironmentWrap), typeof(EnvironmentWrap) },
-                { typeof(IFileRepository), typeof(FileRepository) },
                 { typeof(IFileStreamWrap), typeof(FileStreamWrap) },
                 { typeof(IFileVersionInfoWrap), typeof(FileVersionInfoWrap) },
                 { typeof(IFileWatcherWrap), typeof(FileWatcherWrap) },
@@ -194,42 +181,10 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IValueConverter),
-                new HashSet<Type>()
-                {
-                    typeof(ArrayValueConverter),
-                    typeof(BoolValueConverter),
-                    typeof(AssessEventDetailValueConverter),
-                    typeof(AutoUpdateBehaviorValueConverter),
-                    typeof(CertificateLocationValueConverter),
-                    typeof(TelrarioLogLevelValueConverter),
-                    typeof(ExceptionLoggingModeValueConverter),
-                    typeof(FindTypeValueConverter),
-                    typeof(LogLevelValueConverter),
-                    typeof(ProtectionModeValueConverter),
-                    typeof(SecurityProtocolTypeValueConverter),
-                    typeof(ServerEnvironmentValueConverter),
-                    typeof(StackTraceConfigurationValueConverter),
-                    typeof(StoreLocationValueConverter),
-                    typeof(StoreNameValueConverter),
-                    typeof(SyslogConnectionTypeValueConverter),
-                    typeof(SyslogSeverityValueConverter),
-                    typeof(IntValueConverter),
-                    typeof(StringValueConverter),
-                }
-            },
-            {
                 typeof(IValueOverridersContainer),
                 new HashSet<Type>()
                 {
                     typeof(ValueOverridersContainer),
-                }
-            },
-            {
-                typeof(IValueOverrider),
-                new HashSet<Type>()
-                {
-                    typeof(StandardValueOverrider),
                 }
             },
             {
@@ -248,8 +203,6 @@ namespace Telrario.Common
                     typeof(FileConfigValueProvider),
                     typeof(InternalValueProvider),
                     typeof(OverrideFileValueProvider),
-                    typeof(ServerFeaturesValueProvider),
-                    typeof(TeamServerValueProvider),
                 }
             },
             {
@@ -260,8 +213,6 @@ namespace Telrario.Common
                     typeof(FileConfigValueSource),
                     typeof(InternalConfigValueSource),
                     typeof(OverrideFileValueSource),
-                    typeof(ServerFeaturesValueSource),
-                    typeof(TeamServerValueSource),
                 }
             },
             {
@@ -276,28 +227,6 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(OverrideFileValueSource),
-                }
-            },
-            {
-                typeof(IServerFeaturesValueSource),
-                new HashSet<Type>()
-                {
-                    typeof(ServerFeaturesValueSource),
-                }
-            },
-            {
-                typeof(ITeamServerValueSource),
-                new HashSet<Type>()
-                {
-                    typeof(TeamServerValueSource),
-                }
-            },
-            {
-                typeof(IRetryStrategy),
-                new HashSet<Type>()
-                {
-                    typeof(ExponentialBackoffRetryStrategy),
-                    typeof(LinearRetryStrategy),
                 }
             },
             {
@@ -335,7 +264,6 @@ namespace Telrario.Common
                     typeof(UptimeJob),
                     typeof(CounterRefreshJob),
                     typeof(ReportCountersJob),
-                    typeof(StatusReportJob),
                     typeof(TelemetryDisclaimerJob),
                 }
             },
@@ -399,8 +327,6 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(BackgroundJobProcessingServer),
-                    typeof(ExceptionsFromNLogProcessingServer),
-                    typeof(ExceptionsProcessingServer),
                     typeof(MetricsProcessingServer),
                 }
             },
@@ -450,6 +376,9 @@ namespace Telrario.Common
                     typeof(ExceptionReportCounters.Dropped),
                     typeof(ExceptionReportCounters.DuplicateException),
                     typeof(ProcessUptimeCounter),
+                    typeof(ProcessMemoryPagedCounter),
+                    typeof(ProcessMemoryPhysicalCounter),
+                    typeof(ProcessProcessorCounter),
                     typeof(SemanticSqlInjectionCache.Hits),
                     typeof(SemanticSqlInjectionCache.Misses),
                 }
@@ -459,17 +388,6 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(AgentStartupMetricTracker),
-                }
-            },
-            {
-                typeof(IValueMetricCounter<int>),
-                new HashSet<Type>()
-                {
-                    typeof(ExceptionReportCounters.Sent),
-                    typeof(ExceptionReportCounters.Dropped),
-                    typeof(ExceptionReportCounters.DuplicateException),
-                    typeof(SemanticSqlInjectionCache.Hits),
-                    typeof(SemanticSqlInjectionCache.Misses),
                 }
             },
             {
@@ -495,39 +413,10 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IExceptionsCollector),
-                new HashSet<Type>()
-                {
-                    typeof(ExceptionsCollector),
-                }
-            },
-            {
-                typeof(IExceptionsFromNLogBuffer),
-                new HashSet<Type>()
-                {
-                    typeof(ExceptionsFromNLogBuffer),
-                }
-            },
-            {
                 typeof(IMetricsCollector),
                 new HashSet<Type>()
                 {
                     typeof(MetricsCollector),
-                }
-            },
-            {
-                typeof(IStatusReportDynamicTags),
-                new HashSet<Type>()
-                {
-                    typeof(StatusReportDynamicTags),
-                }
-            },
-            {
-                typeof(IStatusReportTagGenerator),
-                new HashSet<Type>()
-                {
-                    typeof(DynamicTagsStatusReportTagGenerator),
-                    typeof(NonDefaultsReportTagGenerator),
                 }
             },
             {
@@ -563,13 +452,6 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(AsyncAutoResetEvent),
-                }
-            },
-            {
-                typeof(IAzureFunctionsDetector),
-                new HashSet<Type>()
-                {
-                    typeof(AzureFunctionsDetector),
                 }
             },
             {
@@ -622,13 +504,6 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IClockWrap),
-                new HashSet<Type>()
-                {
-                    typeof(ClockWrap),
-                }
-            },
-            {
                 typeof(IConsoleWrap),
                 new HashSet<Type>()
                 {
@@ -650,24 +525,10 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IDnsWrap),
-                new HashSet<Type>()
-                {
-                    typeof(DnsWrap),
-                }
-            },
-            {
                 typeof(IEnvironmentWrap),
                 new HashSet<Type>()
                 {
                     typeof(EnvironmentWrap),
-                }
-            },
-            {
-                typeof(IFileRepository),
-                new HashSet<Type>()
-                {
-                    typeof(FileRepository),
                 }
             },
             {
