@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Autofac.Core;
 using Telrario.AgentServices.AppManager;
-#if IIS_SERVER_API
 using Telrario.AgentServices.AppManager.ServerApiWrapper;
-#endif
 using Telrario.AgentServices.Jobs;
 using Telrario.AgentServices.Logs;
 using Telrario.AgentServices.Model;
@@ -34,11 +32,9 @@ namespace Telrario.AgentServices
             { typeof(IApplicationDefinitionFactory), typeof(ApplicationDefinitionFactory) },
             { typeof(IApplicationNameCache), typeof(ApplicationNameCache) },
             { typeof(ITelrarioAppManager), typeof(TelrarioAppManager) },
-#if IIS_SERVER_API
             { typeof(IIIS7ServerManagerHelper), typeof(IIS7ServerManagerHelper) },
             { typeof(IIISFullAppListWatcher), typeof(IISFullAppListWatcher) },
             { typeof(IServerManagerFactory), typeof(ServerManagerFactory) },
-#endif
             { typeof(IEventLogger), typeof(EventLogger) },
             { typeof(IMessageProcessor), typeof(MessageProcessor) },
             { typeof(IMessageReader), typeof(MessageReader) },
@@ -66,7 +62,6 @@ namespace Telrario.AgentServices
             { typeof(IApplicationDefinitionFactory), new HashSet<Type> { typeof(ApplicationDefinitionFactory) } },
             { typeof(IApplicationNameCache), new HashSet<Type> { typeof(ApplicationNameCache) } },
             { typeof(ITelrarioAppManager), new HashSet<Type>{ typeof(TelrarioAppManager) } },
-#if IIS_SERVER_API
             { typeof(IIIS7ServerManagerHelper), new HashSet<Type> { typeof(IIS7ServerManagerHelper) } },
             { typeof(IIISFullAppListWatcher), new HashSet<Type> { typeof(IISFullAppListWatcher) } },
             { typeof(IApplicationPool), new HashSet<Type> { typeof(ApplicationPoolWrapper) } },
@@ -75,7 +70,6 @@ namespace Telrario.AgentServices
             { typeof(IServerManager), new HashSet<Type> { typeof(ServerManagerWrapper) } },
             { typeof(ISite), new HashSet<Type> { typeof(SiteWrapper) } },
             { typeof(IVirtualDirectory), new HashSet<Type> { typeof(VirtualDirectoryWrapper) } },
-#endif
 
             // Including all disparate background jobs and processing servers.
             { typeof(IBackgroundJob), new HashSet<Type> { typeof(MemoryLeakDetectionJob), typeof(SystemMetricsJob), typeof(IisServerTelemetryCollectionJob) } },
