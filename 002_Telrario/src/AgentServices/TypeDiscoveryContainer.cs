@@ -73,7 +73,7 @@ namespace Telrario.AgentServices
             { typeof(IVirtualDirectory), new HashSet<Type> { typeof(VirtualDirectoryWrapper) } },
 
             // Including all disparate background jobs and processing servers.
-            { typeof(IBackgroundJob), new HashSet<Type> { typeof(CrashDumpJob), typeof(DvnrReportJob), typeof(MemoryLeakDetectionJob), typeof(SystemMetricsJob), typeof(IisServerTelemetryCollectionJob) } },
+            { typeof(IBackgroundJob), new HashSet<Type> { typeof(MemoryLeakDetectionJob), typeof(SystemMetricsJob), typeof(IisServerTelemetryCollectionJob) } },
             { typeof(IProcessingServer), new HashSet<Type> { typeof(PopulateServerSupplementalDataProcessingServer), typeof(RemoteTrayHostProcessingServer) } },
 
             { typeof(IEventLogger), new HashSet<Type> { typeof(EventLogger) } },

@@ -49,7 +49,7 @@ namespace Telrario.AgentServices.Pipes
             {
                 switch (messageType)
                 {
-                    case PipeMessageType.FoundJavaAppChildGetAll:
+                    case PipeMessageType.RequestChildDirectories:
                         // Request bodies on this path are read as UTF-8, unlike profiler status
                         // messages, which use UTF-16.
                         var messageString = Encoding.UTF8.GetString(messageBytes);

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.IO.Pipes;
 using System.Threading;
@@ -65,7 +66,15 @@ namespace Telrario.AgentServices.Pipes
         /// </summary>
         public void WaitForPipeDrain()
         {
-            _stream.WaitForPipeDrain();
+            try
+            {
+                _stream.WaitForPipeDrain();
+            }
+            catch (PlatformNotSupportedException)
+            {
+                // Pipes without Windows (Mono on Unix) cannot wait; the flushed reply is already
+                // in the client's socket and survives the disconnect.
+            }
         }
     }
 }

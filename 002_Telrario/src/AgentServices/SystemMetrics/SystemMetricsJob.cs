@@ -74,7 +74,7 @@ namespace Telrario.AgentServices.SystemMetrics
             var ktsVirtualMemory = await _metricsProvider.GetTotalVirtualMemoryKb();
 
             var belowAbsoluteThreshold = _evaluator.HasVirtualMemoryUsageReachedThreshold(
-                ktsFreeVirtualMemory, ktsVirtualMemory, AbsoluteFreeVirtualMemoryBytesThreshold * Kilobyte, PercentFreeVirtualMemoryThreshold);
+                ktsFreeVirtualMemory, ktsVirtualMemory, AbsoluteFreeVirtualMemoryBytesThreshold / Kilobyte, PercentFreeVirtualMemoryThreshold);
 
             // The tracker decides whether the state changed since the last report, so an unchanged
             // condition is not logged every five minutes.
@@ -94,7 +94,7 @@ namespace Telrario.AgentServices.SystemMetrics
             var ktsFreePhysicalMemorySize = await _metricsProvider.GetFreePhysicalMemoryKb();
             var ktsPhysicalMemorySize = await _metricsProvider.GetTotalPhysicalMemoryKb();
             var belowAbsoluteThreshold = _evaluator.HasPhysicalMemoryUsageReachedThreshold(ktsFreePhysicalMemorySize, ktsPhysicalMemorySize,
-                AbsoluteFreePhysicalMemoryBytesThreshold * Kilobyte, PercentFreePhysicalMemorySizeThreshold);
+                AbsoluteFreePhysicalMemoryBytesThreshold / Kilobyte, PercentFreePhysicalMemorySizeThreshold);
 
             if (!_changeTracker.ShouldLogPhysicalMemoryUsageChange(belowAbsoluteThreshold))
             {

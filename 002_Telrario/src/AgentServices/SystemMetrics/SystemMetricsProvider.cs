@@ -1,6 +1,7 @@
 namespace Telrario.AgentServices.SystemMetrics {
     using System;
     using System.Collections.Generic;
+    using System.IO;
     using System.Linq;
     using System.Management;
     using System.Threading;
@@ -84,17 +85,18 @@ namespace Telrario.AgentServices.SystemMetrics {
 
             using (var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_MappedLogicalDisk")) {
                 foreach (var obj in await searcher.GetAsync(cancellationToken)) {
-                    var volumeName = obj["VolumeName"]?.ToString();
-                    // Mapped drives that have no volume name are skipped entirely, even if their
-                    // size is known.
-                    if (volumeName != null) {
+                    // Disks are keyed by their root ("C:" becomes "C:\"), the form the job
+                    // matches against; a drive without a name is skipped.
+                    var name = obj["Name"]?.ToString();
+                    if (name != null) {
+                        var root = name.EndsWith(Path.DirectorySeparatorChar.ToString()) ? name : name + Path.DirectorySeparatorChar;
                         // A disk is listed only when both FreeSpace and Size parse as numbers, and
                         // a null value makes TryParse fail. The values stay in bytes, unlike the
                         // memory figures, which are in kilobytes.
                         if (long.TryParse(obj["FreeSpace"]?.ToString(), out var freeSpace) &&
                             long.TryParse(obj["Size"]?.ToString(), out var size))
                         {
-                            var disk = new LogicalDiskInfo(volumeName, freeSpace, size);
+                            var disk = new LogicalDiskInfo(root, freeSpace, size);
                             disks.Add(disk);
                         }
                     }

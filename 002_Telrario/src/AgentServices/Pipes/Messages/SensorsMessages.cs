@@ -3,19 +3,13 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using Telrario.AgentServices.Config;
 using Telrario.AgentServices.Model;
 using Telrario.AgentServices.Model.ApplicationUpdate;
 using Telrario.AgentServices.Pipes;
 using Telrario.AgentServices.Remote;
 using Telrario.Common.Configurations;
 using Telrario.Common.Logs;
-using Telrario.Common.Security;
 using Telrario.Common.SensorsMessages;
-using Telrario.Common.TeamServer.Application;
-using Telrario.Common.TeamServer.Application.ApiCalls;
-using Telrario.Common.TeamServer.Server;
-using Telrario.Common.TeamServer.Token;
 
 namespace Telrario.AgentServices.Pipes.Messages
 {

@@ -1,4 +1,3 @@
-using Telrario.AgentServices.Common;
 using Telrario.Common.Serialization;
 using Telrario.Common.SensorsMessages;
 using Newtonsoft.Json;

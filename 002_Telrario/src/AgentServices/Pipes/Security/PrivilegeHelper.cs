@@ -20,7 +20,17 @@ namespace Telrario.AgentServices.Pipes.Security
         public bool AddGlobalPrivilege()
         {
             NativeMethods.TOKEN_PRIVILEGES tokenPrivileges;
-            var hasOpened = NativeMethods.OpenProcessToken(NativeMethods.GetCurrentProcess(), TokenAdjustPrivileges | TokenQuery, out var tokenHandle);
+            bool hasOpened;
+            IntPtr tokenHandle;
+            try
+            {
+                hasOpened = NativeMethods.OpenProcessToken(NativeMethods.GetCurrentProcess(), TokenAdjustPrivileges | TokenQuery, out tokenHandle);
+            }
+            catch (DllNotFoundException)
+            {
+                // Without Windows' advapi32 (Mono on Unix) there is no token to open.
+                return false;
+            }
             if (!hasOpened)
             {
                 return false;

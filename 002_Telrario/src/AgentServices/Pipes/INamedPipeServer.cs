@@ -1,0 +1,11 @@
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Telrario.AgentServices.Pipes
+{
+    public interface INamedPipeServer
+    {
+        Task Start(CancellationToken cancellationToken);
+        void Stop();
+    }
+}

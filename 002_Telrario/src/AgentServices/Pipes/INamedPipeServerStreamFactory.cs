@@ -1,0 +1,7 @@
+namespace Telrario.AgentServices.Pipes
+{
+    public interface INamedPipeServerStreamFactory
+    {
+        INamedPipeServerStreamWrapper Create();
+    }
+}

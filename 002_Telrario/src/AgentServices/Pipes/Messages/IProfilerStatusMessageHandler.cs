@@ -1,0 +1,7 @@
+namespace Telrario.AgentServices.Pipes.Messages
+{
+    public interface IProfilerStatusMessageHandler
+    {
+        void Process(ProfilerStatusMessage message);
+    }
+}

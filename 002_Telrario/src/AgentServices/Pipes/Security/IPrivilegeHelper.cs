@@ -1,0 +1,7 @@
+namespace Telrario.AgentServices.Pipes.Security
+{
+    public interface IPrivilegeHelper
+    {
+        bool AddGlobalPrivilege();
+    }
+}
