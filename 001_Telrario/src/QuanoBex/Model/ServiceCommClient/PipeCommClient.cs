@@ -38,8 +38,17 @@ namespace QuanoBex.Model.ServiceCommClient
         /// </summary>
         public RemoteClient<IRemoteTrayService> GetTrayService()
         {
-            var client = new RemoteClient<IRemoteTrayService>(_remoteChannelFactory.CreateChannel(_serviceEndpoint));
-            return client;
+            try
+            {
+                var client = new RemoteClient<IRemoteTrayService>(_remoteChannelFactory.CreateChannel(_serviceEndpoint));
+                return client;
+            }
+            catch (InvalidOperationException exception)
+            {
+                // A runtime without the named-pipe transport (Mono) cannot make the channel: that
+                // is a failure to communicate, reported like the others instead of ending the poll.
+                throw new CommunicationException(exception.Message, exception);
+            }
         }
 
         public AgentConfigSettings GetConfigSettings()
@@ -111,9 +120,9 @@ namespace QuanoBex.Model.ServiceCommClient
             {
                 using (var client = GetTrayService())
                 {
-                    // Only Kestrel uses GetApplications. Every other server type goes to the IIS
+                    // Only full IIS uses GetApplications. Every other server type goes to the IIS
                     // Express list.
-                    if (serverType == ServerType.Kestrel)
+                    if (serverType == ServerType.IIS_Full)
                     {
                         return client.Channel.GetApplications();
                     }
