@@ -6,8 +6,6 @@ namespace Telrario.Common
     using Telrario.Common.Configurations.Internals;
     using Telrario.Common.Configurations.Internals.Helpers;
     using Telrario.Common.Configurations.Internals.Translators;
-    using Telrario.Common.Configurations.Internals.ValueConverters;
-    using Telrario.Common.Configurations.Internals.ValueConverters.Enums;
     using Telrario.Common.Configurations.Internals.ValueOverriders;
     using Telrario.Common.Configurations.Internals.ValueProviders;
     using Telrario.Common.Configurations.Internals.ValueSources;
@@ -21,6 +19,8 @@ namespace Telrario.Common
     using Telrario.Common.Registries;
     using Telrario.Common.Serialization;
     using Telrario.Common.SensorsMessages;
+    // TELEMETRY is not defined until the telemetry types exist; the guarded lines stay as they were.
+#if TELEMETRY
     using Telrario.Common.Telemetry;
     using Telrario.Common.Telemetry.Clients;
     using Telrario.Common.Telemetry.Data.Counters;
@@ -30,6 +30,7 @@ namespace Telrario.Common
     using Telrario.Common.Telemetry.Services.Metrics;
     using Telrario.Common.Telemetry.StatusReports;
     using Telrario.Common.Telemetry.StatusReports.TagGenerators;
+#endif
     using Telrario.Common.Utilities;
     using Telrario.Common.Utilities.Caching;
     using Telrario.Common.Wrappers;
@@ -62,8 +63,11 @@ namespace Telrario.Common
                 { typeof(IValueProvidersContainer), typeof(ValueProvidersContainer) },
                 { typeof(IFileConfigValueSource), typeof(FileConfigValueSource) },
                 { typeof(IOverrideFileValueSource), typeof(OverrideFileValueSource) },
+                // SERVER_SETTINGS_SOURCES is not defined until the team server and server-features value sources exist.
+#if SERVER_SETTINGS_SOURCES
                 { typeof(IServerFeaturesValueSource), typeof(ServerFeaturesValueSource) },
                 { typeof(ITeamServerValueSource), typeof(TeamServerValueSource) },
+#endif
                 { typeof(IYamlParser), typeof(YamlParser) },
                 { typeof(IDebounceFactory), typeof(DebounceFactory) },
                 { typeof(IDebounceAction), typeof(DebounceAction) },
@@ -76,6 +80,7 @@ namespace Telrario.Common
                 { typeof(IAzureAppServerNameProvider), typeof(AzureAppServerNameProvider) },
                 { typeof(IProcessingServerManager), typeof(ProcessingServerManager) },
                 { typeof(IProcessingServerWorker), typeof(ProcessingServerWorker) },
+#if TELEMETRY
                 { typeof(ITelemetryClientFactory), typeof(TelemetryClientFactory) },
                 { typeof(IAgentStartupMetricTracker), typeof(AgentStartupMetricTracker) },
                 { typeof(IMetricCounterCollection), typeof(MetricCounterCollection) },
@@ -87,21 +92,18 @@ namespace Telrario.Common
                 { typeof(ITelemetryDefaultTagContainer), typeof(TelemetryDefaultTagContainer) },
                 { typeof(ITelemetryOptOut), typeof(TelemetryOptOut) },
                 { typeof(ITelemetryService), typeof(TelemetryService) },
+#endif
                 { typeof(IAgentLangUtil), typeof(AgentLangUtil) },
                 { typeof(IAsyncAutoResetEvent), typeof(AsyncAutoResetEvent) },
-                { typeof(IAzureFunctionsDetector), typeof(AzureFunctionsDetector) },
                 { typeof(ITelrarioDirectoryProvider), typeof(TelrarioDirectoryProvider) },
                 { typeof(INameFilteringUtil), typeof(NameFilteringUtil) },
                 { typeof(IPeriodicTimerEventScheduler), typeof(PeriodicTimerEventScheduler) },
                 { typeof(IProfilerVersionProvider), typeof(ProfilerVersionProvider) },
                 { typeof(IRuntimeUtil), typeof(RuntimeUtil) },
-                { typeof(IClockWrap), typeof(ClockWrap) },
                 { typeof(IConsoleWrap), typeof(ConsoleWrap) },
                 { typeof(IDirectoryInfoWrap), typeof(DirectoryInfoWrap) },
                 { typeof(IDirectoryWrap), typeof(DirectoryWrap) },
-                { typeof(IDnsWrap), typeof(DnsWrap) },
                 { typeof(IEnvironmentWrap), typeof(EnvironmentWrap) },
-                { typeof(IFileRepository), typeof(FileRepository) },
                 { typeof(IFileStreamWrap), typeof(FileStreamWrap) },
                 { typeof(IFileVersionInfoWrap), typeof(FileVersionInfoWrap) },
                 { typeof(IFileWatcherWrap), typeof(FileWatcherWrap) },
@@ -152,7 +154,9 @@ namespace Telrario.Common
                 {
                     typeof(ConfigurationRegistry),
                     typeof(CommonRegistry),
+#if TELEMETRY
                     typeof(TelemetryRegistry),
+#endif
                 }
             },
             {
@@ -194,42 +198,10 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IValueConverter),
-                new HashSet<Type>()
-                {
-                    typeof(ArrayValueConverter),
-                    typeof(BoolValueConverter),
-                    typeof(AssessEventDetailValueConverter),
-                    typeof(AutoUpdateBehaviorValueConverter),
-                    typeof(CertificateLocationValueConverter),
-                    typeof(TelrarioLogLevelValueConverter),
-                    typeof(ExceptionLoggingModeValueConverter),
-                    typeof(FindTypeValueConverter),
-                    typeof(LogLevelValueConverter),
-                    typeof(ProtectionModeValueConverter),
-                    typeof(SecurityProtocolTypeValueConverter),
-                    typeof(ServerEnvironmentValueConverter),
-                    typeof(StackTraceConfigurationValueConverter),
-                    typeof(StoreLocationValueConverter),
-                    typeof(StoreNameValueConverter),
-                    typeof(SyslogConnectionTypeValueConverter),
-                    typeof(SyslogSeverityValueConverter),
-                    typeof(IntValueConverter),
-                    typeof(StringValueConverter),
-                }
-            },
-            {
                 typeof(IValueOverridersContainer),
                 new HashSet<Type>()
                 {
                     typeof(ValueOverridersContainer),
-                }
-            },
-            {
-                typeof(IValueOverrider),
-                new HashSet<Type>()
-                {
-                    typeof(StandardValueOverrider),
                 }
             },
             {
@@ -248,8 +220,10 @@ namespace Telrario.Common
                     typeof(FileConfigValueProvider),
                     typeof(InternalValueProvider),
                     typeof(OverrideFileValueProvider),
+#if SERVER_SETTINGS_SOURCES
                     typeof(ServerFeaturesValueProvider),
                     typeof(TeamServerValueProvider),
+#endif
                 }
             },
             {
@@ -260,8 +234,10 @@ namespace Telrario.Common
                     typeof(FileConfigValueSource),
                     typeof(InternalConfigValueSource),
                     typeof(OverrideFileValueSource),
+#if SERVER_SETTINGS_SOURCES
                     typeof(ServerFeaturesValueSource),
                     typeof(TeamServerValueSource),
+#endif
                 }
             },
             {
@@ -278,6 +254,7 @@ namespace Telrario.Common
                     typeof(OverrideFileValueSource),
                 }
             },
+#if SERVER_SETTINGS_SOURCES
             {
                 typeof(IServerFeaturesValueSource),
                 new HashSet<Type>()
@@ -292,14 +269,7 @@ namespace Telrario.Common
                     typeof(TeamServerValueSource),
                 }
             },
-            {
-                typeof(IRetryStrategy),
-                new HashSet<Type>()
-                {
-                    typeof(ExponentialBackoffRetryStrategy),
-                    typeof(LinearRetryStrategy),
-                }
-            },
+#endif
             {
                 typeof(IYamlParser),
                 new HashSet<Type>()
@@ -333,10 +303,12 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(UptimeJob),
+#if TELEMETRY
                     typeof(CounterRefreshJob),
                     typeof(ReportCountersJob),
                     typeof(StatusReportJob),
                     typeof(TelemetryDisclaimerJob),
+#endif
                 }
             },
             {
@@ -399,9 +371,11 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(BackgroundJobProcessingServer),
+#if TELEMETRY
                     typeof(ExceptionsFromNLogProcessingServer),
                     typeof(ExceptionsProcessingServer),
                     typeof(MetricsProcessingServer),
+#endif
                 }
             },
             {
@@ -432,6 +406,7 @@ namespace Telrario.Common
                     typeof(TelrarioJsonContractResolver),
                 }
             },
+#if TELEMETRY
             {
                 typeof(ITelemetryClientFactory),
                 new HashSet<Type>()
@@ -551,6 +526,7 @@ namespace Telrario.Common
                     typeof(TelemetryService),
                 }
             },
+#endif
             {
                 typeof(IAgentLangUtil),
                 new HashSet<Type>()
@@ -563,13 +539,6 @@ namespace Telrario.Common
                 new HashSet<Type>()
                 {
                     typeof(AsyncAutoResetEvent),
-                }
-            },
-            {
-                typeof(IAzureFunctionsDetector),
-                new HashSet<Type>()
-                {
-                    typeof(AzureFunctionsDetector),
                 }
             },
             {
@@ -622,13 +591,6 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IClockWrap),
-                new HashSet<Type>()
-                {
-                    typeof(ClockWrap),
-                }
-            },
-            {
                 typeof(IConsoleWrap),
                 new HashSet<Type>()
                 {
@@ -650,24 +612,10 @@ namespace Telrario.Common
                 }
             },
             {
-                typeof(IDnsWrap),
-                new HashSet<Type>()
-                {
-                    typeof(DnsWrap),
-                }
-            },
-            {
                 typeof(IEnvironmentWrap),
                 new HashSet<Type>()
                 {
                     typeof(EnvironmentWrap),
-                }
-            },
-            {
-                typeof(IFileRepository),
-                new HashSet<Type>()
-                {
-                    typeof(FileRepository),
                 }
             },
             {

@@ -6,6 +6,9 @@ using Telrario.RemoteServices.DataContracts.Messages;
 
 namespace Telrario.AgentServices.Remote
 {
+    /// <summary>
+    /// What the service tells the tray and what the tray's queries read.
+    /// </summary>
     public interface IRemoteTrayController
     {
         void SendCoreMessage(string message);

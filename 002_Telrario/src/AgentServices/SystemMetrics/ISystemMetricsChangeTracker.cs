@@ -1,5 +1,8 @@
 namespace Telrario.AgentServices.SystemMetrics
 {
+    /// <summary>
+    /// Tells whether a threshold crossing is new, so each one is logged once.
+    /// </summary>
     public interface ISystemMetricsChangeTracker
     {
         bool ShouldLogVirtualMemoryUsageChange(bool thresholdReached);
