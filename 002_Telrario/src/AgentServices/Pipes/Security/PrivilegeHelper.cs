@@ -26,9 +26,10 @@ namespace Telrario.AgentServices.Pipes.Security
             {
                 hasOpened = NativeMethods.OpenProcessToken(NativeMethods.GetCurrentProcess(), TokenAdjustPrivileges | TokenQuery, out tokenHandle);
             }
-            catch (DllNotFoundException)
+            catch (TypeLoadException)
             {
-                // Without Windows' advapi32 (Mono on Unix) there is no token to open.
+                // Without Windows' advapi32 and kernel32 (Mono on Unix: DllNotFoundException or
+                // EntryPointNotFoundException) there is no token to open.
                 return false;
             }
             if (!hasOpened)
