@@ -147,8 +147,12 @@ namespace System.Management
                 package = package ?? "0";
                 if (!packages.TryGetValue(package, out var row))
                 {
+                    // ARM kernels give no model name, only the implementer and part codes.
                     fields.TryGetValue("model name", out var name);
-                    row = Row("Name", name ?? string.Empty, "NumberOfCores", 0u);
+                    fields.TryGetValue("CPU implementer", out var implementer);
+                    fields.TryGetValue("CPU part", out var part);
+                    name = name ?? (implementer != null ? $"CPU implementer {implementer}, part {part}" : string.Empty);
+                    row = Row("Name", name, "NumberOfCores", 0u);
                     packages[package] = row;
                 }
 
