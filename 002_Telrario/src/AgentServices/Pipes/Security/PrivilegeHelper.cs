@@ -20,7 +20,18 @@ namespace Telrario.AgentServices.Pipes.Security
         public bool AddGlobalPrivilege()
         {
             NativeMethods.TOKEN_PRIVILEGES tokenPrivileges;
-            var hasOpened = NativeMethods.OpenProcessToken(NativeMethods.GetCurrentProcess(), TokenAdjustPrivileges | TokenQuery, out var tokenHandle);
+            bool hasOpened;
+            IntPtr tokenHandle;
+            try
+            {
+                hasOpened = NativeMethods.OpenProcessToken(NativeMethods.GetCurrentProcess(), TokenAdjustPrivileges | TokenQuery, out tokenHandle);
+            }
+            catch (TypeLoadException)
+            {
+                // Without Windows' advapi32 and kernel32 (Mono on Unix: DllNotFoundException or
+                // EntryPointNotFoundException) there is no token to open.
+                return false;
+            }
             if (!hasOpened)
             {
                 return false;
