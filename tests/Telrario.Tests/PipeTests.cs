@@ -8,7 +8,6 @@ using System.Threading;
 using Autofac;
 using Telrario.AgentServices;
 using Telrario.AgentServices.Model;
-using Telrario.AgentServices.Pipes;
 using Telrario.AgentServices.Registries;
 using Telrario.AgentServices.Remote;
 using Telrario.Common.Autofac;
@@ -20,7 +19,7 @@ using Xunit;
 namespace Telrario.Tests
 {
     /// <summary>
-    /// The sensors' pipe server as the service's container builds it: messages in the reader's
+    /// The sensors' pipe as the service runs it from ServiceManager's start: messages in the reader's
     /// wire format (4-byte type, 4-byte size counting the 8 header bytes, body) sent over a
     /// NamedPipeClientStream.
     /// </summary>
@@ -44,13 +43,15 @@ namespace Telrario.Tests
         {
             private readonly CancellationTokenSource _cancellation = new CancellationTokenSource();
             private readonly IContainer _container;
-            private readonly INamedPipeServer _pipeServer;
+            private readonly string _savedEnable = Environment.GetEnvironmentVariable("TELRARIO__ENABLE");
+            private readonly ServiceManager _manager;
 
             public RunningService()
             {
+                Environment.SetEnvironmentVariable("TELRARIO__ENABLE", "true");
                 _container = new ContainerBuilder().WithTelrarioConventions().AddRegistry<AgentServicesRegistry>().Build();
-                _pipeServer = _container.Resolve<INamedPipeServer>();
-                _pipeServer.Start(_cancellation.Token);
+                _manager = _container.Resolve<ServiceManager>();
+                _manager.Start(new OperatingSystem(PlatformID.Win32NT, new Version(10, 0)), _cancellation.Token);
                 Data = _container.Resolve<IServiceData>();
                 Tray = _container.Resolve<IRemoteTrayController>();
                 var server = new ServerDefinition("iis10", @"C:\Windows\System32\inetsrv\w3wp.exe", "web-01");
@@ -66,9 +67,10 @@ namespace Telrario.Tests
 
             public void Dispose()
             {
-                _pipeServer.Stop();
+                _manager.Stop();
                 _cancellation.Cancel();
                 _container.Dispose();
+                Environment.SetEnvironmentVariable("TELRARIO__ENABLE", _savedEnable);
             }
         }
 
