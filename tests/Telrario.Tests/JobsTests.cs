@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Autofac;
@@ -9,11 +10,13 @@ using Telrario.AgentServices;
 using Telrario.AgentServices.Jobs;
 using Telrario.AgentServices.Model;
 using Telrario.AgentServices.Registries;
+using Telrario.AgentServices.SystemMetrics;
 using Telrario.AgentServices.Telemetry.Metrics.Counters;
 using Telrario.Common.Autofac;
 using Telrario.Common.Logs;
 using Telrario.Common.Processing;
 using Telrario.Common.Telemetry.Data.Counters;
+using Telrario.Common.Utilities;
 using Telrario.RemoteServices.DataContracts;
 using Xunit;
 
@@ -93,6 +96,68 @@ namespace Telrario.Tests
             Assert.Equal(committedMb > 3, _log.Logs.Any(l => l.StartsWith("Warn|") && l.Contains("memory has been committed")));
         }
 
+        [Fact]
+        public void SystemMetricsJobWarnsOnlyAboutThisMachinesFiguresPastItsThresholds()
+        {
+            var context = new BackgroundJobContext();
+
+            Job<SystemMetricsJob>().Process(CancellationToken.None, context).Wait();
+
+            long availableKb = MemInfoKb("MemAvailable"), totalKb = MemInfoKb("MemTotal");
+            long freeVirtualKb = availableKb + MemInfoKb("SwapFree"), totalVirtualKb = totalKb + MemInfoKb("SwapTotal");
+            var root = new DriveInfo(Path.GetPathRoot(_container.Resolve<ITelrarioDirectoryProvider>().DataDirectory));
+            var expected = new[]
+            {
+                freeVirtualKb < 0.10 * totalVirtualKb && freeVirtualKb < 1024 * 1024 ? "virtual memory" : null,
+                availableKb < 0.10 * totalKb && availableKb < 250 * 1024 ? "physical memory" : null,
+                root.TotalFreeSpace < 0.05 * root.TotalSize && root.TotalFreeSpace < 5L << 30 ? "Drive " + root.Name : null,
+            }.Where(w => w != null);
+            Assert.False(context.IsFurtherExecutionSuppressed);
+            Assert.Equal(expected.Count(), _log.Logs.Count(l => l.StartsWith("Warn|")));
+            Assert.All(expected, w => Assert.Contains(_log.Logs, l => l.Contains(w)));
+        }
+
+        [Theory]
+        [InlineData("physical memory")]
+        [InlineData("virtual memory")]
+        [InlineData("disk")]
+        public void ThisMachinesFiguresCrossAThresholdSetJustAboveThemAndAreLoggedOnTheFirstCrossing(string metric)
+        {
+            var provider = _container.Resolve<ISystemMetricsProvider>();
+            var evaluator = _container.Resolve<ISystemMetricsEvaluator>();
+            var tracker = _container.Resolve<ISystemMetricsChangeTracker>();
+            var root = Path.GetPathRoot(_container.Resolve<ITelrarioDirectoryProvider>().DataDirectory);
+            Func<long, bool> crosses;
+            Func<bool, bool> shouldLog;
+            long free;
+            switch (metric)
+            {
+                case "physical memory":
+                    free = provider.GetFreePhysicalMemoryKb().Result;
+                    var totalPhysical = provider.GetTotalPhysicalMemoryKb().Result;
+                    crosses = threshold => evaluator.HasPhysicalMemoryUsageReachedThreshold(free, totalPhysical, threshold, 1.0);
+                    shouldLog = tracker.ShouldLogPhysicalMemoryUsageChange;
+                    break;
+                case "virtual memory":
+                    free = provider.GetFreeVirtualMemoryKb().Result;
+                    var totalVirtual = provider.GetTotalVirtualMemoryKb().Result;
+                    crosses = threshold => evaluator.HasVirtualMemoryUsageReachedThreshold(free, totalVirtual, threshold, 1.0);
+                    shouldLog = tracker.ShouldLogVirtualMemoryUsageChange;
+                    break;
+                default:
+                    var disk = provider.GetDiskInfo().Result.Single(d => d.Name == root);
+                    free = disk.FreeSpace;
+                    crosses = threshold => evaluator.HasDriveFreeSpaceReachedThreshold(disk.FreeSpace, disk.TotalSize, threshold, 1.0);
+                    shouldLog = reached => tracker.ShouldLogLogicalDiskSpaceUsageChange(disk.Name, reached);
+                    break;
+            }
+
+            Assert.True(free > 0);
+            Assert.False(crosses(free));
+            Assert.True(crosses(free + 1));
+            Assert.Equal(new[] { false, true, false }, new[] { crosses(free), crosses(free + 1), crosses(free + 1) }.Select(shouldLog));
+        }
+
         private T Job<T>() where T : IBackgroundJob => _container.Resolve<IEnumerable<IBackgroundJob>>().OfType<T>().Single();
 
         private decimal? Current(Type counterType)
@@ -104,6 +169,12 @@ namespace Telrario.Tests
         private static void AddPool(IServiceData data, string name, string clr, int apps, AppPoolStatus status)
         {
             data.AppPools[name] = new AppPoolInfo(name, true, true, "ApplicationPoolIdentity", clr, name) { AppCount = apps, Status = status };
+        }
+
+        private static long MemInfoKb(string key)
+        {
+            var line = File.ReadAllLines("/proc/meminfo").Single(l => l.StartsWith(key + ":"));
+            return long.Parse(line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1]);
         }
 
         public void Dispose()
