@@ -29,6 +29,7 @@ namespace Telrario.Tests
         private readonly Dictionary<string, string> _savedEnvironment = new Dictionary<string, string>();
         private readonly object _savedMajorVersion;
         private readonly List<IContainer> _containers = new List<IContainer>();
+        private readonly CancellationTokenSource _stop = new CancellationTokenSource();
 
         public IisTests()
         {
@@ -54,7 +55,7 @@ namespace Telrario.Tests
             var serviceData = container.Resolve<IServiceData>();
             var tray = container.Resolve<IRemoteTrayService>();
 
-            serviceManager.Start(new OperatingSystem(PlatformID.Win32NT, new Version(10, 0)), CancellationToken.None);
+            serviceManager.Start(new OperatingSystem(PlatformID.Win32NT, new Version(10, 0)), _stop.Token);
             try
             {
                 Assert.Equal(new[] { "Shop", "api" }, serviceData.IISFullServer.Applications.Select(a => a.AppName).OrderBy(n => n, StringComparer.Ordinal));
@@ -77,6 +78,7 @@ namespace Telrario.Tests
             }
             finally
             {
+                _stop.Cancel();
                 serviceManager.Stop();
                 serviceManager.Dispose();
             }
@@ -90,7 +92,7 @@ namespace Telrario.Tests
             var serviceManager = container.Resolve<ServiceManager>();
             var tray = container.Resolve<IRemoteTrayService>();
 
-            serviceManager.Start(new OperatingSystem(PlatformID.Win32NT, new Version(10, 0)), CancellationToken.None);
+            serviceManager.Start(new OperatingSystem(PlatformID.Win32NT, new Version(10, 0)), _stop.Token);
             try
             {
                 Assert.Equal(ServiceManagerStatus.Running, serviceManager.Status);
@@ -99,7 +101,7 @@ namespace Telrario.Tests
 
                 WriteApplicationHostConfig();
                 var deadline = DateTime.UtcNow.AddSeconds(20);
-                while (DateTime.UtcNow < deadline && tray.GetApplicationPools().Count < 2)
+                while (DateTime.UtcNow < deadline && (tray.GetApplicationPools().Count < 2 || tray.GetApplications().Count < 3))
                 {
                     Thread.Sleep(50);
                 }
@@ -109,6 +111,7 @@ namespace Telrario.Tests
             }
             finally
             {
+                _stop.Cancel();
                 serviceManager.Stop();
                 serviceManager.Dispose();
             }
