@@ -109,8 +109,8 @@ namespace Telrario.AgentServices.Remote
     using Telrario.WcfNamedPipe;
 
     /// <summary>
-    /// The service's host: besides the pipe address it listens on the loopback TCP port, with the
-    /// contract and the security (none) the tray's client uses.
+    /// The service's host: it listens on the loopback TCP port instead of the pipe, with the
+    /// contract and the security (none) that the .exe.config gives the pipe endpoint.
     /// </summary>
     public class ServiceHost : System.ServiceModel.ServiceHost
     {
@@ -118,6 +118,14 @@ namespace Telrario.AgentServices.Remote
             : base(singletonInstance, baseAddress, PipeAddressMapper.ToTcp(baseAddress))
         {
             AddServiceEndpoint(typeof(IRemoteTrayService), PipeAddressMapper.CreateBinding(SecurityMode.None), PipeAddressMapper.ToTcp(baseAddress));
+        }
+
+        /// <summary>
+        /// The .exe.config's named-pipe endpoint is the one this host replaces (Mono cannot even
+        /// read a netNamedPipeBinding configuration), so the configuration file is not applied.
+        /// </summary>
+        protected override void ApplyConfiguration()
+        {
         }
     }
 }
