@@ -38,8 +38,6 @@ namespace Telrario.WcfNamedPipe
 
             return new UriBuilder("net.tcp", "127.0.0.1", Port, address.AbsolutePath).Uri;
         }
-
-        public static NetTcpBinding CreateBinding(SecurityMode mode) => new NetTcpBinding(mode);
     }
 }
 
@@ -115,9 +113,9 @@ namespace Telrario.AgentServices.Remote
     public class ServiceHost : System.ServiceModel.ServiceHost
     {
         public ServiceHost(object singletonInstance, Uri baseAddress)
-            : base(singletonInstance, baseAddress, PipeAddressMapper.ToTcp(baseAddress))
+            : base(singletonInstance)
         {
-            AddServiceEndpoint(typeof(IRemoteTrayService), PipeAddressMapper.CreateBinding(SecurityMode.None), PipeAddressMapper.ToTcp(baseAddress));
+            AddServiceEndpoint(typeof(IRemoteTrayService), new NetTcpBinding(SecurityMode.None), PipeAddressMapper.ToTcp(baseAddress));
         }
 
         /// <summary>
