@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.ServiceModel;
 using System.Threading;
+using System.Threading.Tasks;
 using Autofac;
 using QuanoBex.Model.ServiceCommClient;
 using Telrario.AgentServices.Model;
@@ -49,8 +51,7 @@ namespace Telrario.Tests
                 controller.SendCoreMessage("service started");
                 controller.SetTeamServerConnected();
 
-                var server = container.Resolve<System.Collections.Generic.IEnumerable<IProcessingServer>>().OfType<RemoteTrayHostProcessingServer>().Single();
-                var hosting = server.Process(cancellation.Token, new ProcessingServerContext(server.Name));
+                var hosting = StartHost(container, cancellation.Token);
 
                 var apps = Retry(() => client.GetApplications(ServerType.IIS_Full));
                 Assert.Equal(new[] { ("shop", @"C:\inetpub\shop\") }, apps.Select(a => (a.ApplicationName, a.PhysicalPath)));
@@ -72,6 +73,79 @@ namespace Telrario.Tests
 
                 Assert.Throws<ServiceCommException>(() => client.GetTeamServerStatus());
             }
+        }
+
+        [Fact]
+        public void EveryCallReturnsPromptlyInARowAndFromTwoThreadsAtOnce()
+        {
+            using (var container = new ContainerBuilder().WithTelrarioConventions().AddRegistry<AgentServicesRegistry>().Build())
+            using (var cancellation = new CancellationTokenSource())
+            using (var client = new PipeCommClient())
+            {
+                var controller = container.Resolve<IRemoteTrayController>();
+                controller.AddApplication(new ApplicationDefinition(@"C:\inetpub\shop\") { AppName = "shop", Status = ApplicationStatus.Found });
+                controller.SendCoreMessage("service started");
+                StartHost(container, cancellation.Token);
+                Retry(() => client.GetTeamServerStatus());
+
+                for (int i = 0; i < 2000; i++)
+                {
+                    Assert.Equal("shop", Assert.Single(Within(() => client.GetApplications(ServerType.IIS_Full))).ApplicationName);
+                }
+
+                // The tray's poll thread and its UI thread share one client.
+                var poll = Task.Run(() => Enumerable.Range(0, 300).Select(_ => Within(() => client.GetQueuedMessages(DateTime.MinValue))).ToList());
+                var ui = Task.Run(() => Enumerable.Range(0, 300).Select(_ => Within(() => client.GetTeamServerStatus())).ToList());
+                Assert.All(ui.Result, status => Assert.Equal(TeamServerStatus.Unknown, status));
+                Assert.All(poll.Result, messages => Assert.Equal("service started", Assert.IsType<CoreMessage>(Assert.Single(messages)).Message));
+                cancellation.Cancel();
+            }
+        }
+
+        [Fact]
+        public void HostStoppingWhileTheClientCallsFailsCallsOnlyWithServiceCommException()
+        {
+            using (var container = new ContainerBuilder().WithTelrarioConventions().AddRegistry<AgentServicesRegistry>().Build())
+            using (var cancellation = new CancellationTokenSource())
+            using (var client = new PipeCommClient())
+            {
+                StartHost(container, cancellation.Token);
+                Retry(() => client.GetTeamServerStatus());
+                var failures = new System.Collections.Concurrent.ConcurrentBag<Exception>();
+                var calling = Task.Run(() =>
+                {
+                    while (failures.IsEmpty)
+                    {
+                        try
+                        {
+                            Within(() => client.GetApplicationPools());
+                        }
+                        catch (Exception exception)
+                        {
+                            failures.Add(exception);
+                        }
+                    }
+                });
+
+                Thread.Sleep(500);
+                cancellation.Cancel();
+                Assert.True(calling.Wait(TimeSpan.FromSeconds(30)));
+                Assert.IsType<ServiceCommException>(Assert.Single(failures));
+                Assert.IsType<EndpointNotFoundException>(Assert.Throws<ServiceCommException>(() => client.GetApplicationPools()).InnerException);
+            }
+        }
+
+        private static Task StartHost(IContainer container, CancellationToken cancellation)
+        {
+            var server = container.Resolve<System.Collections.Generic.IEnumerable<IProcessingServer>>().OfType<RemoteTrayHostProcessingServer>().Single();
+            return server.Process(cancellation, new ProcessingServerContext(server.Name));
+        }
+
+        private static T Within<T>(Func<T> call)
+        {
+            var task = Task.Run(call);
+            Assert.True(Task.WhenAny(task, Task.Delay(TimeSpan.FromSeconds(10))).Result == task, "A call through PipeCommClient stalled.");
+            return task.GetAwaiter().GetResult();
         }
 
         private static T Retry<T>(Func<T> call)
