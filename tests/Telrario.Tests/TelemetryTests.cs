@@ -78,6 +78,18 @@ namespace Telrario.Tests
             Assert.True((decimal)payload["fields"]["Process.Memory.Physical.Bytes.Current"] > 0);
         }
 
+        [Fact]
+        public void TheServiceRegistrationsReportTheRuntimesGcCommittedAndReservedBytes()
+        {
+            var counters = BuildContainer().Resolve<IMetricCounterCollection>().GetCounters().Result;
+
+            Assert.All(new[] { "Committed", "Reserved" }, gc =>
+            {
+                Assert.True(counters.ContainsKey($"Service.Gc.{gc}.Bytes.Current"));
+                Assert.True(counters.ContainsKey($"Service.Gc.{gc}.Bytes.Maximum"));
+            });
+        }
+
         [Theory]
         [InlineData("TELRARIO_AGENT_TELEMETRY_OPTOUT", "true", 200, 0)]
         [InlineData("TELRARIO_DOTNET_TELEMETRY_OPTOUT", " 1 ", 200, 0)]

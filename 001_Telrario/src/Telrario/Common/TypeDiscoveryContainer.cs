@@ -23,6 +23,7 @@ namespace Telrario.Common
     using Telrario.Common.Telemetry.Clients;
     using Telrario.Common.Telemetry.Data.Counters;
     using Telrario.Common.Telemetry.Data.Counters.Implementations;
+    using Telrario.Common.Telemetry.Data.Counters.Snapshots;
     using Telrario.Common.Telemetry.Data.Getters;
     using Telrario.Common.Telemetry.Services.Exceptions;
     using Telrario.Common.Telemetry.Services.Metrics;
@@ -379,6 +380,8 @@ namespace Telrario.Common
                     typeof(ProcessMemoryPagedCounter),
                     typeof(ProcessMemoryPhysicalCounter),
                     typeof(ProcessProcessorCounter),
+                    typeof(GcCommittedBytesCounter),
+                    typeof(GcReservedBytesCounter),
                     typeof(SemanticSqlInjectionCache.Hits),
                     typeof(SemanticSqlInjectionCache.Misses),
                 }

@@ -6,6 +6,7 @@ using Telrario.Common.Logs;
 using Telrario.Common.Processing;
 using Telrario.Common.Telemetry;
 using Telrario.Common.Telemetry.Data.Counters;
+using Telrario.Common.Telemetry.Data.Counters.Snapshots;
 using NLog;
 
 namespace Telrario.AgentServices.Jobs
