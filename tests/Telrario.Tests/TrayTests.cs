@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -126,6 +128,46 @@ namespace Telrario.Tests
                 grid.Sort(grid.Columns[0], ListSortDirection.Ascending);
                 Assert.Equal(new[] { "a", "b", "c" }, pools.Select(p => p.Name));
                 Assert.Equal(SortOrder.Ascending, grid.SortOrder);
+            }
+        }
+
+        [Fact]
+        public void StartAgentServiceStartsTheServiceBesideTheTray()
+        {
+            // The tray's assembly is loaded from this folder, where the build puts the service too.
+            var service = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DotnetAgentService.exe");
+            Assert.True(File.Exists(service), "a missing service would end in a message box");
+            var environment = new Dictionary<string, string>
+            {
+                { "TELRARIO_CONFIG_PATH", Path.Combine(_dir, "telrario_security.yaml") },
+                { "TELRARIO_LOGS_DIRECTORY", Path.Combine(_dir, "logs") },
+                { "MONO_EVENTLOG_TYPE", "local:" + Path.Combine(_dir, "eventlog") },
+                { "TELRARIO_AGENT_TELEMETRY_OPTOUT", "true" },
+            };
+            var saved = environment.Keys.ToDictionary(name => name, Environment.GetEnvironmentVariable);
+            File.WriteAllText(environment["TELRARIO_CONFIG_PATH"], "enable: false\n");
+            RecordServiceStatus("Stopped");
+            try
+            {
+                foreach (var variable in environment)
+                {
+                    Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+                }
+
+                TrayServiceControl.StartAgentService();
+
+                Assert.Equal("Running", File.ReadLines(Path.Combine(_dir, "DotnetAgentSvc.status")).First());
+            }
+            finally
+            {
+                using (var stop = Process.Start(new ProcessStartInfo("mono", $"\"{service}\" stop") { UseShellExecute = false }))
+                {
+                    stop.WaitForExit();
+                }
+                foreach (var variable in saved)
+                {
+                    Environment.SetEnvironmentVariable(variable.Key, variable.Value);
+                }
             }
         }
 

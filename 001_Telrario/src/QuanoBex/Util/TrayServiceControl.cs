@@ -15,12 +15,13 @@ namespace QuanoBex.Util
     {
         /// <summary>
         /// Looks for the service executable beside the running process, falling back to the
-        /// assembly location.
+        /// assembly location. Under Mono the process is the runtime, so there only the assembly
+        /// location is used.
         /// </summary>
         public static void StartAgentService()
         {
             string exeName = "DotnetAgentService.exe";
-            String path = GetPathByProcess();
+            String path = Type.GetType("Mono.Runtime") == null ? GetPathByProcess() : null;
 
             if(path == null)
             {
