@@ -6,10 +6,13 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Autofac;
 using QuanoBex;
 using QuanoBex.FormControls;
 using QuanoBex.Model;
 using QuanoBex.Util;
+using Telrario.AgentServices.Registries;
+using Telrario.Common.Autofac;
 using Telrario.Common.Utilities;
 using Telrario.Common.Wrappers;
 using Telrario.RemoteServices.DataContracts;
@@ -168,6 +171,29 @@ namespace Telrario.Tests
                 {
                     Environment.SetEnvironmentVariable(variable.Key, variable.Value);
                 }
+            }
+        }
+
+        [Fact]
+        public void ConfigButtonIsEnabledWhenTheWindowIsMadeAfterTheFirstPoll()
+        {
+            using (new WcfTests()) // a free tray port, restored afterwards
+            using (var container = new ContainerBuilder().WithTelrarioConventions().AddRegistry<AgentServicesRegistry>().Build())
+            using (var cancellation = new CancellationTokenSource())
+            using (var controller = new TrayController(_directoryProvider))
+            {
+                WcfTests.StartHost(container, cancellation.Token);
+                Assert.True(SpinWait.SpinUntil(() => controller.MsgController.PipeConnected, 15000), "never connected");
+                using (var form = new TelrarioStatusForm(controller, _directoryProvider, new OpenLinkHandler()))
+                {
+                    var button = form.Controls.Find("btnConfig", true).Single();
+                    WaitFor(() =>
+                    {
+                        Application.DoEvents();
+                        return button.Enabled;
+                    });
+                }
+                cancellation.Cancel();
             }
         }
 

@@ -135,7 +135,7 @@ namespace Telrario.Tests
             }
         }
 
-        private static Task StartHost(IContainer container, CancellationToken cancellation)
+        internal static Task StartHost(IContainer container, CancellationToken cancellation)
         {
             var server = container.Resolve<System.Collections.Generic.IEnumerable<IProcessingServer>>().OfType<RemoteTrayHostProcessingServer>().Single();
             return server.Process(cancellation, new ProcessingServerContext(server.Name));

@@ -67,6 +67,9 @@ namespace QuanoBex.FormControls
             expressGrid.Initialize(controller, directoryProvider, openLinkHandler);
             appPoolPanel.Initialize(controller);
             statusStrip.Initialize(controller, directoryProvider);
+
+            // The first poll may have read the config settings before the panels subscribed.
+            controller.MsgController.NeedsInitialization = true;
         }
 
         private static void CreateHandles(Control control)
