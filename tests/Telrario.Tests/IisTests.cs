@@ -85,6 +85,45 @@ namespace Telrario.Tests
         }
 
         [Fact]
+        public void AnApplicationRemovedFromTheConfigurationLeavesTheServiceAndTheTray()
+        {
+            WriteApplicationHostConfig(@"<application path=""/admin"" applicationPool=""ShopPool""><virtualDirectory path=""/"" physicalPath=""" + Path.Combine(_windir, "inetpub", "admin") + @""" /></application>");
+            var container = BuildServiceContainer();
+            var serviceManager = container.Resolve<ServiceManager>();
+            var tray = container.Resolve<IRemoteTrayService>();
+
+            serviceManager.Start(new OperatingSystem(PlatformID.Win32NT, new Version(10, 0)), _stop.Token);
+            try
+            {
+                var apps = container.Resolve<IServiceData>().IISFullServer.Applications;
+                var shop = apps.Single(a => a.AppName == "Shop");
+                Assert.Equal(4, tray.GetApplications().Count);
+
+                // A write caught half way removes nothing.
+                WriteConfigFile("<configuration><system.applicationHost>");
+                Thread.Sleep(2000);
+                Assert.Equal(4, apps.Count());
+
+                WriteApplicationHostConfig();
+                var deadline = DateTime.UtcNow.AddSeconds(20);
+                while (DateTime.UtcNow < deadline && tray.GetApplications().Count > 3)
+                {
+                    Thread.Sleep(50);
+                }
+
+                Assert.Equal(new[] { "Legacy", "Shop", "api" }, apps.Select(a => a.AppName).OrderBy(n => n, StringComparer.Ordinal));
+                Assert.Equal(new[] { "Legacy", "Shop", "api" }, tray.GetApplications().Select(a => a.ApplicationName).OrderBy(n => n, StringComparer.Ordinal));
+                Assert.Same(shop, apps.Single(a => a.AppName == "Shop"));
+            }
+            finally
+            {
+                _stop.Cancel();
+                serviceManager.Stop();
+                serviceManager.Dispose();
+            }
+        }
+
+        [Fact]
         public void AnUnreadableConfigurationAtStartLeavesIisEmptyUntilItIsMended()
         {
             File.WriteAllText(ConfigFile, "<configuration><system.applicationHost>");
@@ -177,7 +216,7 @@ namespace Telrario.Tests
         private void WriteApplicationHostConfig(string extraApplication = "")
         {
             var inetpub = Path.Combine(_windir, "inetpub");
-            File.WriteAllText(ConfigFile, $@"<?xml version=""1.0"" encoding=""UTF-8""?>
+            WriteConfigFile($@"<?xml version=""1.0"" encoding=""UTF-8""?>
 <configuration>
   <system.applicationHost>
     <applicationPools>
@@ -208,6 +247,25 @@ namespace Telrario.Tests
     </sites>
   </system.applicationHost>
 </configuration>");
+        }
+
+        /// <summary>
+        /// The service may be reading the file (Mono keeps readers and writers apart in a process).
+        /// </summary>
+        private void WriteConfigFile(string text)
+        {
+            for (var attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    File.WriteAllText(ConfigFile, text);
+                    return;
+                }
+                catch (IOException) when (attempt < 20)
+                {
+                    Thread.Sleep(50);
+                }
+            }
         }
 
         private string ConfigFile => Path.Combine(_windir, "System32", "inetsrv", "config", "applicationHost.config");

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Telrario.AgentServices.Model;
 using Telrario.AgentServices.Remote;
 using Telrario.Common.Configurations;
 using Telrario.Common.Logs;
@@ -10,7 +11,7 @@ namespace Telrario.AgentServices.AppManager
     /// <summary>
     /// Keeps the full IIS server's applications and the service's app pools in step with IIS's
     /// configuration: fills the app pools at start, then reads applications and pools again
-    /// whenever applicationHost.config changes and hands what is new to the tray.
+    /// whenever applicationHost.config changes and hands what changed to the tray.
     /// </summary>
     public class IISFullAppListWatcher : IIISFullAppListWatcher
     {
@@ -58,14 +59,27 @@ namespace Telrario.AgentServices.AppManager
         }
 
         /// <summary>
-        /// Applications are only added: one that left the configuration stays known until restart.
-        /// A single write can raise several events; the lock runs them one after another.
+        /// Applications that left the configuration are removed, new ones added; those reported
+        /// only by the sensors stay. A single write can raise several events; the lock runs them
+        /// one after another.
         /// </summary>
         private void OnPotentialAppListChange(object sender, EventArgs e)
         {
             lock (_updateLock)
             {
+                // Reading the pools throws on a configuration that cannot be read (a write can
+                // raise the event before the file is complete), so nothing is removed then.
+                UpdateAppPools();
                 var apps = _serviceData.IISFullServer.Applications;
+                var configured = new ApplicationCollection();
+                _serverManagerHelper.DetectApplicationsOnIIS(configured);
+                foreach (var app in apps.Where(a => !a.IsDetectedBySensorsOnly && !configured.ContainsApplication(a.PhysicalPath)))
+                {
+                    Logger.Info($"IIS application removed - AppName:'{app.AppName}', PhysicalPath:'{app.PhysicalPath}'");
+                    apps.Remove(app.PhysicalPath);
+                    _remoteTrayController.RemoveApplication(app.PhysicalPath);
+                }
+
                 var knownPaths = apps.Keys;
                 _serverManagerHelper.DetectApplicationsOnIIS(apps);
                 foreach (var app in apps.Where(a => !knownPaths.Contains(a.PhysicalPath)))
@@ -75,7 +89,6 @@ namespace Telrario.AgentServices.AppManager
                         _remoteTrayController.AddApplication(app);
                 }
 
-                UpdateAppPools();
                 _remoteTrayController.SetAppPoolInfo(_serviceData.AppPools.Values.ToList());
             }
         }

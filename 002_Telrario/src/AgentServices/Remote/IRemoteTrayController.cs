@@ -16,6 +16,7 @@ namespace Telrario.AgentServices.Remote
         void SetTeamServerConnected();
         void SetTeamServerDisconnected(string errorMessage, int statusCode);
         void AddApplication(ApplicationDefinition application);
+        void RemoveApplication(string appPhysPath);
         void ResetApplicationStatistics();
         void SetAppPoolInfo(ICollection<AppPoolInfo> appPools);
         TeamServerStatus GetTeamServerStatus();
