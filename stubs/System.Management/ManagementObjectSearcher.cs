@@ -95,7 +95,7 @@ namespace System.Management
                             "TotalVirtualMemorySize", (ulong)(MemInfoKb("MemTotal") + MemInfoKb("SwapTotal")),
                             "FreeVirtualMemory", (ulong)(MemInfoKb("MemAvailable") + MemInfoKb("SwapFree")))
                     };
-                case "win32_mappedlogicaldisk":
+                case "win32_logicaldisk":
                     return DriveInfo.GetDrives().Where(d => d.IsReady && d.TotalSize > 0)
                         .Select(d => Row("Name", d.Name, "DeviceID", d.Name, "VolumeName", d.VolumeLabel,
                             "FreeSpace", (ulong)d.TotalFreeSpace, "Size", (ulong)d.TotalSize))

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Autofac;
 using NLog.Config;
 using NLog.Targets;
@@ -93,7 +94,38 @@ namespace Telrario.Tests
             Assert.NotEmpty(counters);
             Assert.False(context.IsFurtherExecutionSuppressed);
             var committedMb = counters.TryGetValue("Service.Gc.Committed.Bytes.Current", out var bytes) ? bytes / (1024 * 1024) : 0;
-            Assert.Equal(committedMb > 3, _log.Logs.Any(l => l.StartsWith("Warn|") && l.Contains("memory has been committed")));
+            Assert.Equal(committedMb > 3 * 1024, _log.Logs.Any(l => l.StartsWith("Warn|") && l.Contains("memory has been committed")));
+        }
+
+        [Theory]
+        [InlineData(50, false)]
+        [InlineData(4096, true)]
+        public void MemoryLeakDetectionJobWarnsOnlyWhenCommittedMemoryPassesThreeGigabytes(long committedMb, bool warns)
+        {
+            var committed = new GcCommittedBytes();
+            committed.Set(committedMb * 1024 * 1024);
+
+            new MemoryLeakDetectionJob(new MetricCounterCollection(new IMetricCounter[] { committed })).Process(CancellationToken.None, new BackgroundJobContext()).Wait();
+
+            Assert.Equal(warns, _log.Logs.Any(l => l.StartsWith("Warn|") && l.Contains("memory has been committed")));
+        }
+
+        /// <summary>
+        /// 6% of 32 GB virtual and 16 GB physical memory free, under both percent thresholds: 2 GB and
+        /// 1 GB free stay above the 1 GB and 250 MB floors, 512 MB and 128 MB do not.
+        /// </summary>
+        [Theory]
+        [InlineData(2048, 1024, 0)]
+        [InlineData(512, 128, 2)]
+        public void SystemMetricsJobWarnsAboutMemoryOnlyBelowItsAbsoluteFloors(long freeVirtualMb, long freePhysicalMb, int warnings)
+        {
+            var metrics = new FixedMetrics(freeVirtualMb * 1024, 32L << 20, freePhysicalMb * 1024, 16L << 20);
+            var job = new SystemMetricsJob(_container.Resolve<ITelrarioDirectoryProvider>(), metrics,
+                _container.Resolve<ISystemMetricsEvaluator>(), _container.Resolve<ISystemMetricsChangeTracker>());
+
+            job.Process(CancellationToken.None, new BackgroundJobContext()).Wait();
+
+            Assert.Equal(warnings, _log.Logs.Count(l => l.StartsWith("Warn|") && l.Contains("memory are free")));
         }
 
         [Fact]
@@ -169,6 +201,27 @@ namespace Telrario.Tests
         private static void AddPool(IServiceData data, string name, string clr, int apps, AppPoolStatus status)
         {
             data.AppPools[name] = new AppPoolInfo(name, true, true, "ApplicationPoolIdentity", clr, name) { AppCount = apps, Status = status };
+        }
+
+        private class GcCommittedBytes : LongMetricValue
+        {
+            public override string Name => "Service.Gc.Committed.Bytes";
+        }
+
+        private class FixedMetrics : ISystemMetricsProvider
+        {
+            private readonly long _freeVirtualKb, _totalVirtualKb, _freePhysicalKb, _totalPhysicalKb;
+
+            public FixedMetrics(long freeVirtualKb, long totalVirtualKb, long freePhysicalKb, long totalPhysicalKb)
+            {
+                (_freeVirtualKb, _totalVirtualKb, _freePhysicalKb, _totalPhysicalKb) = (freeVirtualKb, totalVirtualKb, freePhysicalKb, totalPhysicalKb);
+            }
+
+            public Task<long> GetTotalPhysicalMemoryKb(CancellationToken cancellationToken = default) => Task.FromResult(_totalPhysicalKb);
+            public Task<long> GetFreePhysicalMemoryKb(CancellationToken cancellationToken = default) => Task.FromResult(_freePhysicalKb);
+            public Task<long> GetTotalVirtualMemoryKb(CancellationToken cancellationToken = default) => Task.FromResult(_totalVirtualKb);
+            public Task<long> GetFreeVirtualMemoryKb(CancellationToken cancellationToken = default) => Task.FromResult(_freeVirtualKb);
+            public Task<IReadOnlyList<ILogicalDiskInfo>> GetDiskInfo(CancellationToken cancellationToken = default) => Task.FromResult<IReadOnlyList<ILogicalDiskInfo>>(new ILogicalDiskInfo[0]);
         }
 
         private static long MemInfoKb(string key)

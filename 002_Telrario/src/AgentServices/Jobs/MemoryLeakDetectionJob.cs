@@ -43,11 +43,11 @@ namespace Telrario.AgentServices.Jobs
 
             if (counters.TryGetValue("Service.Gc.Committed.Bytes.Current", out decimal committedBytes))
             {
-                // Converts bytes to megabytes in decimal, e.g. 5,242,880 bytes gives 5 MB, which
-                // exceeds the 3 MB limit.
+                // Converts bytes to megabytes in decimal, e.g. 5,242,880 bytes gives 5 MB, well
+                // under the 3 GB (3,072 MB) limit.
                 var committedMb = committedBytes / (1024 * 1024);
 
-                if (committedMb > 3)
+                if (committedMb > 3 * 1024)
                 {
                     Logger.Warn(() => $"The runtime reports that {Math.Round(committedMb, 2)}MB of memory has been committed to. " +
                                       "This is greater than expected and could suggest a problem with the service. " +

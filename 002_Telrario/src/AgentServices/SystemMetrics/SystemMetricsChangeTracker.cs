@@ -13,27 +13,28 @@ namespace Telrario.AgentServices.SystemMetrics
 
         public bool ShouldLogVirtualMemoryUsageChange(bool thresholdReached)
         {
-            // Result alternates while the threshold stays reached: true, false, true, ... It goes
-            // false as soon as the threshold is no longer reached.
-            _loggedVirtualMemoryUsageThresholdReached = thresholdReached && !_loggedVirtualMemoryUsageThresholdReached;
-            return _loggedVirtualMemoryUsageThresholdReached;
+            // True only on the run where the threshold becomes reached; while it stays reached the
+            // result is false, and once it is no longer reached the next breach is logged again.
+            var shouldLog = thresholdReached && !_loggedVirtualMemoryUsageThresholdReached;
+            _loggedVirtualMemoryUsageThresholdReached = thresholdReached;
+            return shouldLog;
         }
 
         public bool ShouldLogPhysicalMemoryUsageChange(bool thresholdReached)
         {
-            _loggedPhysicalMemoryUsageThresholdReached = thresholdReached && !_loggedPhysicalMemoryUsageThresholdReached;
-            return _loggedPhysicalMemoryUsageThresholdReached;
+            var shouldLog = thresholdReached && !_loggedPhysicalMemoryUsageThresholdReached;
+            _loggedPhysicalMemoryUsageThresholdReached = thresholdReached;
+            return shouldLog;
         }
 
         public bool ShouldLogLogicalDiskSpaceUsageChange(string drive, bool thresholdReached)
         {
             // An unseen drive starts as not logged, so its first breach returns true.
             _loggedDriveSpaceUsageThresholdReached.TryGetValue(drive, out var loggedDriveSpaceUsage);
-            loggedDriveSpaceUsage = thresholdReached && !loggedDriveSpaceUsage;
-            // Each drive keeps its own flag, with the same alternating result as the memory
-            // checks.
-            _loggedDriveSpaceUsageThresholdReached[drive] = loggedDriveSpaceUsage;
-            return loggedDriveSpaceUsage;
+            var shouldLog = thresholdReached && !loggedDriveSpaceUsage;
+            // Each drive keeps its own flag, logged on a change as the memory checks are.
+            _loggedDriveSpaceUsageThresholdReached[drive] = thresholdReached;
+            return shouldLog;
         }
     }
 }

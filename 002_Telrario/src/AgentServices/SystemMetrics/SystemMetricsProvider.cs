@@ -83,7 +83,7 @@ namespace Telrario.AgentServices.SystemMetrics {
         public async Task<IReadOnlyList<ILogicalDiskInfo>> GetDiskInfo(CancellationToken cancellationToken = default) {
             var disks = new List<ILogicalDiskInfo>();
 
-            using (var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_MappedLogicalDisk")) {
+            using (var searcher = new ManagementObjectSearcher("SELECT * FROM Win32_LogicalDisk")) {
                 foreach (var obj in await searcher.GetAsync(cancellationToken)) {
                     // Disks are keyed by their root ("C:" becomes "C:\"), the form the job
                     // matches against; a drive without a name is skipped.
@@ -103,7 +103,7 @@ namespace Telrario.AgentServices.SystemMetrics {
                 }
             }
 
-            // The result is always a list and never null. It is empty when no mapped drive passes
+            // The result is always a list and never null. It is empty when no drive passes
             // the checks above.
             return disks;
         }
