@@ -108,6 +108,12 @@ namespace Telrario.AgentServices.Utilities
             {
                 Logger.Info("WAS Service is not installed. Telrario.NET service will not attempt to attach to IIS.");
             }
+            catch (AggregateException e)
+            {
+                // The WMI query failed inside the task (e.g. access denied); as on timeout,
+                // processId 0 makes the caller skip the profiler check and return true.
+                Logger.Warn(e, "Finding processId of WAS service via WMI failed.");
+            }
 
             return 0;
         }

@@ -64,7 +64,7 @@ namespace Telrario.AgentServices.SensorEngine.SensorSetup.Installing
         {
             Logging.GlobalLogger.Debug(() => "Disabling Telrario.NET Profiler via IIS Environment using CIE");
             // Passing true skips the missing-engine check so uninstall works after the engine is
-            // gone; the set holds only the path variables for DLLs found now.
+            // gone; the set then still holds the path variables install added.
             var environmentVariables = this.CreateProfilerEnvironment(_installDirectory, _dataDirectory, true);
             _iisEnvironmentHelper.RemoveEnvironmentVariablesForIIS(environmentVariables);
             return Task.FromResult(true);
@@ -114,7 +114,7 @@ namespace Telrario.AgentServices.SensorEngine.SensorSetup.Installing
                 @"v1",
                 @"InstrumentationEngine.ProfilerProxy_x86.dll");
 
-            if (_fileWrap.Exists(cieProfilerPath32))
+            if (isUninstalling || _fileWrap.Exists(cieProfilerPath32))
             {
                 Logging.GlobalLogger.Debug(() => $"Found the 32-bit CLR Instrumentation Engine library at {cieProfilerPath32}");
                 // The same proxy DLL serves both .NET Framework (COR_) and .NET Core (CORECLR_)
@@ -146,7 +146,7 @@ namespace Telrario.AgentServices.SensorEngine.SensorSetup.Installing
                            @"v1",
                            @"InstrumentationEngine.ProfilerProxy_x64.dll");
 
-                if (_fileWrap.Exists(cieProfilerPath64))
+                if (isUninstalling || _fileWrap.Exists(cieProfilerPath64))
                 {
                     Logging.GlobalLogger.Debug(() => $"Found the 64-bit CLR Instrumentation Engine library at {cieProfilerPath64}");
                     environmentVariables["COR_PROFILER_PATH_64"] = cieProfilerPath64;

@@ -1,4 +1,4 @@
-using Telrario.Common.Logs.Logging;
+using Telrario.Common.Logs;
 using Telrario.Common.Utilities;
 using System;
 using System.Diagnostics;
