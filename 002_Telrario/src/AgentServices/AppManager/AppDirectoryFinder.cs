@@ -31,7 +31,7 @@ namespace Telrario.AgentServices.AppManager
 
             foreach (var subDirectory in _fileWrap.GetDirectories(physicalPath, "*", SearchOption.AllDirectories))
             {
-                if (ShouldDirectoryBeIncluded(subDirectory, subAppDirectories))
+                if (ShouldDirectoryBeIncluded(physicalPath, subDirectory, subAppDirectories))
                 {
                     yield return subDirectory;
                 }
@@ -58,7 +58,7 @@ namespace Telrario.AgentServices.AppManager
 
                 // The trailing separator is trimmed so that the nested root itself also matches
                 // the prefix test, e.g. "C:\a\sub\" becomes "C:\a\sub", which excludes both
-                // "C:\a\sub" and "C:\a\sub\x".
+                // "C:\a\sub" and "C:\a\sub\x" but not the sibling "C:\a\sub2".
                 if (candidateDirectory.EndsWith("\\"))
                 {
                     candidateDirectory = candidateDirectory.Remove(candidateDirectory.Length - 1);
@@ -70,18 +70,20 @@ namespace Telrario.AgentServices.AppManager
             return subAppDirectories;
         }
 
-        private static bool ShouldDirectoryBeIncluded(string candidateDirectory, IEnumerable<string> subAppDirectories)
+        private static bool ShouldDirectoryBeIncluded(string physicalPath, string candidateDirectory, IEnumerable<string> subAppDirectories)
         {
-            // This is a substring test, so folders such as "\binaries" or "\objects" are excluded
-            // too.
-            return !candidateDirectory.Contains("\\bin")
-                && !candidateDirectory.Contains("\\obj")
+            // Only the part below the application root is tested, so a root such as
+            // "C:\binaries\app" keeps its folders. This is a substring test, so folders such as
+            // "\binaries" or "\objects" under the root are excluded too.
+            var relativeDirectory = candidateDirectory.Substring(physicalPath.TrimEnd('\\').Length);
+            return !relativeDirectory.Contains("\\bin")
+                && !relativeDirectory.Contains("\\obj")
                 && !IsDirectoryUnderSubApplication(candidateDirectory, subAppDirectories);
         }
 
         private static bool IsDirectoryUnderSubApplication(string candidateDirectory, IEnumerable<string> subAppDirectories)
         {
-            return subAppDirectories.Any(candidateDirectory.StartsWith);
+            return subAppDirectories.Any(subAppDirectory => (candidateDirectory + "\\").StartsWith(subAppDirectory + "\\"));
         }
     }
 }

@@ -148,9 +148,8 @@ namespace Telrario.AgentServices.AppManager
 
         private static AppPoolInfo GetAppPoolForApp(List<AppPoolInfo> appPools, string appPoolName)
         {
-            // This match is case-sensitive, whereas AppCollectionBuilder matches pools in lower
-            // case, so the two builders can disagree about a pool whose name differs only in case.
-            return appPools.FirstOrDefault(ap => string.Equals(ap.Name, appPoolName, System.StringComparison.Ordinal));
+            // IIS pool names ignore case, as AppCollectionBuilder's lower-case match does.
+            return appPools.FirstOrDefault(ap => string.Equals(ap.Name, appPoolName, System.StringComparison.OrdinalIgnoreCase));
         }
 
         private static string GetPhysicalPathForApp(IApplication app)

@@ -250,25 +250,24 @@ namespace Telrario.AgentServices.Model
                 using (var cancellationTokenSource = new CancellationTokenSource())
                 {
                     // The processor name comes back through a ref local because a Task has only
-                    // one result; it stays empty if the task times out or fails.
-                    using (var task = new Task<uint>(() => GetCoreCountAndProcessorNameWithWMI(wmiWaitTime, ref processorName), cancellationTokenSource.Token))
+                    // one result; it stays empty if the task times out or fails. The task is not
+                    // disposed, since disposing one that is still running throws.
+                    var task = new Task<uint>(() => GetCoreCountAndProcessorNameWithWMI(wmiWaitTime, ref processorName), cancellationTokenSource.Token);
+                    task.Start();
+                    // On timeout the task keeps running; cancelling the token does not stop a
+                    // task that has already started, and its later result is ignored.
+                    if (task.Wait(wmiWaitTime))
                     {
-                        task.Start();
-                        // On timeout the task keeps running; cancelling the token does not stop a
-                        // task that has already started, and its later result is ignored.
-                        if (task.Wait(wmiWaitTime))
+                        // it would be odd that there would be less than 1 core
+                        if (task.Result > 0)
                         {
-                            // it would be odd that there would be less than 1 core
-                            if (task.Result > 0)
-                            {
-                                customProperties["host.numcores"] = task.Result.ToString();
-                            }
+                            customProperties["host.numcores"] = task.Result.ToString();
                         }
-                        else
-                        {
-                            Logger.Debug(() => "ManagementObjectSearcher/WMI timed out when looking up processor info.");
-                            cancellationTokenSource.Cancel();
-                        }
+                    }
+                    else
+                    {
+                        Logger.Debug(() => "ManagementObjectSearcher/WMI timed out when looking up processor info.");
+                        cancellationTokenSource.Cancel();
                     }
                 }
             }

@@ -23,6 +23,9 @@ namespace Telrario.AgentServices.Utilities
             // are not seen; a failed lookup throws and is retried on the next call.
             if (_highestInstalledVersion != null) return _highestInstalledVersion;
 
+            // The maximum is built in a local and cached only once complete, so a lookup that
+            // throws part way leaves nothing cached.
+            Version highestInstalledVersion = null;
             using (var key = _registryWrap.GetKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\"))
             {
                 if (key == null)
@@ -39,7 +42,7 @@ namespace Telrario.AgentServices.Utilities
                         // The v4 result overwrites without comparison, since any 4.5+ release
                         // outranks every pre-4.5 entry; an earlier pre-4.5 maximum is simply
                         // replaced.
-                        _highestInstalledVersion = Get45PlusReleaseValue(key);
+                        highestInstalledVersion = Get45PlusReleaseValue(key);
                     }
                     else if (subKeyName.StartsWith("v"))
                     {
@@ -47,9 +50,9 @@ namespace Telrario.AgentServices.Utilities
 
                         // Subkeys come in registry order, so the maximum is kept by comparison
                         // rather than by position.
-                        if (_highestInstalledVersion == null || installedVersion > _highestInstalledVersion)
+                        if (highestInstalledVersion == null || installedVersion > highestInstalledVersion)
                         {
-                            _highestInstalledVersion = installedVersion;
+                            highestInstalledVersion = installedVersion;
                         }
                     }
                 }
@@ -57,12 +60,12 @@ namespace Telrario.AgentServices.Utilities
 
             // Reached when no subkey yields a version, for example when every "v" subkey has no
             // Install flag or Version anywhere below it.
-            if (_highestInstalledVersion == null)
+            if (highestInstalledVersion == null)
             {
                 throw new Exception("Unable to determine .NET Framework version.");
             }
 
-            return _highestInstalledVersion;
+            return _highestInstalledVersion = highestInstalledVersion;
         }
 
         //From: https://docs.microsoft.com/en-us/dotnet/framework/migration-guide/how-to-determine-which-versions-are-installed
