@@ -1,9 +1,15 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Autofac;
 using Telrario.Common.Autofac;
 using Telrario.Common.Logs;
+using Telrario.Common.Logs.Internal;
+using Telrario.Common.Logs.Internal.Util;
 using Telrario.Common.Registries;
 using Telrario.Common.Utilities;
 using Xunit;
@@ -57,6 +63,101 @@ namespace Telrario.Tests
                 }
             }
         }
+
+        [Fact]
+        public void TheBufferRingExportsFormattedMessagesAndEachOnceWhenPolledFromTheReturnedIndex()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), "telrario-logs-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                NLogManager.ReconfigureLogLevelAndReload("info");
+                NLogManager.ConfigureAndReload(Settings(directory, false));
+                var logger = NLogManager.CreateLogger("Telrario.Tests.LoggingTests");
+                logger.Info("first poll {0}", 1);
+                var first = NLogManager.GetBufferRing(Guid.Empty, -1);
+                logger.Info("second poll {0}", 2);
+                var second = NLogManager.GetBufferRing(first.InstanceId, first.Index);
+
+                Assert.Contains(first.Messages, message => message.Message == "first poll 1");
+                Assert.Equal(new[] { "second poll 2" }, second.Messages.Where(message => message.LoggerName == logger.Name).Select(message => message.Message));
+            }
+            finally
+            {
+                NLogManager.ConfigureForTesting(new NLog.Config.LoggingConfiguration());
+                Directory.Delete(directory, true);
+            }
+        }
+
+        [Fact]
+        public void ConsoleLoggingLeavesOutSuppressedLoggers()
+        {
+            var console = new StringWriter();
+            var savedOut = Console.Out;
+            Console.SetOut(console);
+            try
+            {
+                NLogManager.ReconfigureLogLevelAndReload("info");
+                NLogManager.ConfigureAndReload(Settings(null, true));
+                NLogManager.CreateLogger("Suppressed.Tests").Info("suppressed line");
+                NLogManager.CreateLogger("Telrario.Tests.LoggingTests").Info("console line");
+            }
+            finally
+            {
+                NLogManager.ConfigureForTesting(new NLog.Config.LoggingConfiguration());
+                Console.SetOut(savedOut);
+            }
+
+            Assert.Contains("console line", console.ToString());
+            Assert.DoesNotContain("suppressed line", console.ToString());
+        }
+
+        [Fact]
+        public void AMaskIsAKeyedHashAndMaskingTheValueAgainAfterItWasRenderedAddsNoEntry()
+        {
+            var context = new MaskedValuesContext();
+
+            string mask = context.Mask("secret", "pwd").ToString();
+            string again = context.Mask("secret", "pwd").ToString();
+
+            Assert.Matches("^<pwd:[0-9A-F]{8}>$", mask);
+            Assert.Equal(mask, again);
+            Assert.Single(context.GetMaskedValues());
+            using (var sha1 = SHA1.Create())
+            {
+                var unkeyed = sha1.ComputeHash(Encoding.UTF8.GetBytes("secret")).Take(4).Select(b => b.ToString("X2"));
+                Assert.NotEqual("<pwd:" + string.Concat(unkeyed) + ">", mask);
+            }
+        }
+
+        [Fact]
+        public void ACorrelationScopeDisposedWhileAParallelFlowHoldsItsOwnRestoresTheOuterId()
+        {
+            using (LoggingContext.CreateCorrelationScope())
+            {
+                var outer = CorrelationIdContext.Current;
+                var pushed = new ManualResetEventSlim();
+                var release = new ManualResetEventSlim();
+                var parallel = Task.Run(() =>
+                {
+                    using (LoggingContext.CreateCorrelationScope())
+                    {
+                        pushed.Set();
+                        release.Wait();
+                    }
+                });
+                pushed.Wait();
+                using (LoggingContext.CreateCorrelationScope())
+                {
+                }
+
+                release.Set();
+                parallel.Wait();
+                Assert.Equal(outer.Value, CorrelationIdContext.Current.Value);
+            }
+        }
+
+        private static LoggingSettings Settings(string directory, bool consoleEnabled) =>
+            new LoggingSettings(LoggingType.Service, null, "INFO", directory, consoleEnabled, DateTimeOffset.Now, 10, 2, new LogFileNameFormatter(new LogFileUniqueId()), false);
 
         private class EventLogger : IEventLogger
         {

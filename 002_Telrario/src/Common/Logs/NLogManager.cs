@@ -141,7 +141,6 @@ namespace Telrario.Common.Logs
             };
 
             configuration.AddTarget("telrario-dotnet", target);
-            configuration.AddRuleForAllLevels(target);
 
             var conventions = new List<ILoggerRuleConvention>
             {
@@ -156,6 +155,10 @@ namespace Telrario.Common.Logs
                 ApplyTelrarioRuleConventions(loggerRule);
                 configuration.LoggingRules.Add(loggerRule);
             }
+
+            // The console rule comes after the suppression rule, whose Final stops suppressed
+            // events before they reach the console.
+            configuration.AddRuleForAllLevels(target);
         }
 
         /// <summary>
@@ -210,17 +213,17 @@ namespace Telrario.Common.Logs
         /// </summary>
         public static void ReconfigureLogLevelAndReload(string logLevel)
         {
-            // Input is matched case-insensitively and trimmed. "fatal" maps to Error, "disabled"
+            // Input is matched case-insensitively and trimmed. "fatal" maps to Fatal, "disabled"
             // to Off, and any unrecognised text to Warn, so a typo never turns logging off. A null
             // argument throws.
-            var parsedLogLevel = logLevel.ToLower().Trim() switch
+            var parsedLogLevel = logLevel.ToLowerInvariant().Trim() switch
             {
                 "trace" => LogLevel.Trace,
                 "debug" => LogLevel.Debug,
                 "info" => LogLevel.Info,
                 "warn" => LogLevel.Warn,
                 "error" => LogLevel.Error,
-                "fatal" => LogLevel.Error,
+                "fatal" => LogLevel.Fatal,
                 "off" => LogLevel.Off,
                 "disabled" => LogLevel.Off,
                 _ => LogLevel.Warn

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 
 namespace Telrario.Common.Logs
@@ -32,17 +33,14 @@ namespace Telrario.Common.Logs
         /// </summary>
         public static IDisposable CreateCorrelationScopeWithId(CorrelationId correlationId)
         {
-            // AsyncLocal gives each async flow its own stack reference; a flow that copied a
-            // parent's reference shares that same Stack instance.
+            // AsyncLocal gives each async flow its own stack reference; flows started from this
+            // one share that reference, so the stack is copied rather than changed in place.
             var stack = CurrentCorrelationStack.Value;
 
-            if (stack is null)
-            {
-                stack = new Stack<CorrelationId>(1);
-                // Storing the new stack here makes it visible to this flow and to flows started
-                // from it afterwards.
-                CurrentCorrelationStack.Value = stack;
-            }
+            // Storing the new stack here makes it visible to this flow and to flows started from
+            // it afterwards, while flows that share the old one keep it unchanged.
+            stack = stack is null ? new Stack<CorrelationId>(1) : new Stack<CorrelationId>(stack.Reverse());
+            CurrentCorrelationStack.Value = stack;
 
             // Nested scopes push on top, so disposing the inner one restores the outer id.
             stack.Push(correlationId);
@@ -62,6 +60,9 @@ namespace Telrario.Common.Logs
                     // throw.
                     if (stack.Count > 0)
                     {
+                        // Popped from a copy, so flows sharing the stack keep their ids.
+                        stack = new Stack<CorrelationId>(stack.Reverse());
+                        CurrentCorrelationStack.Value = stack;
                         stack.Pop();
 
                         if (stack.Count > 0)

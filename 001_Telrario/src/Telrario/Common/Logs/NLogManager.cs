@@ -157,10 +157,9 @@ namespace Telrario.Common.Logs
             };
 
             configuration.AddTarget("telrario-dotnet", consoleLogging);
-            // Suppression is added after the catch-all console rule, so it is evaluated after
-            // events have already been written to the console.
+            // The catch-all console rule is added after the suppression rule, whose Final stops
+            // suppressed events before they reach the console.
             var suppressionRule = new LogSuppressionRuleConvention();
-            configuration.AddRuleForAllLevels(consoleLogging, "*");
 
             var otherRules = new List<ILoggerRuleConvention>
             {
@@ -173,6 +172,8 @@ namespace Telrario.Common.Logs
                 ApplyTelrarioRuleConventions(rule);
                 configuration.LoggingRules.Add(rule);
             }
+
+            configuration.AddRuleForAllLevels(consoleLogging, "*");
         }
 
         public static void ConfigureMemoryBufferingAndReload()
@@ -224,19 +225,19 @@ namespace Telrario.Common.Logs
         }
 
         /// <summary>
-        /// Matching ignores case and surrounding whitespace; "fatal" maps to Error, and any unknown
+        /// Matching ignores case and surrounding whitespace; "fatal" maps to Fatal, and any unknown
         /// value falls back to Warn. A null argument throws.
         /// </summary>
         public static void ReconfigureLogLevelAndReload(string logLevel)
         {
-            var level = logLevel.ToLower().Trim() switch
+            var level = logLevel.ToLowerInvariant().Trim() switch
             {
                 "trace" => LogLevel.Trace,
                 "debug" => LogLevel.Debug,
                 "info" => LogLevel.Info,
                 "warn" => LogLevel.Warn,
                 "error" => LogLevel.Error,
-                "fatal" => LogLevel.Error,
+                "fatal" => LogLevel.Fatal,
                 "off" => LogLevel.Off,
                 "disabled" => LogLevel.Off,
                 _ => LogLevel.Warn

@@ -62,14 +62,14 @@ namespace Telrario.Common.Logs.Internal
                     {
                         messages.Add(new ExportedLogEventMessage(logEvent.LoggerName,
                                                                  logEvent.Level.ToString(),
-                                                                 logEvent.Message,
+                                                                 logEvent.FormattedMessage,
                                                                  logEvent.Exception?.ToString()));
                     }
                 }
 
-                // The reader passes the returned _lastIndex less one back as afterIndex; passing
-                // it unchanged would skip the next event.
-                return new ExportedLogEventMessages(messages, _lastIndex, _instanceId);
+                // The returned index is that of the last event written (-1 before any), so the
+                // reader passes it back unchanged as afterIndex to get only newer events.
+                return new ExportedLogEventMessages(messages, _lastIndex - 1, _instanceId);
             }
             finally
             {

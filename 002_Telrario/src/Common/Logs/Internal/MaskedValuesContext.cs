@@ -68,7 +68,8 @@ namespace Telrario.Common.Logs.Internal
     {
       lock (_accessLock)
       {
-        return _context.Select(maskedValue => new KeyValuePair<string, string>(maskedValue.Masked, maskedValue.StringValue));
+        // Copied under the lock, so callers enumerate a snapshot while Mask adds to the set.
+        return _context.Select(maskedValue => new KeyValuePair<string, string>(maskedValue.Masked, maskedValue.StringValue)).ToList();
       }
     }
 
@@ -82,10 +83,21 @@ namespace Telrario.Common.Logs.Internal
 
     private record MaskedValue(object Value, string Name)
     {
+      // A random key made once per process: equal values give equal masks within this run's
+      // logs, while a mask cannot be checked against guessed values without the key.
+      private static readonly byte[] MaskKey = new HMACSHA256().Key;
+
       private string _cachedMask;
       private string _cachedValue;
 
       public string Masked => ToString();
+
+      // The cached strings are left out, so rendering a record does not change its equality or
+      // its hash while it is in the set.
+      public virtual bool Equals(MaskedValue other) => !(other is null) && Equals(Value, other.Value) && Name == other.Name;
+
+      public override int GetHashCode() => (Value?.GetHashCode() ?? 0) * 31 + (Name?.GetHashCode() ?? 0);
+
       /// <summary>
       /// The string is computed once and reused by both the mask and GetMaskedValues.
       /// </summary>
@@ -129,11 +141,13 @@ namespace Telrario.Common.Logs.Internal
 
       private static void AppendHashValue(StringBuilder builder, string input)
       {
-        using (var sha1 = SHA1.Create())
+        // The hash is keyed with MaskKey, so a short secret cannot be found from its mask by
+        // hashing guesses offline.
+        using (var hmac = new HMACSHA256(MaskKey))
         {
-          var hash = sha1.ComputeHash(Encoding.UTF8.GetBytes(input));
-          // Only the first 4 SHA-1 bytes are kept, giving 8 uppercase hex characters, for example
-          // "<pwd:1A2B3C4D>".
+          var hash = hmac.ComputeHash(Encoding.UTF8.GetBytes(input));
+          // Only the first 4 bytes of the keyed hash are kept, giving 8 uppercase hex characters,
+          // for example "<pwd:1A2B3C4D>".
           for (int i = 0; i < 4; i++)
           {
             builder.Append(hash[i].ToString("X2"));

@@ -66,18 +66,18 @@ public class LoggingCircularBuffer
                     messages.Add(new ExportedLogEventMessage(
                         logEventInfo.LoggerName,
                         logEventInfo.Level.ToString(),
-                        logEventInfo.Message,
+                        logEventInfo.FormattedMessage,
                         logEventInfo.Exception?.ToString()
                     ));
                 }
             }
 
-            // Returns the next index to be assigned, not the last one written. For example, after
-            // 5 writes it returns 5 while the newest index is 4, and "index > afterIndex" still
-            // works because no index equals 5 yet.
+            // Returns the index of the last message written (-1 before any), so passing it back as
+            // afterIndex returns only the messages written since. For example, after 5 writes it
+            // returns 4, and the next write gets index 5.
             return new ExportedLogEventMessages(
                 messages,
-                _lastIndex,
+                _lastIndex - 1,
                 _instanceId
             );
         }

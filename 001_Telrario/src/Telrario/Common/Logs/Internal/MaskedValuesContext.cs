@@ -43,10 +43,20 @@ public class MaskedValuesContext
     /// </summary>
     private record MaskedValue(object? Value, string? Name)
     {
+        // A random key made once per process: equal values give equal masks within this run's
+        // logs, while a mask cannot be checked against guessed values without the key.
+        private static readonly byte[] MaskKey = new HMACSHA256().Key;
+
         private string? _cachedMask;
         private string? _cachedValue;
 
         public string Masked => ToString();
+
+        // The cached strings are left out, so rendering a record does not change its equality or
+        // its hash while it is in the set.
+        public virtual bool Equals(MaskedValue? other) => other is not null && Equals(Value, other.Value) && Name == other.Name;
+
+        public override int GetHashCode() => (Value?.GetHashCode() ?? 0) * 31 + (Name?.GetHashCode() ?? 0);
 
         public string? StringValue => _cachedValue ??= Value?.ToString();
 
@@ -90,17 +100,15 @@ public class MaskedValuesContext
             return _cachedMask;
         }
 
-#pragma warning disable CA5350
-
-        // SHA use is allowed for generate hashes to mask inputs
-        // its not either a security critical situation nor cryptographic
+        // The hash is keyed with MaskKey, so a short secret cannot be found from its mask by
+        // hashing guesses offline.
         private static void AppendHashValue(StringBuilder builder, string input)
         {
-            using SHA1 sha = SHA1.Create();
+            using HMACSHA256 hmac = new(MaskKey);
 
             // Only the first 4 bytes of the digest are used, giving 8 uppercase hex digits, e.g. a
             // mask like "<user:1A2B3C4D>".
-            byte[] hashBytes = sha.ComputeHash(Encoding.UTF8.GetBytes(input));
+            byte[] hashBytes = hmac.ComputeHash(Encoding.UTF8.GetBytes(input));
 
             for (int i = 0; i < 4; i++)
             {
@@ -108,7 +116,6 @@ public class MaskedValuesContext
                 builder.Append(value.ToString(@"X2"));
             }
         }
-#pragma warning restore CA5350
     }
 
     private readonly HashSet<MaskedValue> _context = new();
