@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -98,7 +99,25 @@ namespace Telrario.Tests
         }
 
         [Fact]
-        public void ChangingTheYamlFileRaisesConfigChangedWithTheChangedKeys()
+        public void EnvironmentSettingsAreFoundUnderACultureWithItsOwnCasingRules()
+        {
+            SetEnvironment("TELRARIO__APPLICATION__NAME", "env-app");
+            var savedCulture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("tr-TR");
+            try
+            {
+                Assert.Equal("env-app", BuildConfiguration().GetStringValue(telrario.application.name));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = savedCulture;
+            }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)] // saved as an editor does: a new file renamed over the old one
+        public void ChangingTheYamlFileRaisesConfigChangedWithTheChangedKeys(bool replacedByRename)
         {
             var yaml = WriteFile("telrario_security.yaml", "server:\n  name: before\n");
             SetEnvironment(ConfigFileFinder.EnvConfigLocation, yaml);
@@ -111,7 +130,16 @@ namespace Telrario.Tests
                 changed.Set();
             };
 
-            File.WriteAllText(yaml, "server:\n  name: after\n");
+            if (replacedByRename)
+            {
+                var saved = WriteFile("telrario_security.yaml.tmp", "server:\n  name: after\n");
+                File.Delete(yaml);
+                File.Move(saved, yaml);
+            }
+            else
+            {
+                File.WriteAllText(yaml, "server:\n  name: after\n");
+            }
 
             Assert.True(changed.Wait(TimeSpan.FromSeconds(20)));
             Assert.True(args.ChangedContainsAny(telrario.server.name));

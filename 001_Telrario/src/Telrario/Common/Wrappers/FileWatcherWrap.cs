@@ -36,6 +36,18 @@ namespace Telrario.Common.Wrappers
             remove => _watcher.Changed -= value;
         }
 
+        public event FileSystemEventHandler Created
+        {
+            add => _watcher.Created += value;
+            remove => _watcher.Created -= value;
+        }
+
+        public event RenamedEventHandler Renamed
+        {
+            add => _watcher.Renamed += value;
+            remove => _watcher.Renamed -= value;
+        }
+
         public void Dispose() => _watcher.Dispose();
     }
 }

@@ -17,5 +17,9 @@ namespace Telrario.Common.Wrappers
         string Path { get; set; }
 
         event FileSystemEventHandler Changed;
+
+        event FileSystemEventHandler Created;
+
+        event RenamedEventHandler Renamed;
     }
 }

@@ -145,6 +145,8 @@ namespace Telrario.Common.Configurations.Internals.ValueSources
 			// rename or recreate are also noticed.
 			fileWatcher.NotifyFilter = NotifyFilters.CreationTime | NotifyFilters.FileName | NotifyFilters.LastWrite;
 			fileWatcher.Changed += (a, b) => fileEventThrottler.Invoke();
+			fileWatcher.Created += (a, b) => fileEventThrottler.Invoke();
+			fileWatcher.Renamed += (a, b) => fileEventThrottler.Invoke();
 			fileWatcher.EnableRaisingEvents = true;
 
 			Logger.Trace(() => $"Watching '{fileLocation}' for changes.");

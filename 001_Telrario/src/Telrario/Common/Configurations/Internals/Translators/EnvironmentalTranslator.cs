@@ -30,7 +30,7 @@ namespace Telrario.Common.Configurations.Internals.Translators
         {
             // Dots become double underscores and the name is upper-cased, so "agent.logger.level"
             // becomes "TELRARIO__AGENT__LOGGER__LEVEL".
-            return $"TELRARIO__{name.Replace(".", "__").ToUpper()}";
+            return $"TELRARIO__{name.Replace(".", "__").ToUpperInvariant()}";
         }
 
     }

@@ -170,6 +170,8 @@ namespace Telrario.Common.Configurations.Internals.ValueSources
             // renaming it over the old one still raise an event.
             fileWatcher.NotifyFilter = NotifyFilters.FileName | NotifyFilters.LastWrite | NotifyFilters.CreationTime;
             fileWatcher.Changed += OnConfigFileChanged;
+            fileWatcher.Created += OnConfigFileChanged;
+            fileWatcher.Renamed += OnConfigFileChanged;
             fileWatcher.EnableRaisingEvents = true;
 
             Logger.Trace(() => $"Watching '{fileLocation}' for changes.");

@@ -23,12 +23,11 @@ namespace Telrario.Common.Configurations.Internals.ValueSources
         /// </summary>
         public bool TryGetValue(string key, [NotNullWhen(true)] out string value)
         {
-            // Reads the field once so a concurrent UpdateServerFeatures cannot swap it mid-check.
+            // Reads the field once so a concurrent UpdateServerFeatures cannot swap it mid-check;
+            // the mapper receives the same local copy that was null-checked.
             var localServerFeatures = _serverFeatures;
-            // The mapper receives the field again rather than the local copy, so it may see a
-            // newer object than the one null-checked.
             if (localServerFeatures != null 
-                && SettingToConfigMapper.TryGetServerSettingForConfigKey(key, _serverFeatures, out var serverSetting)
+                && SettingToConfigMapper.TryGetServerSettingForConfigKey(key, localServerFeatures, out var serverSetting)
                 && serverSetting != null)
             {
                 value = serverSetting;
