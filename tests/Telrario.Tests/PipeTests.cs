@@ -115,14 +115,39 @@ namespace Telrario.Tests
             Assert.DoesNotContain(_service.Tray.GetIISExpressApplications(), a => a.PhysicalPath == @"C:\x\");
         }
 
-        private static byte[] Send(PipeMessageType type, byte[] body, bool expectReply = true)
+        [Fact]
+        public void AMessageWrittenInTwoPiecesIsReadWhole()
+        {
+            var reply = Send(PipeMessageType.RequestChildDirectories, Encoding.UTF8.GetBytes(AppPath), inTwoPieces: true);
+
+            Assert.Equal(new[] { @"C:\sites\shop\java" }, JsonUtil.DeserializeFromBytes<ChildDirectoryList>(reply.Skip(4).ToArray(), Encoding.UTF8).Directories);
+        }
+
+        /// <summary>
+        /// The oversized body is read and dropped, so the connection ends without a reply instead of
+        /// being reset over unread bytes.
+        /// </summary>
+        [Fact]
+        public void AnOversizedRequestEndsWithoutAReply()
+        {
+            Assert.Empty(Send(PipeMessageType.RequestChildDirectories, Encoding.UTF8.GetBytes(@"C:\sites\" + new string('a', 600) + @"\")));
+        }
+
+        private static byte[] Send(PipeMessageType type, byte[] body, bool expectReply = true, bool inTwoPieces = false)
         {
             using (var client = new NamedPipeClientStream(".", PipeName, PipeDirection.InOut))
             {
                 client.Connect(10000);
                 var message = BitConverter.GetBytes((int)type).Concat(BitConverter.GetBytes(body.Length + 8)).Concat(body).ToArray();
-                client.Write(message, 0, message.Length);
+                var firstPiece = inTwoPieces ? message.Length / 2 : message.Length;
+                client.Write(message, 0, firstPiece);
                 client.Flush();
+                if (inTwoPieces)
+                {
+                    // The second piece reaches the server apart from the first.
+                    Thread.Sleep(200);
+                    client.Write(message, firstPiece, message.Length - firstPiece);
+                }
                 var reply = new MemoryStream();
                 if (expectReply)
                 {

@@ -21,7 +21,7 @@ namespace Telrario.AgentServices.Pipes
 
         public async Task<PipeMessageType> ReadType(Stream stream)
         {
-            await stream.ReadAsync(_messageTypeHeader, 0, 4);
+            await ReadFully(stream, _messageTypeHeader, 4);
             var messageType = BitConverter.ToInt32(_messageTypeHeader, 0);
 
             // Values outside the enum map to Unknown instead of being cast through unchecked.
@@ -37,11 +37,20 @@ namespace Telrario.AgentServices.Pipes
         public async Task<byte[]> ReadBody(Stream stream)
         {
             var messageSize = await ReadMessageSize(stream);
-            // Sizes above 512 bytes, or not positive after adjustment, yield an empty body and the
-            // body bytes are not consumed.
+            // Sizes above 512 bytes, or not positive after adjustment, yield an empty body; the
+            // body bytes of an oversized message are read and dropped, so the stream stays at the
+            // message boundary.
             if (messageSize <= 0 || messageSize > 512)
             {
                 Logger.Debug(() => $"Message with invalid size received. Size: {messageSize}");
+                var droppedBytes = new byte[512];
+                for (var remaining = messageSize; remaining > 0; remaining -= droppedBytes.Length)
+                {
+                    if (await ReadFully(stream, droppedBytes, Math.Min(remaining, droppedBytes.Length)) == 0)
+                    {
+                        break;
+                    }
+                }
                 return Array.Empty<byte>();
             }
 
@@ -50,7 +59,7 @@ namespace Telrario.AgentServices.Pipes
 
         private async Task<int> ReadMessageSize(Stream stream)
         {
-            await stream.ReadAsync(_messageSizeHeader, 0, 4);
+            await ReadFully(stream, _messageSizeHeader, 4);
             var messageSize = BitConverter.ToInt32(_messageSizeHeader, 0);
             // A size above 8 has 8 subtracted, so a header value of 20 means a 12-byte body;
             // values of 8 or less are kept as they are.
@@ -63,8 +72,23 @@ namespace Telrario.AgentServices.Pipes
         private async Task<byte[]> ReadMessageBody(Stream stream, int messageSize)
         {
             var bodyBytes = new byte[messageSize];
-            await stream.ReadAsync(bodyBytes, 0, messageSize);
+            await ReadFully(stream, bodyBytes, messageSize);
             return bodyBytes;
+        }
+
+        /// <summary>
+        /// A read may return fewer bytes than asked for, e.g. when the client writes a message in
+        /// pieces, so reads go on until all have come or the stream ends.
+        /// </summary>
+        private static async Task<int> ReadFully(Stream stream, byte[] buffer, int count)
+        {
+            var total = 0;
+            int read;
+            while (total < count && (read = await stream.ReadAsync(buffer, total, count - total)) > 0)
+            {
+                total += read;
+            }
+            return total;
         }
     }
 }
