@@ -164,5 +164,20 @@ namespace Telrario.Tests
         }
 
         public void Dispose() => Environment.SetEnvironmentVariable("TELRARIO_REMOTE_TRAY_PORT", _savedPort);
+
+        [Fact]
+        public void MessagesReturnedToAFirstQueryDoNotChangeWhenTheServiceAddsOne()
+        {
+            using (var container = new ContainerBuilder().WithTelrarioConventions().AddRegistry<AgentServicesRegistry>().Build())
+            {
+                var controller = container.Resolve<IRemoteTrayController>();
+                controller.SendCoreMessage("service started");
+
+                var messages = controller.GetQueuedMessages(DateTime.MinValue);
+                controller.SetTeamServerConnected();
+
+                Assert.IsType<CoreMessage>(Assert.Single(messages));
+            }
+        }
     }
 }

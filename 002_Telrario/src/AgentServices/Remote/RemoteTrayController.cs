@@ -307,11 +307,11 @@ namespace Telrario.AgentServices.Remote
                     return null;
                 }
 
-                // MinValue marks a first query; the live queue itself is returned rather than a
-                // copy.
+                // MinValue marks a first query; a copy of the whole queue is returned, since the
+                // caller reads it outside the lock.
                 if (lastQueryTime == DateTime.MinValue)
                 {
-                    return _messageQueue;
+                    return new List<ServiceMessage>(_messageQueue);
                 }
 
                 // Skips messages older than lastQueryTime; a message whose timestamp equals it is
