@@ -88,7 +88,7 @@ namespace Telrario.TeamServer.Services
 			{
 				// The outer await only unwraps the StartNew task; the inner Task returned by
 				// ProcessCommandQueueAsync is what gets added, so WhenAll waits for the worker
-				// loops themselves, which end only by cancellation or an exception.
+				// loops themselves, which end only by cancellation.
 				var task = await Task.Factory.StartNew(() => ProcessCommandQueueAsync(cancellationToken), TaskCreationOptions.LongRunning);
 				tasks.Add(task);
 			}
@@ -138,9 +138,18 @@ namespace Telrario.TeamServer.Services
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
-				if (_commandQueue.TryDequeue(out var command))
+				// Nothing is taken while a 429 reply or an auth error pauses sending.
+				if (CanDequeueCommands && _commandQueue.TryDequeue(out var command))
 				{
-					await ProcessCommandAsync(command);
+					try
+					{
+						await ProcessCommandAsync(command);
+					}
+					catch (Exception e)
+					{
+						// A failed call (e.g. the server is unreachable) drops its command, not the worker.
+						Logger.Error(e, "A request to Telrario failed and will not be re-queued.");
+					}
 				}
 				else
 				{
