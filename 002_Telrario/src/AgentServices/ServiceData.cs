@@ -55,9 +55,8 @@ namespace Telrario.AgentServices
 
         private static string ResolveX64VsX86IISIfNecessary(string serverExePath)
         {
-            // Only worker-process paths are rewritten. The ordinal, case-sensitive suffix check
-            // means "W3WP.EXE" skips the folder rewrite but is still lowercased.
-            if (serverExePath.EndsWith("w3wp.exe", StringComparison.Ordinal))
+            // Only worker-process paths are rewritten, whatever the case of the executable name.
+            if (serverExePath.EndsWith("w3wp.exe", StringComparison.OrdinalIgnoreCase))
             {
                 // Example: "C:\Windows\SysWOW64\inetsrv\w3wp.exe" becomes
                 // "C:\Windows\System32\inetsrv\w3wp.exe". Escaping keeps the backslashes literal.

@@ -92,11 +92,11 @@ namespace Telrario.AgentServices
             _trayController.SendCoreMessage($".NET Agent version '{version}' started.");
             Status = ServiceManagerStatus.Initializing;
 
-            // When disabled, startup returns while Status is still Initializing. Stop then skips
-            // the pipe and tray teardown, which runs only when Status is Running.
+            // When disabled, startup returns while Status is still Initializing, before the pipe
+            // server starts.
             if (!_config.GetBoolValue("enable"))
             {
-                var disabledMessage = "Fabrikam .NET Agent is not enabled and will not start. See the 'enabled' configuration setting.";
+                var disabledMessage = "Fabrikam .NET Agent is not enabled and will not start. See the 'enable' configuration setting.";
                 Logger.Warn(disabledMessage);
                 _eventLogger.LogEvent(TelrarioLogLevel.Warning, disabledMessage);
                 _trayController.SendError(RemoteServices.DataContracts.Messages.CoreErrorType.AgentDisabled, disabledMessage);
@@ -157,7 +157,9 @@ namespace Telrario.AgentServices
             // Processing is shut down whatever the status, including after a disabled or failed
             // start.
             _processingServerManager.Shutdown();
-            if (Status == ServiceManagerStatus.Running)
+            // Also after a start that failed once the pipe server was running (Status still
+            // Initializing).
+            if (Status != ServiceManagerStatus.Stopped)
             {
                 Logger.Info("Service is stopping...");
                 _namedPipeServer.Stop();

@@ -65,7 +65,8 @@ namespace Telrario.WindowsService
 
 
             // Being denied access or failing to open the mutex counts the same as not acquiring
-            // it.
+            // it; the handle opened here is not kept.
+            mutex.Dispose();
             singleInstanceMutex = null;
             return false;
         }

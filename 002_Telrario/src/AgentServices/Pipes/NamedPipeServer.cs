@@ -78,19 +78,18 @@ namespace Telrario.AgentServices.Pipes
                         if (hresult == -2147024664) 
                         { //   The pipe is being closed
                             Logger.Warn("Exception caught opening broken pipe operation for connection [{0}]. Error:{1}. HRESULT: 0x{2:X}. Attempting to close stream.", "TelrarioNamedPipe_637EA7BA", e.Message, hresult);
-                            // Closing a pipe that is already breaking can throw
+                            // Disconnecting a pipe that is already breaking can throw
                             // InvalidOperationException, which is ignored so the pipe is still
-                            // dropped.
+                            // closed and dropped.
                             try {
                                 if (namedPipe.IsConnected)
                                 {
                                     namedPipe.Disconnect();
                                 }
 
-                                namedPipe.Close();
-                                namedPipe.Dispose();
-
                             } catch (InvalidOperationException) { }
+                            namedPipe.Close();
+                            namedPipe.Dispose();
                             namedPipe = null;
                         }
                         else

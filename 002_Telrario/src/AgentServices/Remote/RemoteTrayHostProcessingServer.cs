@@ -31,7 +31,8 @@ namespace Telrario.AgentServices.Remote
             Logger.Info(() => $"Remote Tray communication is now active on '{RemoteConstants.RemoteServerChannel}'.");
 
             // Polls every 250 ms because ServiceHost gives no awaitable close; the loop also ends
-            // by itself if the host faults or closes elsewhere.
+            // by itself if the host faults or closes elsewhere. The loop checks the token itself,
+            // so it runs, and closes the host, even when cancellation comes before it starts.
             await Task.Run(() =>
             {
                 while (true)
@@ -51,7 +52,7 @@ namespace Telrario.AgentServices.Remote
                     host.Close();
                     break;
                 }
-            }, cancellationToken);
+            });
         }
     }
 }
