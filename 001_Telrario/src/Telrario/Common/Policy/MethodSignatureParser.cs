@@ -41,10 +41,10 @@ namespace Telrario.Common.Policy
                 else
                 {
                     // Without a dot, classStartPos is -1, so the whole name becomes the method and
-                    // Substring(0, -1) throws for the class.
+                    // the class is left empty.
                     var classStartPos = name.LastIndexOf(".", StringComparison.Ordinal);
                     signature.MethodName = GetTypeName(name.Substring(classStartPos + 1));
-                    signature.ClassType = GetTypeName(name.Substring(0, classStartPos));
+                    signature.ClassType = classStartPos < 0 ? string.Empty : GetTypeName(name.Substring(0, classStartPos));
                 }
 
                 // parameters

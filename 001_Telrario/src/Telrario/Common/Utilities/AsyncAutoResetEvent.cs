@@ -76,9 +76,11 @@ namespace Telrario.Common.Utilities
                         toRelease = _waits.Dequeue();
                     } while (toRelease.Task.IsCanceled && _waits.Count > 0);
 
+                    // With only canceled waiters the signal is stored for the next WaitAsync.
                     if (toRelease.Task.IsCanceled)
                     {
-                        return;
+                        toRelease = null;
+                        _signaled = true;
                     }
                 }
                 else if (!_signaled)
@@ -87,8 +89,12 @@ namespace Telrario.Common.Utilities
                 }
             }
 
-            // Completed outside the lock so nothing triggered by it runs while _waits is held.
-            toRelease?.SetResult(true);
+            // Completed outside the lock so nothing triggered by it runs while _waits is held. A
+            // waiter canceled in the meantime does not take the signal, which is set again.
+            if (toRelease != null && !toRelease.TrySetResult(true))
+            {
+                Set();
+            }
         }
     }
 }

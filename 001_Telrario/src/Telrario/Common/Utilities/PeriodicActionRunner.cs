@@ -11,6 +11,7 @@ namespace Telrario.Common.Utilities
     {
         private readonly Timer _timer;
         private readonly Action _action;
+        private bool _isStopped;
 
         public PeriodicActionRunner(Action action, int repeatIntervalMs, bool startImmediately = true)
         {
@@ -45,6 +46,7 @@ namespace Telrario.Common.Utilities
         {
             lock (_timer)
             {
+                _isStopped = false;
                 _timer.Stop();
                 _timer.Start();
             }
@@ -52,6 +54,13 @@ namespace Telrario.Common.Utilities
 
         public void Stop()
         {
+            // Recorded even while the action runs and the timer is disabled, so the handler does
+            // not re-arm it afterwards.
+            lock (_timer)
+            {
+                _isStopped = true;
+            }
+
             if (!_timer.Enabled)
             {
                 return;
@@ -78,9 +87,10 @@ namespace Telrario.Common.Utilities
                 return;
             }
 
+            // Stop called while the action was running leaves the timer stopped.
             lock (_timer)
             {
-                if (!_timer.Enabled)
+                if (!_timer.Enabled && !_isStopped)
                 {
                     _timer.Start();
                 }

@@ -26,9 +26,10 @@ namespace Telrario.Common.Wrappers
 
         public IRegistryKeyWrap OpenSubKey(string keyName)
         {
-            // OpenSubKey returns null for a missing key, and that null is wrapped as is, so later
-            // calls on the result throw.
-            return new RegistryKeyWrap(_registryKey.OpenSubKey(keyName));
+            // OpenSubKey returns null for a missing key, and then null is returned rather than a
+            // wrapper around it, as callers check.
+            var subKey = _registryKey.OpenSubKey(keyName);
+            return subKey != null ? new RegistryKeyWrap(subKey) : null;
         }
 
         public void Dispose()

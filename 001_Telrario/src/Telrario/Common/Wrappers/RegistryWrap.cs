@@ -45,9 +45,9 @@ namespace Telrario.Common.Wrappers
                     {
                         if (subKey != null)
                         {
-                            return subKey.GetValue(valueName);
+                            return subKey.GetValue(valueName, defaultValue);
                         }
-                        // Only a missing key is logged and defaulted here.
+                        // Only a missing key is logged here; a missing value is defaulted above.
                         _eventLogger.LogEvent(TelrarioLogLevel.Warning, $"Could not open registry key '{keyName}:{valueName}'.");
                         return defaultValue;
                     }

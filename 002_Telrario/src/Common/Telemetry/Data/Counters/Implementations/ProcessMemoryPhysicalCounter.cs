@@ -7,7 +7,8 @@ namespace Telrario.Common.Telemetry.Data.Counters.Implementations
     public class ProcessMemoryPhysicalCounter : BaseMetricCounter
     {
         /// <summary>
-        /// The process handle is fetched once and reused for every read.
+        /// The process handle is fetched once and reused for every read; each read refreshes it
+        /// first, since it caches the values of its first read.
         /// </summary>
         private static readonly Lazy<System.Diagnostics.Process> CurrentProcess = new(System.Diagnostics.Process.GetCurrentProcess);
 
@@ -17,12 +18,14 @@ namespace Telrario.Common.Telemetry.Data.Counters.Implementations
         {
             // Physical memory is reported as the working set in bytes; the maximum value gives its
             // peak.
+            CurrentProcess.Value.Refresh();
             var value = CurrentProcess.Value.WorkingSet64;
             return Task.FromResult(MetricResult.Success(value));
         }
 
         public override Task<MetricResult> GetMaximumValue(CancellationToken cancellationToken = default)
         {
+            CurrentProcess.Value.Refresh();
             var value = CurrentProcess.Value.PeakWorkingSet64;
             return Task.FromResult(MetricResult.Success(value));
         }

@@ -17,13 +17,15 @@ namespace Telrario.Common.Telemetry.Data.Counters.Implementations
 
         public override Task<MetricResult> GetCurrentValue(CancellationToken cancellationToken = default)
         {
-            // Reads the current value directly and completes synchronously; the cancellation token
-            // is not checked.
+            // Refreshes the shared process object, whose values are otherwise cached from the first
+            // read, and completes synchronously; the cancellation token is not checked.
+            CurrentProcess.Value.Refresh();
             return Task.FromResult(MetricResult.Success(CurrentProcess.Value.PagedMemorySize64));
         }
 
         public override Task<MetricResult> GetMaximumValue(CancellationToken cancellationToken = default)
         {
+            CurrentProcess.Value.Refresh();
             return Task.FromResult(MetricResult.Success(CurrentProcess.Value.PeakPagedMemorySize64));
         }
     }

@@ -17,12 +17,14 @@ namespace Telrario.Common.Telemetry.Data.Counters.Implementations
         public override Task<MetricResult> GetCurrentValue(CancellationToken cancellationToken = default)
         {
             // Working set serves as the physical memory figure; the maximum comes from the peak
-            // working set.
+            // working set. The shared process object is refreshed first, as it caches its values.
+            CurrentProcess.Value.Refresh();
             return Task.FromResult(MetricResult.Success(CurrentProcess.Value.WorkingSet64));
         }
 
         public override Task<MetricResult> GetMaximumValue(CancellationToken cancellationToken = default)
         {
+            CurrentProcess.Value.Refresh();
             return Task.FromResult(MetricResult.Success(CurrentProcess.Value.PeakWorkingSet64));
         }
     }
