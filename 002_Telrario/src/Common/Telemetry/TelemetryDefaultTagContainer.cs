@@ -329,7 +329,7 @@ namespace Telrario.Common.Telemetry
             if (host.Equals("app.saas.example", StringComparison.OrdinalIgnoreCase)
                 || host.Equals("app.saas-jp.example", StringComparison.OrdinalIgnoreCase)
                 || host.Equals("eval.saas.example", StringComparison.OrdinalIgnoreCase)
-                || Regex.IsMatch(host, @"cs\d{3}\.saas\.example"))
+                || Regex.IsMatch(host, @"^cs\d{3}\.saas\.example$"))
             {
                 return TeamServerEnvironment.SaaSDefault;
             }

@@ -42,7 +42,7 @@ namespace Telrario.Common.Utilities
 		{
 			try
 			{
-				var process = _processWrap.GetCurrentProcess();
+				using var process = _processWrap.GetCurrentProcess();
 				var profilerModule = GetProfilerModule(process);
 				var fileVersionInfo = profilerModule?.FileVersionInfo;
 				if (fileVersionInfo == null)
@@ -100,7 +100,8 @@ namespace Telrario.Common.Utilities
                 
                 // Prefix match, so every loaded profiler variant is listed, e.g. the -32, -64 and
                 // unsuffixed DLL names.
-                var modules = _processWrap.GetCurrentProcess().Modules.Where(x =>!string.IsNullOrEmpty(x.ModuleName) && x.ModuleName.StartsWith("TelrarioProfiler", StringComparison.OrdinalIgnoreCase));
+                using var process = _processWrap.GetCurrentProcess();
+                var modules = process.Modules.Where(x =>!string.IsNullOrEmpty(x.ModuleName) && x.ModuleName.StartsWith("TelrarioProfiler", StringComparison.OrdinalIgnoreCase));
                 foreach(var module in modules)
                 {
                     var fileVersionInfo = module?.FileVersionInfo;
@@ -122,9 +123,8 @@ namespace Telrario.Common.Utilities
                 Logger.Warn(e, $"Error attempting to find 'TelrarioProfiler' module in the current process.");
             }
 
-            // Null on failure, unlike the empty list returned when enumeration works but finds
-            // nothing.
-            return null;
+            // An empty list on failure too, as when enumeration works but finds nothing.
+            return new List<ProfilerVersionInfo>();
         }
 
 

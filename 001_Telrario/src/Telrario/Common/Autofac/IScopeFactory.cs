@@ -1,3 +1,5 @@
+using System;
+
 namespace Telrario.Common.Autofac
 {
     /// <summary>
@@ -8,7 +10,7 @@ namespace Telrario.Common.Autofac
         IScope Create(object key = null);
     }
 
-    public interface IScope
+    public interface IScope : IDisposable
     {
         T Resolve<T>();
     }

@@ -15,8 +15,8 @@ namespace Telrario.Common.Autofac
         public IScope Create(object key = null) => new Scope(_container.BeginLifetimeScope());
 
         /// <summary>
-        /// Scope holds the lifetime scope but never disposes it. Instances it owns live until the
-        /// container is disposed.
+        /// Scope holds the lifetime scope and disposes it, with the instances it owns, when the
+        /// scope is disposed.
         /// </summary>
         class Scope : IScope
         {
@@ -25,6 +25,8 @@ namespace Telrario.Common.Autofac
             public Scope(ILifetimeScope lifetime) => _lifetime = lifetime;
 
             public T Resolve<T>() => _lifetime.Resolve<T>();
+
+            public void Dispose() => _lifetime.Dispose();
         }
     }
 }

@@ -164,7 +164,7 @@ namespace Telrario.Common.Telemetry
       foreach (var tagGenerator in _tagGenerators)
       {
         // Each generator runs in sequence, so a slow generator delays all tag creation.
-        var extraTags = await tagGenerator.CreateTags(cancellationToken);
+        var extraTags = await tagGenerator.CreateTags(cts.Token);
 
         foreach (var kvp in extraTags)
         {
@@ -209,7 +209,7 @@ namespace Telrario.Common.Telemetry
 
       if (_machineIdCache == null)
       {
-        var machineId = await _machineIdGetter.GetMachineIdAsync(cancellationToken);
+        var machineId = await _machineIdGetter.GetMachineIdAsync(cts.Token);
         _machineIdCache = machineId;
       }
 
@@ -282,7 +282,7 @@ namespace Telrario.Common.Telemetry
       if (host.Equals("app.saas-vendor.example", StringComparison.OrdinalIgnoreCase) ||
           host.Equals("app.saas-vendor-jp.example", StringComparison.OrdinalIgnoreCase) ||
           host.Equals("eval.saas-vendor.example", StringComparison.OrdinalIgnoreCase) ||
-          Regex.IsMatch(host, @"cs\d{3}\.saas-vendor\.example"))
+          Regex.IsMatch(host, @"^cs\d{3}\.saas-vendor\.example$"))
       {
         return TeamServerEnvironment.SaaSDefault;
       }

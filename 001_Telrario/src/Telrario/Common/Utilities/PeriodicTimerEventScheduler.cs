@@ -15,10 +15,11 @@ namespace Telrario.Common.Utilities
         public event EventHandler ScheduledEvent;
 
         /// <summary>
-        /// Each call creates a new runner without stopping or disposing the previous one.
+        /// Each call disposes the previous runner, if any, and creates a new one.
         /// </summary>
         public void Start(int intervalMs)
         {
+            _periodicEventTimer?.Dispose();
             _periodicEventTimer = new PeriodicActionRunner(TimeElapsed, intervalMs);
         }
 

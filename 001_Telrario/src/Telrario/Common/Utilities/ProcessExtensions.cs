@@ -29,16 +29,18 @@ namespace Telrario.Common.Utilities
                 completionSource.TrySetResult(true);
             }
 
-            // Unsubscribes the handler once the wait ends, so waiting on the same process
-            // repeatedly does not accumulate handlers.
+            // Unsubscribes the handler once the wait ends, cancelled too, so waiting on the same
+            // process repeatedly does not accumulate handlers.
             var continuation = completionSource.Task.ContinueWith(
-                _ => process.Exited -= ProcessExited,
-                cancellationToken
+                _ => process.Exited -= ProcessExited
             );
 
             if (cancellationToken != default)
             {
-                cancellationToken.Register(() => completionSource.TrySetCanceled());
+                // The registration is released once the wait ends, so it does not stay on a
+                // long-lived token.
+                var registration = cancellationToken.Register(() => completionSource.TrySetCanceled());
+                completionSource.Task.ContinueWith(_ => registration.Dispose());
             }
 
             // Checked after subscribing, so an exit occurring before the subscription still

@@ -66,7 +66,7 @@ namespace Telrario.Common.Utilities
             // null version, so callers must handle null rather than an exception.
             try
             {
-                var processInfo = _processWrap.GetCurrentProcess();
+                using var processInfo = _processWrap.GetCurrentProcess();
                 var profilerModule = GetProfilerModule(processInfo);
                 // A missing module leaves this null, and the method then returns null without
                 // logging anything.
@@ -130,7 +130,8 @@ namespace Telrario.Common.Utilities
             {
                 List<ProfilerVersionInfo> profilers = new List<ProfilerVersionInfo>();
 
-                var modules = _processWrap.GetCurrentProcess().Modules;
+                using var processInfo = _processWrap.GetCurrentProcess();
+                var modules = processInfo.Modules;
 
                 // The prefix match takes every profiler flavour, for example both the 32-bit and
                 // the 64-bit file, unlike GetVersion, which looks for a single exact name.
@@ -159,7 +160,7 @@ namespace Telrario.Common.Utilities
                 Logger.Warn(e, $"Error attempting to find 'TelrarioProfiler' module in the current process.");
             }
 
-            return null;
+            return new List<ProfilerVersionInfo>();
         }
 
         // Just keeping this a little dry by going through a function.
