@@ -4,14 +4,18 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Autofac;
 using QuanoBex;
 using QuanoBex.FormControls;
 using QuanoBex.Model;
+using QuanoBex.Model.ServiceCommClient;
 using QuanoBex.Util;
+using Telrario.AgentServices.Model;
 using Telrario.AgentServices.Registries;
+using Telrario.AgentServices.Remote;
 using Telrario.Common.Autofac;
 using Telrario.Common.Utilities;
 using Telrario.Common.Wrappers;
@@ -104,6 +108,93 @@ namespace Telrario.Tests
             state.Service = ServiceStatus.NotInstalled;
             Assert.Equal(TelrarioHealth.Error, state.Health);
             Assert.Equal(TelrarioHealth.Error, raised);
+        }
+
+        [Fact]
+        public void AgentStateTakesANewErrorThatDiffersInTypeOrMessage()
+        {
+            var state = new AgentState();
+            var raised = new List<string>();
+            state.OnCoreErrorChanged += (sender, e) => raised.Add(e.Error.ErrorType + ":" + e.Error.Message);
+
+            state.Error = new CoreError("first", CoreErrorType.Generic);
+            state.Error = new CoreError("second", CoreErrorType.Generic);
+            state.Error = new CoreError("second", CoreErrorType.AgentDisabled);
+            state.Error = new CoreError("second", CoreErrorType.AgentDisabled);
+
+            Assert.Equal(new[] { "Generic:first", "Generic:second", "AgentDisabled:second" }, raised);
+            Assert.Equal(CoreErrorType.AgentDisabled, state.Error.ErrorType);
+        }
+
+        [Fact]
+        public void ApplicationGridsShowReplacedAndAddedApplicationsWithTheirCounts()
+        {
+            using (new WcfTests()) // a free tray port, restored afterwards
+            using (var container = new ContainerBuilder().WithTelrarioConventions().AddRegistry<AgentServicesRegistry>().Build())
+            using (var cancellation = new CancellationTokenSource())
+            using (var controller = new TrayController(_directoryProvider))
+            {
+                var service = container.Resolve<IRemoteTrayController>();
+                ApplicationDefinition Add(string name, bool express = false)
+                {
+                    var application = new ApplicationDefinition(@"C:\inetpub\" + name + @"\") { AppName = name, IsIisExpress = express };
+                    service.AddApplication(application);
+                    return application;
+                }
+                var shop = Add("shop");
+                Add("blog");
+                var site = Add("site", true);
+                Add("docs", true);
+                controller.HostState.IISExpressPresent = true;
+                WcfTests.StartHost(container, cancellation.Token);
+                using (var form = new TelrarioStatusForm(controller, _directoryProvider, new OpenLinkHandler()))
+                {
+                    var grids = form.Controls.Find("dgvApplications", true).Cast<DataGridView>().ToList();
+                    string Shown(bool express) => string.Join(",", grids.Single(grid => (grid.Parent is ApplicationGrid) != express).Rows.Cast<DataGridViewRow>()
+                        .Select(row => (TrayApplication)row.DataBoundItem).Select(application => application.ApplicationName + ":" + application.UrlsAnalyzed));
+                    void Await(Func<bool> condition) => Assert.True(SpinWait.SpinUntil(() =>
+                    {
+                        Application.DoEvents();
+                        return condition();
+                    }, 15000), "grids show " + Shown(false) + " and " + Shown(true));
+
+                    Await(() => Shown(false) == "blog:0,shop:0" && Shown(true) == "site:0,docs:0");
+
+                    // As many applications as shown, one of them replaced by another.
+                    service.RemoveApplication(@"C:\inetpub\blog\");
+                    Add("wiki");
+                    service.RemoveApplication(@"C:\inetpub\docs\");
+                    Add("home", true);
+                    Await(() => Shown(false) == "shop:0,wiki:0" && Shown(true) == "site:0,home:0");
+
+                    // A shown application counts requests in the same poll that brings a new one.
+                    shop.AppUpdate.SetRequestCount(5);
+                    site.AppUpdate.SetRequestCount(7);
+                    Add("news");
+                    Add("mail", true);
+                    Await(() => Shown(false).StartsWith("news") && Shown(true).EndsWith("mail:0"));
+                    Assert.Equal("news:0,shop:5,wiki:0", Shown(false));
+                    Assert.Equal("site:7,home:0,mail:0", Shown(true));
+                }
+                cancellation.Cancel();
+            }
+        }
+
+        [Fact]
+        public void DisposedStatusWindowLeavesNoHandlerOnTheControllerEvents()
+        {
+            int Handlers(object source, string name) => ((Delegate)source.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(source))?.GetInvocationList().Length ?? 0;
+            using (var controller = new TrayController(_directoryProvider))
+            {
+                controller.HostState.IISExpressPresent = true;
+                new TelrarioStatusForm(controller, _directoryProvider, new OpenLinkHandler()).Dispose();
+
+                Assert.Equal(0, Handlers(controller.MsgController, nameof(MessageController.OnReceivedAppPools)));
+                Assert.Equal(0, Handlers(controller.MsgController, nameof(MessageController.OnReceivedExpressApplications)));
+                Assert.Equal(0, Handlers(controller.AgentState, nameof(AgentState.OnServiceStatusChanged)));
+                Assert.Equal(0, Handlers(controller.AgentState, nameof(AgentState.OnIISExpressAppStatusChanged)));
+                Assert.Equal(0, Handlers(controller.MsgController, nameof(MessageController.OnConfigSettingsReceived)));
+            }
         }
 
         [Fact]

@@ -21,6 +21,7 @@ namespace QuanoBex.FormControls {
                 _controller.AgentState.OnServiceStatusChanged   -= AgentState_OnServiceStatusChanged;
                 _controller.AgentState.OnServiceSensorStatusChanged -= AgentState_OnServiceSensorStatusChanged;
                 _controller.AgentState.OnConnectionStatusChanged  -= AgentState_OnConnectionStatusChanged;
+                _controller.MsgController.OnConfigSettingsReceived -= MessageController_OnConfigSettingsReceived;
             }
             base.Dispose(disposing);
         }

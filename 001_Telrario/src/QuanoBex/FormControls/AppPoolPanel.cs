@@ -251,6 +251,10 @@ namespace QuanoBex.FormControls
             {
                 this.components.Dispose();
             }
+            if (disposing && (this._controller != null))
+            {
+                this._controller.MsgController.OnReceivedAppPools -= this.MsgController_OnReceivedAppPools;
+            }
             base.Dispose(disposing);
         }
 

@@ -25,6 +25,7 @@ namespace QuanoBex.FormControls
 				if (_controller != null)
 				{
 					_controller.MsgController.OnReceivedApplications -= MsgController_OnReceivedApplications;
+					_controller.MsgController.OnReceivedAppPools -= MsgController_OnReceivedAppPools;
 				}
 			}
 			base.Dispose(disposing);

@@ -93,11 +93,15 @@ namespace QuanoBex.FormControls
 				return;
 			}
 
-			if (applications.Count > _apps.Count)
+			// A shown path missing from the update means an app was removed or replaced, so the
+			// rows are rebuilt; otherwise shown rows are updated and new paths appended.
+			var appRemoved = _appPaths.Exists(path => !applications.Exists(app => app.PhysicalPath == path));
+			if (applications.Count > _apps.Count && !appRemoved)
 			{
+				UpdateApps(applications);
 				AddApp(applications);
 			}
-			else if (applications.Count < _apps.Count)
+			else if (applications.Count < _apps.Count || appRemoved)
 			{
 				_apps.Clear();
 				_appPaths.Clear();

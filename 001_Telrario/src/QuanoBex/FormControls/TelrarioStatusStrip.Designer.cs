@@ -13,7 +13,7 @@ namespace QuanoBex.FormControls
         /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && (components != null))
+            if (disposing)
             {
                 if (_controller != null && _controller.AgentState != null)
                 {
@@ -25,7 +25,7 @@ namespace QuanoBex.FormControls
                     _controller.AgentState.OnIISExpressAppStatusChanged -= AgentState_OnIISExpressAppStatusChanged;
                     _controller.MsgController.OnRemoteStatusReceived -= MsgController_OnRemoteStatusReceived;
                 }
-                components.Dispose();
+                components?.Dispose();
             }
             base.Dispose(disposing);
         }

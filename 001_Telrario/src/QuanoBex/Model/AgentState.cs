@@ -325,10 +325,10 @@ namespace QuanoBex.Model
             }
             set
             {
-                // A new error is stored only when both its type and its message differ from the
-                // current ones. A value that differs in only one of them is ignored.
+                // A new error is stored when its type or its message differs from the current
+                // ones. A value equal in both is ignored.
                 if ((_error.ErrorType != value.ErrorType)
-                  && (_error.Message != value.Message))
+                  || (_error.Message != value.Message))
                 {
                     _error = value;
                     OnCoreErrorChanged?.Invoke(null, new CoreErrorChangedEventArgs(_error));

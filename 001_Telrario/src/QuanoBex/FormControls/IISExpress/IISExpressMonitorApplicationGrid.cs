@@ -123,15 +123,17 @@ namespace QuanoBex.FormControls.IISExpress
                 return;
             }
 
-            // Three cases. A longer list only appends entries whose physical path is not yet
-            // listed. A list of equal length updates rows in place by position. A shorter list
-            // rebuilds the grid from scratch.
-            if (applications.Count > _apps.Count)
+            // Three cases. A longer list updates the listed rows and appends entries whose
+            // physical path is not yet listed. A list of equal length updates rows in place by
+            // path. A shorter list, or one missing a listed path, rebuilds the grid from scratch.
+            var appRemoved = _appPaths.Exists(path => !applications.Exists(app => app.PhysicalPath == path));
+            if (applications.Count > _apps.Count && !appRemoved)
             {
                 // The number applications provided is greater than those listed in _apps
+                UpdateApps(applications);
                 AddApp(applications);
             }
-            else if (applications.Count >= _apps.Count)
+            else if (applications.Count >= _apps.Count && !appRemoved)
             {
                 // Reached only when the counts are equal, because the greater case is taken above.
                 UpdateApps(applications);
@@ -151,12 +153,11 @@ namespace QuanoBex.FormControls.IISExpress
 
         private void UpdateApps(List<TrayApplication> applications)
         {
-            int i = 0;
             foreach (var app in _apps)
             {
-                // Rows are paired with incoming entries by index, not by path. This assumes the
-                // sender keeps a stable order. The count check in the caller keeps i within range.
-                TrayApplication newApp = applications[i];
+                // Rows are paired with incoming entries by physical path, the key AddApp lists
+                // them by. The caller checks that every listed path is in the incoming list.
+                TrayApplication newApp = applications.Find(a => a.PhysicalPath == app.PhysicalPath);
 
                 // Each field is written only when it differs, so unchanged rows are left alone.
                 if (app.AgentAttached != newApp.AgentAttached)
@@ -167,7 +168,6 @@ namespace QuanoBex.FormControls.IISExpress
 
                 if (app.LastActivity != newApp.LastActivity)
                     app.LastActivity = newApp.LastActivity;
-                i++;
             }
         }
 
@@ -419,6 +419,10 @@ namespace QuanoBex.FormControls.IISExpress
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && (_controller != null))
+            {
+                _controller.MsgController.OnReceivedExpressApplications -= MsgController_OnReceivedApplications;
             }
             base.Dispose(disposing);
         }

@@ -81,9 +81,7 @@ namespace Telrario.RemoteServices.DataContracts
             set
             {
                 _status = value;
-                // The event carries the name "ApplicationStatus", not the property name Status, so
-                // listeners filtering by property name must match on that string.
-                NotifyPropertyChanged("ApplicationStatus");
+                NotifyPropertyChanged("Status");
             }
         }
         #endregion Properties
