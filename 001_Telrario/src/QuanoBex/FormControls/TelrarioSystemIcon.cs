@@ -109,5 +109,14 @@ namespace QuanoBex.FormControls
 			point = Parent.PointToClient(point);
 			_toolTip.Show(ToolTipText, Parent, point, 2000);
 		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				_toolTip.Dispose();
+			}
+			base.Dispose(disposing);
+		}
 	}
 }

@@ -46,8 +46,8 @@ namespace Telrario.RemoteServices
 
         public string GetIISVersion()
         {
-            // Returns an empty string, not null, when the value is missing.
-            string iisVersion = string.Empty;
+            // Returns null, as the interface documents, when the value is missing.
+            string iisVersion = null;
             var value = GetIISRegistryValue("VersionString");
             if (value != null)
             {

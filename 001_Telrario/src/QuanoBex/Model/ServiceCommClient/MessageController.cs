@@ -153,11 +153,12 @@ namespace QuanoBex.Model.ServiceCommClient
         {
             // The first call passes DateTime.MinValue, asking for every message the service has
             // queued.
+            var queryTime = DateTime.Now;
             var serviceMessages = _serviceCommClient.GetQueuedMessages(_lastMessageQueue);
-             // The cursor is advanced to the local time after the fetch returns, so a message
-             // queued between the service building its reply and this line runs may be missed on
-             // the next poll.
-             _lastMessageQueue = DateTime.Now;
+             // The cursor is advanced to the local time taken before the fetch, so a message
+             // queued while the fetch runs is asked for again on the next poll (and may arrive
+             // twice) rather than missed.
+             _lastMessageQueue = queryTime;
             if (serviceMessages != null)
             {
                 foreach (var serviceMessage in serviceMessages)

@@ -35,9 +35,18 @@ namespace QuanoBex.Model.ServiceCommClient
                         }
                         else
                         {
-                            // Close can itself throw a communication or timeout exception. Callers
-                            // in PipeCommClient catch and wrap that.
-                            clientChannel.Close();
+                            // Close can itself throw a communication or timeout exception; the
+                            // channel is then aborted, and callers in PipeCommClient catch and
+                            // wrap the exception.
+                            try
+                            {
+                                clientChannel.Close();
+                            }
+                            catch (Exception)
+                            {
+                                clientChannel.Abort();
+                                throw;
+                            }
                         }
                         clientChannel.Dispose();
                     }
