@@ -51,7 +51,7 @@ namespace Telrario.Common.Autofac
             // The built container is stored here, so resolving IContainer returns that same
             // container. Resolving it from inside a build callback registered earlier could still
             // give null.
-            builder.RegisterBuildCallback(c => container = (IContainer)c);
+            builder.RegisterBuildCallback(c => container = c);
 
             builder
                 .Register(_ => container)

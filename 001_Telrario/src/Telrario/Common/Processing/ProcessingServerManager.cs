@@ -12,7 +12,7 @@ namespace Telrario.Common.Processing
     public class ProcessingServerManager : IProcessingServerManager
     {
         private static readonly ILogger Logger = NLogManager.CreateLogger("ProcessingServerManager");
-        private readonly CancellationTokenSource _cancellationToken = new CancellationTokenSource();
+        private readonly CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
         private readonly IReadOnlyCollection<IProcessingServerWorker> _workers;
         private bool _started;
         
@@ -25,9 +25,8 @@ namespace Telrario.Common.Processing
 
         public void StartProcessing()
         {
-            // The loop body always throws, so this acts as a single check: a second call fails
-            // before any worker is started again.
-            while (_started)
+            // A second call fails before any worker is started again.
+            if (_started)
             {
                 throw new Exception("The processing host manager has already started processing, and cannot be started again.");
             }
@@ -45,15 +44,14 @@ namespace Telrario.Common.Processing
                     Logger.Warn($"A worker with an ID of '{instanceId}' has already been started.");
                 }
 
-                var userCancelToken = _cancellationToken.Token;
-                worker.StartProcessing(userCancelToken);
+                worker.StartProcessing(_cancellationTokenSource.Token);
                 seen.Add(instanceId);
             }
         }
 
         public void Shutdown()
         {
-            _cancellationToken.Cancel();
+            _cancellationTokenSource.Cancel();
 
             Logger.Debug("Signaled all processing servers to cancel execution. Waiting 2 seconds for all servers to exit.");
             // Waits at most 2000 ms in total for every worker; false means at least one completion

@@ -115,8 +115,7 @@ namespace Telrario.Common.Processing
 
                 // The processing server is disposed here, on the loop's own task, after the loop
                 // ends for any reason. It is disposed only if it implements IDisposable.
-                var taskWrapDisposable = _processingServer as IDisposable;
-                taskWrapDisposable?.Dispose();
+                (_processingServer as IDisposable)?.Dispose();
 
 
                 _logger.Debug("Processing server has been shutdown.");
