@@ -63,7 +63,7 @@ namespace Telrario.Common.Configurations
 
                     // Every subscribed source change triggers a full re-resolution of all cached
                     // keys.
-                    source.SourceChanged += ProvidersContainerOnSourceChanged;
+                    source.SourceChanged += ValueSourceOnSourceChanged;
                 }
             }
 
@@ -184,7 +184,7 @@ namespace Telrario.Common.Configurations
             return _resultCache.TryGetValue(key, out var result) && result.Request.RequestedFormat == format;
         }
 
-        private void ProvidersContainerOnSourceChanged(object sender, SourceChangedEventArgs e)
+        private void ValueSourceOnSourceChanged(object sender, SourceChangedEventArgs e)
         {
             OnConfigChanged(sender.GetType());
         }

@@ -194,7 +194,7 @@ namespace Telrario.Common.Configurations.Internals.ValueSources
 				var setting = newCache[key];
 				// A renamed key gets a pointer to its replacement instead of the generic
 				// unknown-key warning.
-				if (_changedKeyMap.TryGetOldKey(key, out string? newKey))
+				if (_changedKeyMap.TryGetCurrentKey(key, out string? newKey))
 				{
 					Logger.Warn(() => $"A deprecated key '{key}' was parsed (line:{setting.Line}, col:{setting.KeyColumn}). Please use '{newKey}' instead.");
 				}

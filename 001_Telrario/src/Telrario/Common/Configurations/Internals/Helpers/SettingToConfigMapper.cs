@@ -227,9 +227,7 @@ namespace Telrario.Common.Configurations.Internals.Helpers
                     // A null Assess gives null and so false. An empty DisabledRules list still
                     // returns true with an empty string, which tells the caller that the server
                     // explicitly disabled nothing.
-                    var disabledList = settings.Assess == null ? null : settings.Assess?.DisabledRules;
-
-                    return GetListAsString(disabledList, out value);
+                    return GetListAsString(settings.Assess?.DisabledRules, out value);
 
                 //rule modes
                 case "protect.rules.cmd-injection.mode":

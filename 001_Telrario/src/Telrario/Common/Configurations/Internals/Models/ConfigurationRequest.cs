@@ -22,7 +22,7 @@ namespace Telrario.Common.Configurations.Internals.Models
         /// Returns nothing when no translation has that dialect, and throws at call time if
         /// Translations is null.
         /// </summary>
-        public IEnumerable<TranslatedDialect> GetDialect(KeyDialect dialect) => Enumerable.Where<TranslatedDialect>(Translations, x => x.Dialect == dialect);
+        public IEnumerable<TranslatedDialect> GetDialect(KeyDialect dialect) => Translations.Where(x => x.Dialect == dialect);
 
         public override string ToString()
         {

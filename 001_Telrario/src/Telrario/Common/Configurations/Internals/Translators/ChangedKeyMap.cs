@@ -15,6 +15,6 @@ namespace Telrario.Common.Configurations.Internals.Translators
 
         public bool TryGetMovedKey(string currentKey, out string oldKey) => CurrentToOld.TryGetValue(currentKey, out oldKey);
 
-        public bool TryGetOldKey(string oldKey, out string currentKey) => OldToCurrent.TryGetValue(oldKey, out currentKey);
+        public bool TryGetCurrentKey(string oldKey, out string currentKey) => OldToCurrent.TryGetValue(oldKey, out currentKey);
     }
 }

@@ -20,9 +20,9 @@ namespace Telrario.Common.Configurations.Internals.Translators
 
             // The original name is always yielded first. A moved key adds a second candidate after
             // it.
-            if (_changedKeyMap.TryGetMovedKey(originalKey, out string updateKey))
+            if (_changedKeyMap.TryGetMovedKey(originalKey, out string oldKey))
             {
-                yield return CreateEnvKey(updateKey);
+                yield return CreateEnvKey(oldKey);
             }
         }
 

@@ -13,6 +13,6 @@ namespace Telrario.Common.Configurations.Internals.Translators
         /// <summary>
         /// Given a deprecated key, gives the current name that replaces it.
         /// </summary>
-        bool TryGetOldKey(string oldKey, out string currentKey);
+        bool TryGetCurrentKey(string oldKey, out string currentKey);
     }
 }

@@ -220,9 +220,9 @@ namespace Telrario.Common.Configurations.Internals.ValueSources
 
             foreach (var key in invalidKeyList)
             {
-                // Despite its name, newKey receives the key that replaces the deprecated one and
-                // is used in the warning below.
-                if (!_changedKeyMap.TryGetOldKey(key, out var newKey))
+                // newKey receives the key that replaces the deprecated one and is used in the
+                // warning below.
+                if (!_changedKeyMap.TryGetCurrentKey(key, out var newKey))
                 {
                     var setting = newCache[key];
 
