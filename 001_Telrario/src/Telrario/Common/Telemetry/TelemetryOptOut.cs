@@ -30,27 +30,22 @@ namespace Telrario.Common.Telemetry
         private bool CheckEnvironmentVariable(string optOutEnvironmentVariableName)
         {
             var userValue = _environmentWrap.GetEnvironmentVariable(optOutEnvironmentVariableName);
-            string userValueApproved = null;
-
-            if (userValue != null)
-            {
-                userValueApproved = userValue.Trim();
-            }
+            var trimmedValue = userValue?.Trim();
 
             // An unset, empty or whitespace-only value means no opt-out.
-            if (string.IsNullOrEmpty(userValueApproved))
+            if (string.IsNullOrEmpty(trimmedValue))
             {
                 return false;
             }
 
             // Allow for truthy values to opt-out
-            if (string.Equals(userValueApproved, true.ToString(), StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(trimmedValue, true.ToString(), StringComparison.OrdinalIgnoreCase))
             {
                 return true;
             }
 
             // Allow for "1" as truthy value to opt-out
-            if (string.Equals(userValueApproved, "1"))
+            if (string.Equals(trimmedValue, "1"))
             {
                 return true;
             }

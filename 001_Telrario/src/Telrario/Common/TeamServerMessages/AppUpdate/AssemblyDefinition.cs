@@ -29,10 +29,10 @@ namespace Telrario.Common.TeamServerMessages.AppUpdate
             Version = asm.Version;
             ClassCount = asm.TotalClasses;
 
-            var userClasses = asm.UsedClasses;
-            for (int i = 0; i < userClasses.Length; i++)
+            var usedClasses = asm.UsedClasses;
+            for (int i = 0; i < usedClasses.Length; i++)
             {
-                var cls = userClasses[i];
+                var cls = usedClasses[i];
                 _usedClasses.TryAdd(cls, false);
             }
 
@@ -101,10 +101,9 @@ namespace Telrario.Common.TeamServerMessages.AppUpdate
 
         public void AddUsedClasses(string[] classNames)
         {
-            var classes = classNames;
-            for (int i = 0; i < classes.Length; i++)
+            for (int i = 0; i < classNames.Length; i++)
             {
-                var cls = classes[i];
+                var cls = classNames[i];
                 _usedClasses.TryAdd(cls, false);
             }
         }

@@ -65,7 +65,7 @@ namespace Telrario.Common.Telemetry.Data.Getters
 
         public IUniqueIdGetter Create()
         {
-            return _runtimeUtil.AzureEnvironment ? new AzureUniqueIdGetter(_environmentWrap) : (IUniqueIdGetter)new MacAddressGetter();
+            return _runtimeUtil.AzureEnvironment ? new AzureUniqueIdGetter(_environmentWrap) : new MacAddressGetter();
         }
     }
 
