@@ -45,9 +45,7 @@ namespace Telrario.RemoteServices
             var programFilesFolderPath = (Environment.Is64BitOperatingSystem)
                     ? _environmentWrap.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86)
                     : _environmentWrap.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-            var pathToExe = Path.Combine(programFilesFolderPath, @"IIS Express\iisexpress.exe");
-
-            return pathToExe;
+            return Path.Combine(programFilesFolderPath, @"IIS Express\iisexpress.exe");
         }
     }
 }

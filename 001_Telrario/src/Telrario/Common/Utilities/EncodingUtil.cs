@@ -29,7 +29,7 @@ namespace Telrario.Common.Utilities
         /// </summary>
         public static string GetStringFromDataUsingEncoderForContentType(byte[] data, string contentTypeHeader, int index, int count)
         {
-            string encodedValue = string.Empty;
+            string decodedValue = string.Empty;
             // Null or empty data returns an empty string without resolving any encoding.
             if (data != null && data.Length > 0)
             {
@@ -37,7 +37,7 @@ namespace Telrario.Common.Utilities
                 Encoding encoding = GetEncodingFromCharset(GetCharacterSetFromContentTypeHeader(contentTypeHeader));
                 try
                 {
-                    encodedValue = encoding.GetString(data, index, count);
+                    decodedValue = encoding.GetString(data, index, count);
                 }
                 catch (DecoderFallbackException exp)
                 {
@@ -50,7 +50,7 @@ namespace Telrario.Common.Utilities
                     Logger.Error(exp, "Error while decoding data with contentType:'{0}'.", contentTypeHeader);
                 }
             }
-            return encodedValue;
+            return decodedValue;
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Telrario.Common.Utilities
     /// <summary>
     /// Class to convert an object to epoch-time.
     /// </summary>
-    public partial class EpochDateTimeConverter : JsonConverter
+    public class EpochDateTimeConverter : JsonConverter
     {
         /// <summary>
         /// Both nullable and non-nullable DateTime and DateTimeOffset are handled.
@@ -38,8 +38,8 @@ namespace Telrario.Common.Utilities
             {
                 // The integer is taken as milliseconds since 1970-01-01 UTC.
                 var returnValue = DateTimeUtil.ConvertFromEpochTime((long)reader.Value);
-                var t = (Nullable.GetUnderlyingType(objectType) ?? objectType);
-                if (t == typeof(DateTimeOffset))
+                var targetType = Nullable.GetUnderlyingType(objectType) ?? objectType;
+                if (targetType == typeof(DateTimeOffset))
                 {
                     // Built from a UTC DateTime, the offset is always zero.
                     return new DateTimeOffset(returnValue);
@@ -49,6 +49,21 @@ namespace Telrario.Common.Utilities
 
             // Any other token, including strings and floats, is rejected.
             throw new JsonSerializationException("Must be a long integer value");
+        }
+
+        /// <summary>
+        /// Writes the value as milliseconds since 1970-01-01 UTC, the form ReadJson accepts.
+        /// </summary>
+        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+        {
+            if (value == null)
+            {
+                writer.WriteNull();
+                return;
+            }
+
+            DateTime date = value is DateTimeOffset offset ? offset.UtcDateTime : (DateTime)value;
+            writer.WriteValue(DateTimeUtil.ConvertToEpochTime(date));
         }
     }
 }

@@ -92,15 +92,9 @@ namespace Telrario.Common.Utilities
                     return EmptyList;
                 }
 
-                var i = 0;
-
-                while (i < strings.Length)
+                foreach (var phrase in strings)
                 {
-                    var phrase = strings[i];
-
                     Logger.Info($"Added [{phrase}] from {configName}");
-
-                    i++;
                 }
 
                 // Entries are trimmed, so " a*, b " matches the patterns "a*" and "b".

@@ -31,7 +31,7 @@ namespace Telrario.Common.Utilities
 
             // Unsubscribes the handler once the wait ends, cancelled too, so waiting on the same
             // process repeatedly does not accumulate handlers.
-            var continuation = completionSource.Task.ContinueWith(
+            completionSource.Task.ContinueWith(
                 _ => process.Exited -= ProcessExited
             );
 

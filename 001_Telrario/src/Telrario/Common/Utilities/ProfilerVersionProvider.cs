@@ -107,9 +107,8 @@ namespace Telrario.Common.Utilities
             {
                 // Only the exact file name for this runtime and bitness matches, ignoring case;
                 // the first match wins if several modules carry that name.
-                var profilerModule = processInfo.Modules.FirstOrDefault(
+                return processInfo.Modules.FirstOrDefault(
                     x => x.ModuleName != null && x.ModuleName.Equals(profilerName, StringComparison.OrdinalIgnoreCase));
-                return profilerModule;
             }
             catch (Win32Exception ex)
             {

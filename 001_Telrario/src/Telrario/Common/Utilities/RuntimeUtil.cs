@@ -45,8 +45,7 @@ namespace Telrario.Common.Utilities
             X64BitProcess = Environment.Is64BitProcess;
             X64BitOperatingSystem = Environment.Is64BitOperatingSystem;
             AzureEnvironment = DiscoverIsAzureEnvironment(environmentWrap);
-            bool isIisOnly = DiscoverIsIisOnly(environmentWrap);
-            IisOnly = isIisOnly;
+            IisOnly = DiscoverIsIisOnly(environmentWrap);
             
             InsideAgentService = DiscoverIsInsideAgentService(process);
             NetCore = DiscoverIsNetCore();
@@ -93,12 +92,9 @@ namespace Telrario.Common.Utilities
         /// <returns>Whether we are running IIS only context.</returns>
         public static bool DiscoverIsIisOnly(IEnvironmentWrap environment)
         {
-            bool o;
             // Only text that bool.TryParse accepts as true, such as "true" or "True", enables
             // IIS-only; unset, empty or unparseable values all give false.
-            var isIisOnly = bool.TryParse(environment.GetEnvironmentVariable("TELRARIO_IIS_ONLY"), out o) && o;
-
-            return isIisOnly;
+            return bool.TryParse(environment.GetEnvironmentVariable(TelrarioDirectoryProvider.TelrarioIisOnly), out var iisOnly) && iisOnly;
         }
 
         /// <summary>

@@ -127,10 +127,10 @@ namespace Telrario.Common.Utilities
                 if (runtimeUtil.OsWindows)
                 {
                     string commonAppData = environmentWrap.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
-                    string dsn = runtimeUtil.NetCore ? DataDirectoryCoreClrDefault : DataDirectoryDefault;
+                    string dataDirectoryName = runtimeUtil.NetCore ? DataDirectoryCoreClrDefault : DataDirectoryDefault;
                     // Example: with common app data at C:\ProgramData on .NET Core this gives
                     // C:\ProgramData\telrario\dotnet-core.
-                    dataDirectory = Path.Combine(Path.Combine(commonAppData, TelrarioDirName), dsn);
+                    dataDirectory = Path.Combine(Path.Combine(commonAppData, TelrarioDirName), dataDirectoryName);
                 }
                 else
                 {

@@ -11,22 +11,22 @@ namespace Telrario.Common.Wrappers
         /// </summary>
         public IEnumerable<int> GetRunningProcessIds()
         {
-            foreach (var o in Process.GetProcesses())
+            foreach (var process in Process.GetProcesses())
             {
                 var hasExited = false;
                 // HasExited can throw for processes this account cannot open; those count as still
                 // running.
                 try
                 {
-                    hasExited = o.HasExited;
+                    hasExited = process.HasExited;
                 }
                 catch
                 {
                     // Do not crash when some random programs we have no access to die
                 }
                 // The id is read before Dispose so it is still available for the yield below.
-                var pid = o.Id;
-                o.Dispose();
+                var pid = process.Id;
+                process.Dispose();
 
                 if (hasExited)
                 {

@@ -101,17 +101,17 @@ namespace Telrario.RemoteServices.DataContracts
         }
 
 
-        private AppPoolStatus _status;
+        private AppPoolStatus _poolStatus;
         [DataMember(Order = 5)]
         public AppPoolStatus PoolStatus
         {
             get
             {
-                return _status;
+                return _poolStatus;
             }
             set
             {
-                _status = value;
+                _poolStatus = value;
                 // Raises "Status", the display text derived from PoolStatus, so bindings on that
                 // text refresh. No event uses the name "PoolStatus".
                 NotifyPropertyChanged("Status");
