@@ -14,7 +14,7 @@ namespace QuanoBex
         {
             // Including the session id gives one instance per logon session, e.g. "APP=<assembly
             // name>; SID=2", so users in other sessions get their own tray.
-            string mutexName = $"{string.Format("APP={0}; SID={1}", Assembly.GetExecutingAssembly().GetName().Name, Process.GetCurrentProcess().SessionId)}";
+            string mutexName = string.Format("APP={0}; SID={1}", Assembly.GetExecutingAssembly().GetName().Name, Process.GetCurrentProcess().SessionId);
 
             // The new instance owns the mutex until Run returns. A second launch in the same
             // session exits without showing anything.

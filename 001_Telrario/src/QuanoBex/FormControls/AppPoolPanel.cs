@@ -215,8 +215,7 @@ namespace QuanoBex.FormControls
             switch (e.ColumnIndex)
             {
                 case 1:
-                    var config = dataBoundInstance.PipelineMode == "IPM" ? "Integrated" : "Classic";
-                    row.Cells[e.ColumnIndex].ToolTipText = config;
+                    row.Cells[e.ColumnIndex].ToolTipText = dataBoundInstance.PipelineMode == "IPM" ? "Integrated" : "Classic";
                     break;
                 case 2:
                     if (dataBoundInstance.ClrVersion.StartsWith("2.0"))
@@ -235,12 +234,9 @@ namespace QuanoBex.FormControls
                     break;
                 case 5:
                     // Setting the cell's own Style overrides the column default for that row only.
-                    DataGridViewCellStyle dataGridViewCellStyle = row.Cells[e.ColumnIndex].Style;
-                    Color colorForAppPoolStatus = this.GetColorForAppPoolStatus(dataBoundInstance.PoolStatus);
-                    dataGridViewCellStyle.ForeColor = colorForAppPoolStatus;
-                    string tooltipText = (dataBoundInstance.PoolStatus == AppPoolStatus.Error) ?
+                    row.Cells[e.ColumnIndex].Style.ForeColor = this.GetColorForAppPoolStatus(dataBoundInstance.PoolStatus);
+                    row.Cells[e.ColumnIndex].ToolTipText = (dataBoundInstance.PoolStatus == AppPoolStatus.Error) ?
                         "Analysis stopped by error in profiler. Try restarting application pool or IIS." : string.Empty;
-                    row.Cells[e.ColumnIndex].ToolTipText = tooltipText;
                     break;
             }
         }

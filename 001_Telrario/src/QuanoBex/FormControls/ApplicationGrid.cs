@@ -218,9 +218,8 @@ namespace QuanoBex.FormControls
 		{
 			if (dgvApplications.Columns[e.ColumnIndex].Name == "colAgentAttached")
 			{
-				var value = e.Value;
 				// A null value is left alone, since unboxing it to bool would throw.
-				if (value != null)
+				if (e.Value != null)
 				{
 					var agentAttached = (bool)e.Value;
 					if (agentAttached)

@@ -20,7 +20,7 @@ namespace QuanoBex.FormControls
 
         private delegate void UpdateTeamServerDelegate(TeamServerStatus teamServerStatus, string errorMessage);
 
-        private delegate void updateBarDelegate(string message, Bitmap statusImage);
+        private delegate void UpdateSensorsLabelDelegate(string message, Bitmap statusImage);
 
         #region Constructor
 
@@ -35,7 +35,6 @@ namespace QuanoBex.FormControls
         internal void Initialize(TrayController controller, ITelrarioDirectoryProvider directoryProvider)
         {
             _controller = controller;
-            TeamServerStatus connectedToTS = TeamServerStatus.Disconnected;
 
             this._directoryProvider = directoryProvider;
 
@@ -47,9 +46,7 @@ namespace QuanoBex.FormControls
             this._controller.AgentState.OnIISExpressAppStatusChanged += AgentState_OnIISExpressAppStatusChanged;
             this._controller.MsgController.OnRemoteStatusReceived += this.MsgController_OnRemoteStatusReceived;
 
-            connectedToTS = controller.MsgController.GetTeamServerStatus();
-
-            this.UpdateTeamServerStatus(connectedToTS, string.Empty);
+            this.UpdateTeamServerStatus(controller.MsgController.GetTeamServerStatus(), string.Empty);
             this.UpdateServiceStatus();
             this.UpdateIISFullLabel();
             this.UpdateIISExpressLabel();
@@ -190,8 +187,6 @@ namespace QuanoBex.FormControls
                 return;
             }
 
-            TeamServerStatus str = TeamServerStatus.Disconnected;
-
             ServiceStatus serviceStatus = this._controller.AgentState.Service;
 
             // A running service whose pipe is not yet connected is still starting up.
@@ -210,8 +205,7 @@ namespace QuanoBex.FormControls
                     this.ToggleLoadingBar(false);
 
                     // Sync the UI status of the TS with the Agent's status of the TS.
-                    str = this._controller.MsgController.GetTeamServerStatus();
-                    this.UpdateTeamServerStatus(str, string.Empty);
+                    this.UpdateTeamServerStatus(this._controller.MsgController.GetTeamServerStatus(), string.Empty);
                     break;
                 }
                 case ServiceStatus.Starting:
@@ -329,14 +323,14 @@ namespace QuanoBex.FormControls
         /// <summary>
         /// Update the IISFull Sensors Label on the status strip
         /// </summary>
-        /// <param name="Message">The message that should accompany the label</param>
-        /// <param name="Image">The image that should be set as the label state</param>
+        /// <param name="message">The message that should accompany the label</param>
+        /// <param name="statusImage">The image that should be set as the label state</param>
         public void UpdateIISFullSensorsLabel(string message, Bitmap statusImage)
         {
 
             if (this.InvokeRequired)
             {
-                this.BeginInvoke(new updateBarDelegate(this.UpdateIISFullSensorsLabel), message, statusImage);
+                this.BeginInvoke(new UpdateSensorsLabelDelegate(this.UpdateIISFullSensorsLabel), message, statusImage);
                 return;
             }
 
@@ -348,14 +342,14 @@ namespace QuanoBex.FormControls
         /// <summary>
         /// Update the IISExpress Sensors Label on the status strip
         /// </summary>
-        /// <param name="Message">The message that should accompany the label</param>
-        /// <param name="Image">The image that should be set as the label state</param>
+        /// <param name="message">The message that should accompany the label</param>
+        /// <param name="statusImage">The image that should be set as the label state</param>
         public void UpdateIISExpressSensorsLabel(string message, Bitmap statusImage)
         {
 
             if (this.InvokeRequired)
             {
-                this.BeginInvoke(new updateBarDelegate(this.UpdateIISExpressSensorsLabel), message, statusImage);
+                this.BeginInvoke(new UpdateSensorsLabelDelegate(this.UpdateIISExpressSensorsLabel), message, statusImage);
                 return;
             }
 

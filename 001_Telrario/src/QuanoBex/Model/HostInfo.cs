@@ -46,9 +46,9 @@ namespace QuanoBex.Model
             var envWrap = new TrayEnvironmentWrap();
             var iisExpressDetector = new IISExpressDetector(fileWrap, envWrap);
 
-            var registryExists = iisExpressDetector.IsIISExpressInstalled();
+            var isInstalled = iisExpressDetector.IsIISExpressInstalled();
             var userFileExists = iisExpressDetector.DoesUserIISExpressConfigFileExist();
-            IISExpressPresent = registryExists && userFileExists;
+            IISExpressPresent = isInstalled && userFileExists;
         }
     }
 }

@@ -133,8 +133,7 @@ namespace QuanoBex.Model
         {
             string processedErrMsg = null;
 
-            var logFailFile = Path.Combine(_directoryProvider.DataDirectory, "LastStartFailure.log");
-            var logFile = logFailFile;
+            var logFile = Path.Combine(_directoryProvider.DataDirectory, "LastStartFailure.log");
             if (File.Exists(logFile))
             {
                 var lastStartFile = new FileInfo(logFile);

@@ -53,15 +53,15 @@ namespace QuanoBex.Util
             if (valueDataDirectory != dataDirectory)
                 return false;
 
-            string valueIgnoreAssemblies = Environment.GetEnvironmentVariable("TELRARIO_IIS_ONLY", EnvironmentVariableTarget.User);
+            string valueIisOnly = Environment.GetEnvironmentVariable("TELRARIO_IIS_ONLY", EnvironmentVariableTarget.User);
 
-            if (string.IsNullOrEmpty(valueIgnoreAssemblies))
+            if (string.IsNullOrEmpty(valueIisOnly))
             {
-                valueIgnoreAssemblies = Environment.GetEnvironmentVariable("TELRARIO_IIS_ONLY", EnvironmentVariableTarget.Machine);
+                valueIisOnly = Environment.GetEnvironmentVariable("TELRARIO_IIS_ONLY", EnvironmentVariableTarget.Machine);
             }
 
             // Only presence is checked; any non-empty value passes.
-            if (string.IsNullOrEmpty(valueIgnoreAssemblies))
+            if (string.IsNullOrEmpty(valueIisOnly))
                 return false;
 
             return true;

@@ -113,8 +113,7 @@ namespace QuanoBex.FormControls.IISExpress
 
         private void PopulateApplications(List<TrayApplication> applications)
         {
-            bool invRequired = dgvApplications.InvokeRequired;
-            if (invRequired)
+            if (dgvApplications.InvokeRequired)
             {
                 // The bound BindingList and grid may only be touched on the UI thread, so calls
                 // from the message thread are re-posted there without blocking the sender. The
@@ -175,19 +174,13 @@ namespace QuanoBex.FormControls.IISExpress
         {
             foreach (var app in applications)
             {
-                do
+                // Entries are keyed by PhysicalPath. A path already listed, including a
+                // duplicate within the same incoming list, is skipped.
+                if (!_appPaths.Contains(app.PhysicalPath))
                 {
-                    TrayApplication a = app;
-                    // Entries are keyed by PhysicalPath. A path already listed, including a
-                    // duplicate within the same incoming list, is skipped.
-                    bool found = _appPaths.Contains(a.PhysicalPath);
-                    if (!found)
-                    {
-                        _apps.Add(a);
-                        _appPaths.Add(a.PhysicalPath);
-                    }
-
-                } while (false);
+                    _apps.Add(app);
+                    _appPaths.Add(app.PhysicalPath);
+                }
             }
         }
 
@@ -195,13 +188,8 @@ namespace QuanoBex.FormControls.IISExpress
         {
             foreach (var app in this._apps)
             {
-                do
-                {
-                    bool agentAttached = app.AgentAttached;
-                    if (agentAttached)
-                        return true;
-
-                } while (false);
+                if (app.AgentAttached)
+                    return true;
             }
 
             return false;
@@ -217,11 +205,9 @@ namespace QuanoBex.FormControls.IISExpress
             // forcing an immediate layout pass.
             this.SuspendLayout();
 
-            AgentState state = _controller.AgentState;
             // The real user environment is read first and written into AgentState. The recorded
             // value read below therefore always matches it.
-            bool currentEnvVariablesStatus = QuanoBexUtilities.AreTelrarioEnvVarsSet(_directoryProvider.DataDirectory);
-            state.TelrarioEnvVariablesSet = currentEnvVariablesStatus;
+            _controller.AgentState.TelrarioEnvVariablesSet = QuanoBexUtilities.AreTelrarioEnvVarsSet(_directoryProvider.DataDirectory);
 
             pnlProfilerMode.Visible = true;
             bool recordedEnvVariablesStatus = _controller.AgentState.TelrarioEnvVariablesSet;
@@ -234,7 +220,7 @@ namespace QuanoBex.FormControls.IISExpress
                 btnToggleEnvVariables.Tag = false;
                 btnToggleEnvVariables.Text = "Remove Environment Variables";
             }
-            else if (!recordedEnvVariablesStatus)
+            else
             {
                 btnToggleEnvVariables.Tag = true;
                 lblProfilerModeHelp.Text = _envVariablesNotSetText_ProfilerMode;
@@ -251,8 +237,7 @@ namespace QuanoBex.FormControls.IISExpress
             int index;
             // Columns are identified by their Name, so renaming one in
             // InitializeApplicationDataGridView must be mirrored here.
-            bool AgentAttchedColumn = (dgvApplications.Columns[e.ColumnIndex].Name == "colAgentAttached");
-            if (AgentAttchedColumn)
+            if (dgvApplications.Columns[e.ColumnIndex].Name == "colAgentAttached")
             {
                 if (e.Value != null)
                 {

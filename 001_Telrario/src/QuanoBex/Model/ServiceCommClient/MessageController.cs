@@ -34,7 +34,7 @@ namespace QuanoBex.Model.ServiceCommClient
 
         private bool _messageThreadRunning;
         private const int _messageThreadSleepTime = 2000;
-        private DateTime _lastMessageQueue = DateTime.MinValue;
+        private DateTime _lastMessageQueueRequest = DateTime.MinValue;
         private readonly AgentState _agentState;
 
         public MessageController(AgentState agentState, ITelrarioDirectoryProvider directoryProvider)
@@ -46,11 +46,11 @@ namespace QuanoBex.Model.ServiceCommClient
             _messageThreadRunning = true;
             // The thread is not a background thread, so the process stays alive until Dispose
             // stops the loop; it exits only after its current sleep ends, up to two seconds later.
-            var messagePollThread = new Thread(MessagePollTimerCallback);
+            var messagePollThread = new Thread(MessagePollLoop);
             messagePollThread.Start();
         }
 
-        private void MessagePollTimerCallback(object state)
+        private void MessagePollLoop(object state)
         {
             while (_messageThreadRunning)
             {
@@ -154,11 +154,11 @@ namespace QuanoBex.Model.ServiceCommClient
             // The first call passes DateTime.MinValue, asking for every message the service has
             // queued.
             var queryTime = DateTime.Now;
-            var serviceMessages = _serviceCommClient.GetQueuedMessages(_lastMessageQueue);
+            var serviceMessages = _serviceCommClient.GetQueuedMessages(_lastMessageQueueRequest);
              // The cursor is advanced to the local time taken before the fetch, so a message
              // queued while the fetch runs is asked for again on the next poll (and may arrive
              // twice) rather than missed.
-             _lastMessageQueue = queryTime;
+             _lastMessageQueueRequest = queryTime;
             if (serviceMessages != null)
             {
                 foreach (var serviceMessage in serviceMessages)

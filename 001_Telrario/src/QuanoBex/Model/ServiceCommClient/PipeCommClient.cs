@@ -20,11 +20,9 @@ namespace QuanoBex.Model.ServiceCommClient
         public PipeCommClient()
         {
             var binding = new NetNamedPipeBinding();
-            {
-                // Security is off, so the service endpoint must also be set to no security or the
-                // two bindings will not match.
-                binding.Security.Mode = NetNamedPipeSecurityMode.None;
-            };
+            // Security is off, so the service endpoint must also be set to no security or the
+            // two bindings will not match.
+            binding.Security.Mode = NetNamedPipeSecurityMode.None;
 
             // This address must match the one the service listens on exactly, including the
             // suffix.
@@ -38,8 +36,7 @@ namespace QuanoBex.Model.ServiceCommClient
         /// </summary>
         public RemoteClient<IRemoteTrayService> GetTrayService()
         {
-            var client = new RemoteClient<IRemoteTrayService>(_remoteChannelFactory.CreateChannel(_serviceEndpoint));
-            return client;
+            return new RemoteClient<IRemoteTrayService>(_remoteChannelFactory.CreateChannel(_serviceEndpoint));
         }
 
         public AgentConfigSettings GetConfigSettings()
