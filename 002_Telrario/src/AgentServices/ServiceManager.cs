@@ -118,7 +118,7 @@ namespace Telrario.AgentServices
 
                 _serviceData.IsIISPresent = true;
                 var iisDefaultServerId = $"iis{platform.IISMajorVersion}";
-                var defaultw3wpFolderPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "inetsrv\\w3wp.exe");
+                var defaultW3wpPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.System), "inetsrv\\w3wp.exe");
 
                 // A configured "server.path" replaces the detected w3wp path in the definition
                 // only.
@@ -126,7 +126,7 @@ namespace Telrario.AgentServices
 
                 if (string.IsNullOrEmpty(iisDetectedServerPath))
                 {
-                    iisDetectedServerPath = defaultw3wpFolderPath;
+                    iisDetectedServerPath = defaultW3wpPath;
                 }
 
                 var iisDetectedServerRawName = _config.GetStringValue("server.name");
@@ -135,7 +135,7 @@ namespace Telrario.AgentServices
 
                 // Registered under the default System32 path, not the configured one. Lookups by
                 // the configured path therefore miss unless the two match after normalisation.
-                _serviceData.AddServer(defaultw3wpFolderPath, iisFullServerDef);
+                _serviceData.AddServer(defaultW3wpPath, iisFullServerDef);
                 _serviceData.IISFullServer = iisFullServerDef;
                 Logger.Debug(() => $"IIS {iisFullServerDef}");
                 // Only the full IIS server gets remote notifications turned on here.

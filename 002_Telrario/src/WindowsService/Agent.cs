@@ -9,7 +9,7 @@ namespace Telrario.WindowsService
     public partial class Agent
     {
         private readonly ServiceManager _serviceManager;
-        private readonly CancellationTokenSource _startupToken = new CancellationTokenSource();
+        private readonly CancellationTokenSource _startupTokenSource = new CancellationTokenSource();
 
         public Agent(ServiceManager serviceManager)
         {
@@ -20,15 +20,15 @@ namespace Telrario.WindowsService
         {
             // Startup runs on a pool thread so Topshelf's start callback returns at once; the same
             // token lets Stop cancel a start that has not begun yet.
-            Task.Run(() => Start(_serviceManager, _startupToken.Token),
-                _startupToken.Token);
+            Task.Run(() => Start(_serviceManager, _startupTokenSource.Token),
+                _startupTokenSource.Token);
         }
 
         public void Stop()
         {
             // Cancel first so a pending startup does not run against a manager that is about to be
             // stopped and disposed.
-            _startupToken.Cancel();
+            _startupTokenSource.Cancel();
             _serviceManager.Stop();
             _serviceManager.Dispose();
         }

@@ -37,7 +37,7 @@ namespace Telrario.WindowsService
             mutexSecurity.AddAccessRule(mutexAccessControl);
             // The name takes the form Global\{guid}, so the mutex is shared across all sessions on
             // the machine.
-            var mutex = new Mutex(false, $@"Global\{{{GetIdentity()}}}", out var createdNew, mutexSecurity);
+            var mutex = new Mutex(false, $@"Global\{{{GetIdentity()}}}", out _, mutexSecurity);
             try
             {
                 // A zero timeout makes this a non-blocking try: it returns false at once if
@@ -45,7 +45,6 @@ namespace Telrario.WindowsService
                 if (mutex.WaitOne(0, false))
                 {
                     singleInstanceMutex = new SingleInstanceMutex(mutex);
-                    createdNew = true;
                     return true;
                 }
             }
@@ -54,7 +53,6 @@ namespace Telrario.WindowsService
                 // Abandon exception indicates a previously running instance lost access to the mutex.
                 // The mutex is now owned by this instance.
                 singleInstanceMutex = new SingleInstanceMutex(mutex);
-                createdNew = true;
                 return true;
             }
 

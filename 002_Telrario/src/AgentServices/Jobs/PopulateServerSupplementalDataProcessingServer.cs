@@ -101,7 +101,7 @@ namespace Telrario.AgentServices.Jobs
             }
         }
 
-        private void OnAppNameCacheOnApplicationNameCacheUpdated(object o, ApplicationNameCacheUpdatedArg applicationNameCacheUpdatedArg)
+        private void OnAppNameCacheOnApplicationNameCacheUpdated(object sender, ApplicationNameCacheUpdatedArg applicationNameCacheUpdatedArg)
         {
             _debounceAction.Invoke();
         }

@@ -95,8 +95,7 @@ namespace Telrario.AgentServices.Pipes
 
                     case PipeMessageType.TrayUpdate:
                         var update = JsonUtil.DeserializeFromBytes<TrayAppUpdate>(messageBytes, Encoding.UTF8);
-                        var response = new TrayAppUpdateMessage(update);
-                        _trayAppUpdateHandler.Process(response);
+                        _trayAppUpdateHandler.Process(new TrayAppUpdateMessage(update));
                         break;
                 }
             }

@@ -159,7 +159,7 @@ namespace Telrario.AgentServices.Pipes
             {
                 // Other messages are processed in the background so the pipe can accept the next
                 // client without waiting.
-                var task = Task.Run(() => _messageProcessor.ProcessMessage(messageType, messageBytes), cancellationToken);
+                _ = Task.Run(() => _messageProcessor.ProcessMessage(messageType, messageBytes), cancellationToken);
             }
         }
 

@@ -72,8 +72,7 @@ namespace Telrario.AgentServices.Remote
 
         public void SendNotificationMessage(string message, int timeout, NotificationType type)
         {
-            var notification = new NotificationMessage(message, timeout, type);
-            AddMessage(notification);
+            AddMessage(new NotificationMessage(message, timeout, type));
         }
 
         public void SetTeamServerDisconnected(string errorMessage, int statusCode)
@@ -294,8 +293,7 @@ namespace Telrario.AgentServices.Remote
             // along the queue.
             lock (_messageQueueLock)
             {
-                var lastMessageIndex = _messageQueue.Count;
-                if (lastMessageIndex == 0)
+                if (_messageQueue.Count == 0)
                 {
                     return null;
                 }

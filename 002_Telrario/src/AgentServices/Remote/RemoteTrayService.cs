@@ -38,8 +38,7 @@ namespace Telrario.AgentServices.Remote
         {
             var configSettings = new AgentConfigSettings();
 
-            var strLoginUrl = _config.GetStringValue("api.url");
-            configSettings.TeamServerLoginUrl = strLoginUrl ?? string.Empty ;
+            configSettings.TeamServerLoginUrl = _config.GetStringValue("api.url") ?? string.Empty;
             configSettings.TelrarioDataDirectory = _directoryProvider.DataDirectory ?? string.Empty;
             
             return configSettings;

@@ -70,39 +70,39 @@ namespace Telrario.AgentServices.SystemMetrics
 
         private async Task CheckVirtualMemoryUsage()
         {
-            var ktsFreeVirtualMemory = await _metricsProvider.GetFreeVirtualMemoryKb();
-            var ktsVirtualMemory = await _metricsProvider.GetTotalVirtualMemoryKb();
+            var freeVirtualMemoryKb = await _metricsProvider.GetFreeVirtualMemoryKb();
+            var totalVirtualMemoryKb = await _metricsProvider.GetTotalVirtualMemoryKb();
 
-            var belowAbsoluteThreshold = _evaluator.HasVirtualMemoryUsageReachedThreshold(
-                ktsFreeVirtualMemory, ktsVirtualMemory, AbsoluteFreeVirtualMemoryBytesThreshold / Kilobyte, PercentFreeVirtualMemoryThreshold);
+            var reachedThreshold = _evaluator.HasVirtualMemoryUsageReachedThreshold(
+                freeVirtualMemoryKb, totalVirtualMemoryKb, AbsoluteFreeVirtualMemoryBytesThreshold / Kilobyte, PercentFreeVirtualMemoryThreshold);
 
             // The tracker decides whether the state changed since the last report, so an unchanged
             // condition is not logged every five minutes.
-            if (!_changeTracker.ShouldLogVirtualMemoryUsageChange(belowAbsoluteThreshold))
+            if (!_changeTracker.ShouldLogVirtualMemoryUsageChange(reachedThreshold))
             {
                 return;
             }
 
             // The double cast keeps the fraction. For example, 524288 free of 4194304 KB gives
             // 12.50. A total of zero gives Infinity or NaN rather than an exception.
-            var percentFreeVirtualMemory = (100 * ktsFreeVirtualMemory) / (double)ktsVirtualMemory;
-            Logger.Warn($"Only {ktsFreeVirtualMemory} kilobytes ({percentFreeVirtualMemory:0.00}%) of virtual memory are free.");
+            var percentFreeVirtualMemory = (100 * freeVirtualMemoryKb) / (double)totalVirtualMemoryKb;
+            Logger.Warn($"Only {freeVirtualMemoryKb} kilobytes ({percentFreeVirtualMemory:0.00}%) of virtual memory are free.");
         }
 
         private async Task CheckPhysicalMemoryUsage()
         {
-            var ktsFreePhysicalMemorySize = await _metricsProvider.GetFreePhysicalMemoryKb();
-            var ktsPhysicalMemorySize = await _metricsProvider.GetTotalPhysicalMemoryKb();
-            var belowAbsoluteThreshold = _evaluator.HasPhysicalMemoryUsageReachedThreshold(ktsFreePhysicalMemorySize, ktsPhysicalMemorySize,
+            var freePhysicalMemoryKb = await _metricsProvider.GetFreePhysicalMemoryKb();
+            var totalPhysicalMemoryKb = await _metricsProvider.GetTotalPhysicalMemoryKb();
+            var reachedThreshold = _evaluator.HasPhysicalMemoryUsageReachedThreshold(freePhysicalMemoryKb, totalPhysicalMemoryKb,
                 AbsoluteFreePhysicalMemoryBytesThreshold / Kilobyte, PercentFreePhysicalMemorySizeThreshold);
 
-            if (!_changeTracker.ShouldLogPhysicalMemoryUsageChange(belowAbsoluteThreshold))
+            if (!_changeTracker.ShouldLogPhysicalMemoryUsageChange(reachedThreshold))
             {
                 return;
             }
             // The double cast keeps the fraction, the same as for virtual memory.
-            var percentFreePhysicalMemory = (100 * ktsFreePhysicalMemorySize) / (double)ktsPhysicalMemorySize;
-            Logger.Warn($"Only {ktsFreePhysicalMemorySize} kilobytes ({percentFreePhysicalMemory:0.00}%) of physical memory are free.");
+            var percentFreePhysicalMemory = (100 * freePhysicalMemoryKb) / (double)totalPhysicalMemoryKb;
+            Logger.Warn($"Only {freePhysicalMemoryKb} kilobytes ({percentFreePhysicalMemory:0.00}%) of physical memory are free.");
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace Telrario.AgentServices.SystemMetrics
             foreach (var logicalDrive in logicalDrives)
             {
                 // Drive names are matched without regard to case, so "c:\" finds "C:\".
-                var disk = drives.FirstOrDefault(j => string.Equals(logicalDrive, j.Name, StringComparison.OrdinalIgnoreCase));
+                var disk = drives.FirstOrDefault(drive => string.Equals(logicalDrive, drive.Name, StringComparison.OrdinalIgnoreCase));
 
                 // A root with no matching drive in the query result, such as a network share or a
                 // null root, is skipped silently.
@@ -146,10 +146,9 @@ namespace Telrario.AgentServices.SystemMetrics
         /// </summary>
         private static string[] GetUsedLogicalDrives(ITelrarioDirectoryProvider directoryProvider)
         {
-            var ltsUsedLogicalDrives = new List<string>();
-            var rootPath = Path.GetPathRoot(directoryProvider.AutoUpdateInstallerDirectory);
+            var usedLogicalDrives = new List<string>();
             foreach (var path in new[] {
-                rootPath,
+                Path.GetPathRoot(directoryProvider.AutoUpdateInstallerDirectory),
                 Path.GetPathRoot(directoryProvider.DataDirectory),
                 Path.GetPathRoot(directoryProvider.InstallDirectorySensors),
                 Path.GetPathRoot(directoryProvider.InstallDirectoryService),
@@ -159,11 +158,11 @@ namespace Telrario.AgentServices.SystemMetrics
                 // List.Contains compares ordinally, so roots that differ only in case stay as
                 // separate entries. Path.GetPathRoot returns null for a null path, and that null
                 // is kept once.
-                if (ltsUsedLogicalDrives.Contains(path)) continue;
-                ltsUsedLogicalDrives.Add(path);
+                if (usedLogicalDrives.Contains(path)) continue;
+                usedLogicalDrives.Add(path);
             }
 
-            return ltsUsedLogicalDrives.ToArray();
+            return usedLogicalDrives.ToArray();
         }
     }
 }

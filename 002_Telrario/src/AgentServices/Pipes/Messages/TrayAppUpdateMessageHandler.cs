@@ -115,13 +115,12 @@ namespace Telrario.AgentServices.Pipes.Messages
 
 		private ServerDefinition GetOrCreateServer(TrayAppUpdate update)
 		{
-			var serverProcess = update.ServerPath;
-			if (serverProcess == null)
+			var serverPath = update.ServerPath;
+			if (serverPath == null)
 			{
 				return null;
 			}
 
-			var serverPath = update.ServerPath;
 			// A server already registered under this exact path is reused before any process-name
 			// check runs.
 			var server = _serviceData.GetServer(serverPath);
@@ -132,7 +131,7 @@ namespace Telrario.AgentServices.Pipes.Messages
 
 			// A full IIS worker is never registered per path. It maps to the single IIS server the
 			// service found, or the update is discarded.
-			if (serverProcess.EndsWith(@"w3wp.exe", StringComparison.OrdinalIgnoreCase))
+			if (serverPath.EndsWith(@"w3wp.exe", StringComparison.OrdinalIgnoreCase))
 			{
 				if (_serviceData.IISFullServer != null)
 				{
@@ -143,7 +142,7 @@ namespace Telrario.AgentServices.Pipes.Messages
 				return null;
 			}
 
-			if (!serverProcess.EndsWith(@"iisexpress.exe", StringComparison.OrdinalIgnoreCase))
+			if (!serverPath.EndsWith(@"iisexpress.exe", StringComparison.OrdinalIgnoreCase))
 			{
 				Logger.Info(() => $"Received application update for unknown server '{update.ServerPath}', app '{update.AppName}', path '{update.AppPath}', status '{update.AppStatus}'");
 				return null;
@@ -159,8 +158,7 @@ namespace Telrario.AgentServices.Pipes.Messages
 
 		private ApplicationDefinition GetOrCreateApp(ServerDefinition server, TrayAppUpdate update)
 		{
-			var path = update.AppPath;
-			if (path == null)
+			if (update.AppPath == null)
 			{
 				return null;
 			}

@@ -14,7 +14,7 @@ namespace Telrario.AgentServices.Telemetry.Metrics.Counters
     public class IisServerTelemetryCollectionJob : IBackgroundJob
 
     {
-        private readonly ServiceManagerState _serverManagerState;
+        private readonly ServiceManagerState _serviceManagerState;
 
         private readonly IServiceData _serviceData;
         private readonly IisServerTotalApplicationCounter _totalApplicationsCounter;
@@ -46,7 +46,7 @@ namespace Telrario.AgentServices.Telemetry.Metrics.Counters
         /// </summary>
         private bool _firstExecution = true;
 
-        public IisServerTelemetryCollectionJob(ServiceManagerState serverManagerState,
+        public IisServerTelemetryCollectionJob(ServiceManagerState serviceManagerState,
             IServiceData serviceData,
             IisServerTotalApplicationCounter totalApplicationsCounter,
             IisServerTotalAnalyzedApplicationCounter totalAnalyzedApplicationCounter,
@@ -60,7 +60,7 @@ namespace Telrario.AgentServices.Telemetry.Metrics.Counters
             IisServerMinApplicationsPerAppPoolCounter minApplicationsPerAppPoolCounter,
             IisServerMedianApplicationsPerAppPoolCounter medianApplicationsPerAppPoolCounter)
         {
-            _serverManagerState = serverManagerState;
+            _serviceManagerState = serviceManagerState;
             _serviceData = serviceData;
             _totalApplicationsCounter = totalApplicationsCounter;
             _totalAnalyzedApplicationCounter = totalAnalyzedApplicationCounter;
@@ -83,7 +83,7 @@ namespace Telrario.AgentServices.Telemetry.Metrics.Counters
         {
             // On the first run only, wait five minutes for the service manager to come up before
             // giving up on this run; cancellation ends the wait with an exception.
-            if (_firstExecution && _serverManagerState.Status != ServiceManagerStatus.Running)
+            if (_firstExecution && _serviceManagerState.Status != ServiceManagerStatus.Running)
             {
                 _firstExecution = false;
                 await Task.Delay(TimeSpan.FromMinutes(5), cancellationToken);
@@ -91,7 +91,7 @@ namespace Telrario.AgentServices.Telemetry.Metrics.Counters
 
             // With no running manager or no IIS data, every counter is cancelled rather than left
             // holding values from an earlier run.
-            if (_serverManagerState.Status != ServiceManagerStatus.Running ||
+            if (_serviceManagerState.Status != ServiceManagerStatus.Running ||
                 !_serviceData.IsIISPresent || _serviceData.IISFullServer == null)
             {
                 _totalApplicationsCounter.CancelCountReporting();
@@ -140,7 +140,7 @@ namespace Telrario.AgentServices.Telemetry.Metrics.Counters
             _totalAppPoolWithAgentCounter.SetCurrentCount(attachedAppPools.Count);
 
             // Max, Min, Median Applications per AppPool.
-            appPools = appPools.OrderBy(a => a.AppCount).ToList<AppPoolInfo>();
+            appPools = appPools.OrderBy(a => a.AppCount).ToList();
             // An empty list has no min, max or median, and indexing it would throw, so those
             // counters are cancelled instead.
             if (appPools.Count > 0)
