@@ -59,8 +59,7 @@ namespace Telrario.AgentServices.AppManager
             {
                 var appPoolInfo = _appPoolFactory.Create(appPool);
 
-                var status = DetermineStatus(appPoolInfo.CLRVersion, appPoolInfo.Name);
-                appPoolInfo.Status = status;
+                appPoolInfo.Status = DetermineStatus(appPoolInfo.CLRVersion, appPoolInfo.Name);
 
                 appPoolInfos.Add(appPoolInfo);
             }

@@ -38,10 +38,10 @@ namespace Telrario.AgentServices.Model
                 data.ContainerVersion = _iisDetector.GetIISVersion();
             }
 
-            var host = Environment.OSVersion;
-            data.OSName = GetOperatingSystemName(host, _registryWrap);
-            data.CustomProperties["os.version"] = host.Version.ToString();
-            data.CustomProperties["os.servicepack"] = host.ServicePack;
+            var os = Environment.OSVersion;
+            data.OSName = GetOperatingSystemName(os, _registryWrap);
+            data.CustomProperties["os.version"] = os.Version.ToString();
+            data.CustomProperties["os.servicepack"] = os.ServicePack;
             data.DotNetVersion = GetDotnetFrameworkVersion(_registryWrap);
             data.CPUArchitecture = Environment.Is64BitOperatingSystem ? "x64" : "x86";
 

@@ -70,9 +70,7 @@ namespace Telrario.AgentServices.Utilities
                 }
                 else
                 {
-                    var tokenSource = new CancellationTokenSource();
-
-                    using (tokenSource)
+                    using (var tokenSource = new CancellationTokenSource())
                     {
                         var task = Task.Factory.StartNew(() =>
                         {

@@ -71,16 +71,16 @@ namespace Telrario.AgentServices.Utilities
         //From: https://docs.microsoft.com/en-us/dotnet/framework/migration-guide/how-to-determine-which-versions-are-installed
         private static Version Get45PlusReleaseValue(IRegistryKeyWrap key)
         {
-            using (var v4DotineKey = key.OpenSubKey("v4\\Full\\"))
+            using (var v4FullKey = key.OpenSubKey("v4\\Full\\"))
             {
-                if (v4DotineKey == null)
+                if (v4FullKey == null)
                 {
                     throw new Exception(".NET Framework version 4.5+ install key was not found in registry.");
                 }
 
                 // The cast assumes a DWORD value; a value stored as another type makes this cast
                 // throw.
-                var releaseKeyValue = (int?)v4DotineKey.GetValue("Release", null);
+                var releaseKeyValue = (int?)v4FullKey.GetValue("Release", null);
                 if (releaseKeyValue == null)
                 {
                     throw new Exception(".NET Framework version 4.5+ Release value was not found in registry.");
@@ -192,17 +192,11 @@ namespace Telrario.AgentServices.Utilities
                 }
                 else
                 {
-                    var sTemp = "";
-                    Version version = null;
-                    var versionSubKeyNames = versionKey.GetSubKeyNames();
-
-                    for (var i = 0; i < versionSubKeyNames.Length; i++)
+                    foreach (var subKeyName in versionKey.GetSubKeyNames())
                     {
-                        sTemp = versionSubKeyNames[i];
-
                         // Recursion descends until it finds a key with both values; the first such
                         // child in registry order wins, not the highest.
-                        version = GetSub45VersionValue(versionKey, sTemp);
+                        var version = GetSub45VersionValue(versionKey, subKeyName);
 
                         if (version != null)
                         {

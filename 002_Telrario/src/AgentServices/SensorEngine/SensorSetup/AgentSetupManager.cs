@@ -29,10 +29,10 @@ namespace Telrario.AgentServices.SensorEngine.SensorSetup
         /// </summary>
         public AgentSetupManager(IProfilerInstallerFactory profilerInstallerFactory)
         {
-            this._providerInstaller = profilerInstallerFactory.Create();
+            this._profilerInstaller = profilerInstallerFactory.Create();
         }
 
-        private readonly IProfilerInstaller _providerInstaller;
+        private readonly IProfilerInstaller _profilerInstaller;
 
         /// <summary>
         ///     The deploy sensors to system.
@@ -52,7 +52,7 @@ namespace Telrario.AgentServices.SensorEngine.SensorSetup
                         return sensorStatus;
                     }
 
-                    sensorStatus.ProfilingEnabledForFullIis = await _providerInstaller.Install();
+                    sensorStatus.ProfilingEnabledForFullIis = await _profilerInstaller.Install();
                 }
                 catch (ProfilerSetupException pse)
                 {
@@ -60,7 +60,7 @@ namespace Telrario.AgentServices.SensorEngine.SensorSetup
                     GlobalLogger.Error(() => "Attempting to clean up IIS before restart.");
                     // Uninstall runs while the semaphore is still held, so no other install can
                     // start before cleanup finishes. The original exception is then rethrown.
-                    await this._providerInstaller.Uninstall();
+                    await this._profilerInstaller.Uninstall();
                     throw;
                 }
                 finally
@@ -78,7 +78,7 @@ namespace Telrario.AgentServices.SensorEngine.SensorSetup
             await this._semaphore.WaitAsync();
             try
             {
-                var successful = await this._providerInstaller.Uninstall();
+                var successful = await this._profilerInstaller.Uninstall();
                 // Profiling counts as still enabled only when the uninstall reports failure.
                 sensorStatus.ProfilingEnabledForFullIis = !successful;
             }

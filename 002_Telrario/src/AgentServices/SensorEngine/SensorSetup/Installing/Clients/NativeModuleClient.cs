@@ -160,7 +160,7 @@ namespace Telrario.AgentServices.SensorEngine.SensorSetup.Installing.Clients
 			{
 				// Waits at most 10000 ms (10 seconds); cancellation stops the wait but leaves the
 				// process running.
-				bool finishInTime = await process.WaitForExitAsync(WaitForAppCmdTimeout, cancellationToken).ConfigureAwait(false);
+				await process.WaitForExitAsync(WaitForAppCmdTimeout, cancellationToken).ConfigureAwait(false);
 
 				// HasExited is checked rather than the returned flag, so a process that exits just
 				// after the wait gives up still counts as finished. Kill can throw if the process
