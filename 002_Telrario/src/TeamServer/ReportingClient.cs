@@ -190,9 +190,9 @@ namespace Telrario.TeamServer
 
         private bool ShouldRequestBeIgnored(TeamServerBaseRequest request)
         {
-            // The loop body always returns, so this is a single check: while paused every request,
-            // including AppCreate, is dropped before any application status is looked at.
-            while (DateTime.UtcNow < _acceptRequestsWaitUntil)
+            // While paused every request, including AppCreate, is dropped before any application
+            // status is looked at.
+            if (DateTime.UtcNow < _acceptRequestsWaitUntil)
             {
                 return true;
             }
@@ -235,7 +235,7 @@ namespace Telrario.TeamServer
 
             // Must remove all preflight request so not to cause any concurrency issues with out bound sending of multiple requests.
             List<QueuedItem<TeamServerBaseRequest>> requestsToSend = new List<QueuedItem<TeamServerBaseRequest>>();
-            while (_preflightQueue.TryDequeue(out var requestQueueItem) != false)
+            while (_preflightQueue.TryDequeue(out var requestQueueItem))
             {
                 requestsToSend.Add(requestQueueItem);
             }
@@ -356,13 +356,12 @@ namespace Telrario.TeamServer
                 if (ids[i].Contains("*"))
                 {
                     ids[i] = ids[i].Replace("*", string.Empty);
-                    var isFirst = true;
                     if (int.TryParse(ids[i], out var intRequestId))
                     {
                         requestIds.Add(intRequestId);
                         // The index is used unchecked, so an index at or beyond the batch size
                         // throws and sends the whole drain into the retry path.
-                        SendDesiredTraceRequest(requests[intRequestId], isFirst);
+                        SendDesiredTraceRequest(requests[intRequestId], sendAppCreate: true);
                     }
                 }
                 else
@@ -425,45 +424,44 @@ namespace Telrario.TeamServer
         /// </summary>
         private TeamServerResponse SendRequest(TeamServerBaseRequest request)
         {
-            // The while body always returns, so this acts as an if: at most one send per call, and
-            // a paused client gets FailureResponse without touching the HTTP client.
-            while (_acceptRequestsWaitUntil <= DateTime.UtcNow)
+            // A paused client gets FailureResponse without touching the HTTP client.
+            if (_acceptRequestsWaitUntil > DateTime.UtcNow)
             {
-                TeamServerResponse response = FailureResponse;
-                Exception exception = null;
-
-                try
-                {
-                    // Synchronous send
-                    response = _httpClient.Send(request);
-                }
-                catch (AggregateException ex)
-                {
-                    exception = ex.Flatten();
-                }
-                catch (Exception ex)
-                {
-                    exception = ex;
-                }
-                finally
-                {
-                    // Runs in finally so every outcome, including a thrown send, updates
-                    // connection state; response stays FailureResponse when the send threw, so the
-                    // error branch sees the exception.
-                    if (response.Status == ResponseStatus.Success)
-                    {
-                        HandleRequestSuccess();
-                    }
-                    else
-                    {
-                        HandleRequestError(request, response, exception);
-                    }
-                }
-
-                return response;
+                return FailureResponse;
             }
 
-            return FailureResponse;
+            TeamServerResponse response = FailureResponse;
+            Exception exception = null;
+
+            try
+            {
+                // Synchronous send
+                response = _httpClient.Send(request);
+            }
+            catch (AggregateException ex)
+            {
+                exception = ex.Flatten();
+            }
+            catch (Exception ex)
+            {
+                exception = ex;
+            }
+            finally
+            {
+                // Runs in finally so every outcome, including a thrown send, updates
+                // connection state; response stays FailureResponse when the send threw, so the
+                // error branch sees the exception.
+                if (response.Status == ResponseStatus.Success)
+                {
+                    HandleRequestSuccess();
+                }
+                else
+                {
+                    HandleRequestError(request, response, exception);
+                }
+            }
+
+            return response;
         }
 
         private async Task<TeamServerResponse> SendRequestAsync(TeamServerBaseRequest request, CancellationToken connectionCancellationToken)
@@ -509,39 +507,32 @@ namespace Telrario.TeamServer
         /// </summary>
         private void HandleRequestSuccess()
         {
-            // Both loops return on their first pass, so these act as ifs: connect only when not
-            // connected and not paused, and recheck both under the lock so TeamServerConnected
-            // fires once.
-            while (!_connected)
+            // Connects only when not connected and not paused, and rechecks both under the lock so
+            // TeamServerConnected fires once.
+            if (!_connected && DateTime.UtcNow > _acceptRequestsWaitUntil)
             {
-                while (DateTime.UtcNow > _acceptRequestsWaitUntil)
+                var shouldLockBeTaken = false;
+
+                try
                 {
-                    var shouldLockBeTaken = false;
+                    Monitor.Enter(_connectionStatus, ref shouldLockBeTaken);
 
-                    try
+                    if (!_connected)
                     {
-                        var toLock = _connectionStatus;
-                        Monitor.Enter(toLock, ref shouldLockBeTaken);
-
-                        if (!_connected)
+                        if (DateTime.UtcNow > _acceptRequestsWaitUntil)
                         {
-                            if (DateTime.UtcNow > _acceptRequestsWaitUntil)
-                            {
-                                _connected = true;
-                                _connectionStatus?.TeamServerConnected();
-                            }
+                            _connected = true;
+                            _connectionStatus?.TeamServerConnected();
                         }
                     }
-                    finally
-                    {
-                        if(shouldLockBeTaken)
-                        {
-                            Monitor.Exit(_connectionStatus);
-                        }
-                    }
-                    return;
                 }
-                return;
+                finally
+                {
+                    if(shouldLockBeTaken)
+                    {
+                        Monitor.Exit(_connectionStatus);
+                    }
+                }
             }
         }
 
@@ -594,7 +585,7 @@ namespace Telrario.TeamServer
         private static string GetShortErrorMessage(TeamServerBaseRequest request, TeamServerResponse response, Exception exception)
         {
             var stringBuilder = new StringBuilder();
-            var message = stringBuilder.AppendFormat("Error communicating with Vantorix for request URL:'{0}'.", request.ServicePath);
+            stringBuilder.AppendFormat("Error communicating with Vantorix for request URL:'{0}'.", request.ServicePath);
 
             if (!string.IsNullOrEmpty(response.Url))
             {
@@ -631,8 +622,7 @@ namespace Telrario.TeamServer
             {
                 // Queue and scheduler are nulled on dispose; later Send or scheduled calls on a
                 // disposed client are not guarded against.
-                var qTool = _preflightQueue;
-                if (qTool != null)
+                if (_preflightQueue != null)
                 {
                     _preflightQueue.ClearByDequeuing();
                     _preflightQueue = null;

@@ -1,6 +1,5 @@
 using System;
 using Telrario.Common.SensorsMessages;
-using System.Text;
 
 namespace Telrario.TeamServer
 {
@@ -62,72 +61,6 @@ namespace Telrario.TeamServer
             Metadata = metadata;
             SessionId = sessionId;
             SessionMetadata = sessionMetadata;
-        }
-
-        /// <summary>
-        /// Only used for logging purposes.
-        /// </summary>
-        public override string ToString()
-        {
-            var sb = new StringBuilder();
-            sb.Append("SensorsApplicationInfo");
-            sb.Append(" { ");
-            // PrintMembers always returns true here, so a space always goes before the closing
-            // brace, giving "SensorsApplicationInfo { AppName = x, ... }".
-            if (PrintMembers(sb))
-                sb.Append(' ');
-            sb.Append('}');
-            return sb.ToString();
-        }
-
-        /// <summary>
-        /// Only used for logging purposes.
-        /// </summary>
-        protected virtual bool PrintMembers(StringBuilder builder)
-        {
-            // Throws InsufficientExecutionStackException instead of overflowing the stack if
-            // formatting recurses too deeply.
-            System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
-            builder.Append("AppName = ");
-            builder.Append(AppName);
-            builder.Append(", VirtualPath = ");
-            builder.Append(VirtualPath);
-            builder.Append(", PhysicalPath = ");
-            builder.Append(PhysicalPath);
-            builder.Append(", Group = ");
-            builder.Append(Group);
-            builder.Append(", AppCode = ");
-            builder.Append(AppCode);
-            builder.Append(", AppTags = ");
-            builder.Append(AppTags);
-            builder.Append(", LibraryTags = ");
-            builder.Append(LibraryTags);
-            builder.Append(", FindingTags = ");
-            builder.Append(FindingTags);
-            builder.Append(", VersionTag = ");
-            builder.Append(VersionTag);
-            builder.Append(", Metadata = ");
-            builder.Append(Metadata);
-            builder.Append(", AppActivityLastUpdate = ");
-            // DateTime.ToString() uses the current culture, so this log text can differ between
-            // machines.
-            builder.Append(AppActivityLastUpdate.ToString());
-            builder.Append(", AppActivityLastSent = ");
-            builder.Append(AppActivityLastSent.ToString());
-            builder.Append(", Status = ");
-            builder.Append(Status.ToString());
-            builder.Append(", ShouldBeAnalyzed = ");
-            builder.Append(ShouldBeAnalyzed.ToString());
-            // The session values are written out in full, just as the validator's error message
-            // does.
-            builder.Append(", SessionId = ");
-            builder.Append(SessionId);
-            builder.Append(", SessionMetadata = ");
-            builder.Append(SessionMetadata);
-            builder.Append(", EndorsedSessionId = ");
-            builder.Append(EndorsedSessionId);
-
-            return true;
         }
     }
 }

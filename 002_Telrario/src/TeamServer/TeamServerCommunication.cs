@@ -31,16 +31,14 @@ namespace Telrario.TeamServer
 
         public async Task<TeamServerResponse> SendRequest(TeamServerBaseRequest request)
         {
-            var response = await _reportingClient.SendAsync(request);
-            return response;
+            return await _reportingClient.SendAsync(request);
         }
 
         public async Task<TeamServerResponse> SendRequest(TeamServerBaseRequest request, CancellationToken connectionCancellationToken)
         {
             // Cancelling the token is passed through to the client's SendAsync; this method adds
             // no timeout of its own.
-            var response = await _reportingClient.SendAsync(request, connectionCancellationToken);
-            return response;
+            return await _reportingClient.SendAsync(request, connectionCancellationToken);
         }
 
         public void Dispose()

@@ -71,7 +71,7 @@ namespace Telrario.TeamServer.ResponseProcessor
             {
                 // All reactions are logged before the status is checked, so a DISABLE does not
                 // hide the messages that come after it.
-                ProcessReactions(app, appCreateResponse.Reactions, out string errorMessage);
+                ProcessReactions(app, reactions, out string errorMessage);
 
                 // MetadataError can only come from a DISABLE reaction, so errorMessage holds at
                 // least one entry when this branch runs.
@@ -103,11 +103,8 @@ namespace Telrario.TeamServer.ResponseProcessor
         private static void ProcessReactions(SensorsApplicationInfo app, IList<Reaction> reactions, out string errorMessage)
         {
             errorMessage = string.Empty;
-            int i = 0;
-            Reaction reaction;
-            while (i < reactions.Count)
+            foreach (var reaction in reactions)
             {
-                reaction = reactions[i];
                 string logMessage = string.Format("AppCreate Reaction Operation:'{0}' Message:'{1}'.",
                     reaction.Operation,
                     reaction.Message);
@@ -141,7 +138,6 @@ namespace Telrario.TeamServer.ResponseProcessor
                     errorMessage += "DISABLE" + " Operation received for application:'" + app.AppName + "'. Message:'" + reaction.Message + "'.";
                     app.Status = ApplicationStatus.MetadataError;
                 }
-                i++;
             }
         }
 

@@ -52,47 +52,30 @@ namespace Telrario.TeamServer.RestEase
         /// </summary>
         public override T Deserialize<T>(string content, HttpResponseMessage response, ResponseDeserializerInfo info)
         {
-            TimeSpan? retryAfterHeaderValue;
-
             // Handle cases where T is RestEaseTeamServerResponse or its generic subclass RestEaseTeamServerResponse<T>
             if (typeof(T) == typeof(RestEaseTeamServerResponse))
             {
                 // The Retry-After header can carry either a delta or an absolute date. Only the
                 // delta is kept, so a date-only header or a missing header both leave the value
                 // null.
-                TimeSpan? localRetryAfterHeaderValue;
-                if (response.Headers.RetryAfter is RetryConditionHeaderValue value)
-                {
-                    localRetryAfterHeaderValue = value.Delta;
-                }
-                else
-                {
-                    localRetryAfterHeaderValue = null;
-                }
+                var retryAfterHeaderValue = response.Headers.RetryAfter?.Delta;
                 // The body is never read for the non-generic record, so an empty or non-JSON body
                 // still yields a result here.
                 return (T)(object)new RestEaseTeamServerResponse(response.IsSuccessStatusCode,
                                                                  response.StatusCode,
-                                                                 localRetryAfterHeaderValue,
+                                                                 retryAfterHeaderValue,
                                                                  response.RequestMessage.RequestUri);
             }
             else if (typeof(T).IsGenericType && typeof(T).GetGenericTypeDefinition() == typeof(RestEaseTeamServerResponse<>))
             {
                 // Single() returns the one type argument of the closed generic record. For
                 // RestEaseTeamServerResponse<AppCreateResponse> this is AppCreateResponse.
-                var content_type = typeof(T).GenericTypeArguments.Single();
+                var bodyType = typeof(T).GenericTypeArguments.Single();
                 // A JSON failure in the body propagates out of Deserialize, and no status-only
                 // record is built in that case.
-                var body = JsonConvert.DeserializeObject(content, content_type, JsonSerializerSettings);
+                var body = JsonConvert.DeserializeObject(content, bodyType, JsonSerializerSettings);
 
-                if (response.Headers.RetryAfter is RetryConditionHeaderValue value)
-                {
-                    retryAfterHeaderValue = value.Delta;
-                }
-                else
-                {
-                    retryAfterHeaderValue = null;
-                }
+                var retryAfterHeaderValue = response.Headers.RetryAfter?.Delta;
                 // The arguments are passed positionally to the primary constructor. They must stay
                 // in the record's parameter order (success flag, status, retry delay, URI,
                 // content), or construction fails at runtime.

@@ -167,15 +167,14 @@ namespace Telrario.TeamServer.Services
 			{
 				if (response.StatusCode == (HttpStatusCode)TooManyRequestsStatusCode)
 				{
-					var retryAfter = response.RetryAfterHeaderValue;
 					// A 429 without a Retry-After value falls back to the 10 second default.
-					var retryDelay = retryAfter != null ? retryAfter.GetValueOrDefault() : DefaultRetryAfterDelay;
+					var retryDelay = response.RetryAfterHeaderValue ?? DefaultRetryAfterDelay;
 
 					// Only a 429 reply sets this send pause; an auth failure sets it through
 					// PauseCommunication.
 					_sendRequestsWaitUntil = _clock.UtcNow().Add(retryDelay);
 					Logger.Debug(() => $"{nameof(TeamServerService)} received a {TooManyRequestsStatusCode} response. " +
-					                   $"{$"Pausing for {retryDelay.TotalSeconds} seconds."}");
+					                   $"Pausing for {retryDelay.TotalSeconds} seconds.");
 				}
 				else if (response.StatusCode == HttpStatusCode.NotFound)
 				{

@@ -39,7 +39,7 @@ namespace Telrario.TeamServer.Services.Commands
                 // The client is taken from the cache on every call rather than held by the
                 // handler.
                 var client = _clientCache.Get();
-                var (serverHostName, serverPath, serverType, appLanguage, appName, appPath, observations) = request;
+                var (serverHostName, serverPath, serverType, appLanguage, appName, _, observations) = request;
                 // The observations are copied into a list before the upload, so the report holds a
                 // fixed snapshot of them. A null Observations collection throws here, before any
                 // request is sent.
