@@ -191,20 +191,20 @@ namespace Telrario.Common.Logs
                 Logger.Info(() => $"Replaying buffered logs ({numberOfDiscardedMessages} events were discarded)...");
                 // Caches one logger per buffered name so a replay of many events resolves each
                 // name once.
-                var parentToChildLoggers = new Dictionary<string, ILogger>();
-                foreach (var buffer in messages)
+                var loggers = new Dictionary<string, ILogger>();
+                foreach (var logEventInfo in messages)
                 {
-                    var loggerName = buffer.LoggerName;
-                    if (!parentToChildLoggers.TryGetValue(loggerName, out var logger))
+                    var loggerName = logEventInfo.LoggerName;
+                    if (!loggers.TryGetValue(loggerName, out var logger))
                     {
                         logger = CreateLogger(loggerName);
-                        parentToChildLoggers.Add(loggerName, logger);
+                        loggers.Add(loggerName, logger);
                     }
 
-                    logger.Log(buffer);
+                    logger.Log(logEventInfo);
                 }
 
-                Logger.Info(() => $"Completed replay of {messages.Count} buffered logs across {parentToChildLoggers.Count} loggers.");
+                Logger.Info(() => $"Completed replay of {messages.Count} buffered logs across {loggers.Count} loggers.");
             }
         }
 

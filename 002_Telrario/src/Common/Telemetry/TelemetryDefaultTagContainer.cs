@@ -16,7 +16,7 @@ namespace Telrario.Common.Telemetry
     /// </summary>
     public class TelemetryDefaultTagContainer : ITelemetryDefaultTagContainer, IDisposable
     {
-        private static readonly ILogger Logger = NLogManager.CreateLogger($"{nameof(TelemetryDefaultTagContainer)}");
+        private static readonly ILogger Logger = NLogManager.CreateLogger(nameof(TelemetryDefaultTagContainer));
 
         private readonly MachineIdGetter _machineIdGetter;
         private readonly InstallationTypeGetter _installationTypeGetter;
@@ -154,7 +154,7 @@ namespace Telrario.Common.Telemetry
                     // The same detected version is stored under a different key depending on
                     // whether the code runs inside the agent service. Exactly one of the two keys
                     // is ever set.
-                    var dicKey = SafelyFetchDotNetVersionInfo();
+                    var version = SafelyFetchDotNetVersionInfo();
 
                     // Based on the runtime we're using, we want to send different keys.
                     // This isn't a great way to determine this info - so we might want to change the Net Core Profiler to match
@@ -162,11 +162,11 @@ namespace Telrario.Common.Telemetry
                     // the .NET Framework doesn't
                     if (_runtimeUtil.InsideAgentService)
                     {
-                        tags["dotNetFrameworkHighestDetectedVersion"] = dicKey;
+                        tags["dotNetFrameworkHighestDetectedVersion"] = version;
                     }
                     else
                     {
-                        tags["dotNetFrameworkRuntimeVersion"] = dicKey;
+                        tags["dotNetFrameworkRuntimeVersion"] = version;
                     }
                 }
                 else

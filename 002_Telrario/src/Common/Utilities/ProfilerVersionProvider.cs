@@ -75,12 +75,10 @@ namespace Telrario.Common.Utilities
                 return null;
             }
 
-            IProcessModuleWrap profilerModule;
             try
             {
                 // Exact file name match, ignoring case; modules with a null name are skipped.
-                profilerModule =
-                    processInfo.Modules.FirstOrDefault(x => x.ModuleName != null &&
+                return processInfo.Modules.FirstOrDefault(x => x.ModuleName != null &&
                         x.ModuleName.Equals(profilerName, StringComparison.OrdinalIgnoreCase));
             }
             catch (System.ComponentModel.Win32Exception ex)
@@ -89,7 +87,6 @@ namespace Telrario.Common.Utilities
                 //probably a 32/64 bit process, which doesn't have certain permissions we require
                 return null;
             }
-            return profilerModule;
 		}
 
         public List<ProfilerVersionInfo> GetAllTelrarioProfilers()

@@ -80,23 +80,6 @@ namespace Telrario.Common.Logs.Internal
             }
         }
 
-        private record LogEventMessage
-        {
-            public LogEventMessage(LogEventInfo LogEventInfo, long Index)
-            {
-                this.LogEventInfo = LogEventInfo;
-                this.Index = Index;
-            }
-
-            public LogEventInfo LogEventInfo { get; init; }
-
-            public long Index { get; init; }
-
-            public void Deconstruct(out LogEventInfo LogEventInfo, out long Index)
-            {
-                LogEventInfo = this.LogEventInfo;
-                Index = this.Index;
-            }
-        }
+        private record LogEventMessage(LogEventInfo LogEventInfo, long Index);
     }
 }

@@ -21,10 +21,9 @@ namespace Telrario.Common.Logs.Internal
     {
       get
       {
-        var current = AsyncLocalContext;
         // The ??= stores a new context in this async flow. A child flow that creates its own does
         // not pass it back to the caller, so masks added there stay invisible to the parent.
-        return current.Value ??= new MaskedValuesContext();
+        return AsyncLocalContext.Value ??= new MaskedValuesContext();
       }
     }
 

@@ -198,7 +198,7 @@ namespace Telrario.Common.Configurations.Internals.ValueSources
 				{
 					Logger.Warn(() => $"A deprecated key '{key}' was parsed (line:{setting.Line}, col:{setting.KeyColumn}). Please use '{newKey}' instead.");
 				}
-				else if (!dynamicParentKeys.Contains(setting.Key) || dynamicParentKeys.Contains(setting.Key) && setting.Value != null)
+				else if (!dynamicParentKeys.Contains(setting.Key) || setting.Value != null)
 				{
 					Logger.Warn(() => $"An unknown or unsupported key '{key}' was parsed (line:{setting.Line}, col:{setting.KeyColumn}, value:'{setting.Value ?? "<null>"}'), and will be ignored.");
 				}

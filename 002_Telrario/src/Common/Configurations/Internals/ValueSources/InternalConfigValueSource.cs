@@ -109,11 +109,11 @@ namespace Telrario.Common.Configurations.Internals.ValueSources
 
 		    // on .NET < 4.7, AppContexts are permanent, and create a memory leak.  Apply a 'kitchen sink' fix
 		    // in these cases, that rewrites AppDomain and WebRequest
-		    if (frameworkQuirksVersionHelper.TryGetQuirksVersion(out var agentProductVersion))
+		    if (frameworkQuirksVersionHelper.TryGetQuirksVersion(out var quirksVersion))
 		    {
                 // Runs only when a quirks version could be read. For 4.6.2 the setting is added,
                 // while 4.7 and later leave it absent.
-                if (agentProductVersion < new Version(4,7))
+                if (quirksVersion < new Version(4,7))
 		        {
 		            Values["agent.dotnet.enable_http_client_app_domain_isolation"] = true.ToString();
 		        }
